@@ -1,0 +1,6 @@
+/// <summary>
+/// Empty Enemy subclass; all behaviour comes from Enemy.
+/// </summary>
+public class Skeleton : Enemy
+{
+}
