@@ -318,8 +318,8 @@ public class CrossPromoBundleLoader : MonoBehaviour {
     private bool gettingVideos = false;
     public IEnumerator GetVideos(PromoDataObject promoData, System.Action onComplete) {
         // Videos download one after another. Entries without a filename are skipped.
-        for (int i = 0; i < promoData.images.Length; i++) {
-            string fileName = promoData.images[i].video_file.assetFilename;
+        for (int i = 0; i < promoData.adInfo.objects.Count; i++) {
+            string fileName = promoData.adInfo.objects[i].videoClipName;
             if (string.IsNullOrEmpty(fileName))
                 continue;
             gettingVideos = true;

@@ -416,7 +416,7 @@ public class GameManager : MonoBehaviour
             SaveData.SetHighscore(CurrentScore);
             newHighscoreThisRound = true;
 
-            AchievementManager.RegisterAchievement(AchievementType.AchieveScore, CurrentScore);
+            AchievementManager.RegisterAchievement(AchievementType.AchieveScore, CurrentScore, 0);
         }
 
         CalculateCurrentMultiplier();

@@ -159,7 +159,7 @@ public class UI_HUD : MonoBehaviour
     {
         if (_override)
         {
-            fillAmount.fillAmount = _amount;
+            this.fillAmount.fillAmount = _amount;
             return;
         }
         float fillAmount = Mathf.Lerp(0, 1, _amount);

@@ -30,7 +30,7 @@ public class UI_Pause : MonoBehaviour
         Time.timeScale = 1;
         PanelManager.Instance.DisableScreen(PanelID.HUD);
         PanelManager.Instance.DisableScreen(PanelID.Distance);
-        GameManager.Instance.ReturnToMenu(PanelID.Pause, returnCoins: true);
+        GameManager.Instance.ReturnToMenu(PanelID.Pause, true);
         AudioController.UnpauseAll(.3f);
 
         // When leaving mid-minigame, the player gets a fresh upgrade system.
