@@ -1,0 +1,7 @@
+/// <summary>
+/// Safe-area padding for the cross promo canvas that CrossPromoBundleLoader creates; the same
+/// behaviour as iPhoneXCompliance under the name the loader adds.
+/// </summary>
+public class CrossPromoiPhoneXAdjustment : iPhoneXCompliance
+{
+}

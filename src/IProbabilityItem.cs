@@ -1,0 +1,7 @@
+/// <summary>
+/// An entry that can be picked by weighted chance (EdUtils.GetWeightedRandomIndex / Item).
+/// </summary>
+public interface IProbabilityItem
+{
+    float PercentageChance { get; }
+}
