@@ -22,6 +22,7 @@ public class FirstPurchasePackage : MonoBehaviour
 
     void Awake()
     {
+        instance = this;
         RefreshButtonState();
     }
 
