@@ -22,6 +22,7 @@ public class AdManager : MonoBehaviour
 		} else {
 			instance = this;
 			hasInit = true;
+			HZInterstitialAd.Fetch ();
 		}
 	}
 	
@@ -81,16 +82,23 @@ public class AdManager : MonoBehaviour
 
 	public static void ShowIntersitialAd (System.Action AdShownCallback = null, System.Action AdFailCallback = null)
 	{
+		if (InterstitialAdAvailable ()) {
+			HZInterstitialAd.Show ();
+			if (AdShownCallback != null)
+				AdShownCallback.Invoke ();
+		} else if (AdFailCallback != null)
+			AdFailCallback.Invoke ();
+		HZInterstitialAd.Fetch ();
 	}
 
 	public static bool IncentivizedAdAvaialable ()
 	{
-		return false;
+		return HZIncentivizedAd.IsAvailable ();
 	}
 
 	public static bool InterstitialAdAvailable ()
 	{
-		return false;
+		return HZInterstitialAd.IsAvailable ();
 	}
 
 	public static bool HZInitialized ()
@@ -100,6 +108,7 @@ public class AdManager : MonoBehaviour
 
 	public static void RequestIncentivizedAd ()
 	{
+		HZIncentivizedAd.Fetch ();
 	}
 
 	public void ShowHeyzap ()

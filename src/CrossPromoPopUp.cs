@@ -110,7 +110,7 @@ public class CrossPromoPopUp : MonoBehaviour
 
                     for (int a = 0; a < gameDataObj.adInfo.objects.Count; a++)
                     {
-                        if (gameDataObj.adInfo.objects[a].iOSBundleID == bundleID)
+                        if (gameDataObj.adInfo.objects[a].androidBundleID == bundleID)
                         {
                             gameDataObj.adInfo.objects[a].tenjinCodes.Add(codeIdentifier, AdjustCodeElements[h].Trim());
                         }
@@ -460,16 +460,18 @@ public class CrossPromoPopUp : MonoBehaviour
           //for more
           advId = advertisingId;
           err = error;
+
+          //The id arrives here, after the request has returned: we add it as a parameter to the url
+          Debug.Log("Opening cross promo URL: " + url + "?advertising_id=" + advId);
+          Application.OpenURL(url + "?advertising_id=" + advId);
         }
         );
-        //If we properly obtained the advertising id we add it as a parameter to the url
-        if (ret)
+        //Without an advertising id the callback never runs, so the url opens without it
+        if (!ret)
         {
-            url = url + "?advertisting_id=" + advId;
+            Debug.Log("Opening cross promo URL: " + url);
+
+            Application.OpenURL(url);
         }
-
-        Debug.Log("Opening cross promo URL: " + url);
-
-        Application.OpenURL(url);
     }
 }

@@ -19,8 +19,8 @@ public class DuelsManager : MonoBehaviour {
 	private const string playerPrefsKey_playerName = "DuelsPlayerName";
 	private const string baseUrl = "https://api.amazonpinata.com/v1";
 
-	private const string gamePublicKey = "YOUR_GAME_PUBLIC_KEY";
-	private const string gameApiKey = "YOUR_GAME_API_KEY";
+	private static string gamePublicKey { get { return RemoteSettings.GetString("DuelsGamePublicKey"); } }
+	private static string gameApiKey { get { return RemoteSettings.GetString("DuelsGameApiKey"); } }
 	private const int remoteSettingsVersionSupported = 3;
 
 	private static bool debugLogging = false;
@@ -199,7 +199,7 @@ public class DuelsManager : MonoBehaviour {
 	/// <summary>
 	/// The game returns here after gameplay with startState set to SubmitScore. The score is sent
 	/// once and the state goes back to RegOrAuth. startState is static, so it persists while this
-	/// screen is disabled during gameplay.
+	/// screen is disabled during gameplay. Any other opening starts the register-or-authenticate path.
 	/// </summary>
 	void OnEnable() {
 		LoadMatchesRecentlyPlayed();
@@ -207,7 +207,8 @@ public class DuelsManager : MonoBehaviour {
 		if (startState == StartStates.SubmitScore) {
 			SubmitGameScore();
 			startState = StartStates.RegOrAuth;
-		}
+		} else
+			RegisterOrActivate();
 	}
 
 	void Update() {
@@ -1142,8 +1143,10 @@ public class DuelsManager : MonoBehaviour {
 				return;
 			}
 
-			if (response.prizes == null || response.prizes.Length == 0)
+			if (response.prizes == null || response.prizes.Length == 0) {
 				Debug.LogError("No repsonse.prizes found - no valid prize to claim! Repsonse text = '" + text + "'");
+				return;
+			}
 			if (response.prizes != null && response.prizes.Length > 1)
 				Debug.LogWarning("More than one claimed prizes not handled ('" + response.prizes.Length + "' in list), using first one.");
 

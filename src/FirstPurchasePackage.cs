@@ -91,8 +91,7 @@ public class FirstPurchasePackage : MonoBehaviour
             return;
         }
 
-        // The popup info is built but not passed on here.
-        new PopupMessageBase.PopupInfo(LocIDs.None, null, LocIDs.None, LocIDs.None, PopupWindowContainer.PopupIDs.FPP);
+        PopupWindowUI.instance.PopupOrQueue(new PopupMessageBase.PopupInfo(LocIDs.None, null, LocIDs.None, LocIDs.None, PopupWindowContainer.PopupIDs.FPP));
         AudioController.Play("UI_FPP");
     }
 
@@ -120,7 +119,7 @@ public class FirstPurchasePackage : MonoBehaviour
     void PurchaseIAPFailed(string _messgae)
     {
         PanelManager.Instance.DisableScreen(PanelID.Loading);
-        new PopupMessageBase.PopupInfo(LocIDs.Purcahse_Failed, null, LocIDs.Purcahse_Failed, LocIDs.Confirm_Ok, PopupWindowContainer.PopupIDs.Default);
+        PopupWindowUI.instance.PopupOrQueue(new PopupMessageBase.PopupInfo(LocIDs.Purcahse_Failed, null, LocIDs.Purcahse_Failed, LocIDs.Confirm_Ok, PopupWindowContainer.PopupIDs.Default));
         Debug.Log("IAP Purchase Failed: " + _messgae);
     }
 }

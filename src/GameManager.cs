@@ -382,6 +382,8 @@ public class GameManager : MonoBehaviour
         MinibossManager.Instance.ResetValues();
 
         gameDataReset = false;
+        // A new round: the end-of-round flow that was waiting for its ad is over.
+        awaitingAdPlay = false;
 
         // Delayed so that the first-time tutorial starts after the round is set up.
         if (!SaveData.ISFTUEComplete()) Invoke(nameof(PlayFTUE), 0.5f);

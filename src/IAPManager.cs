@@ -36,11 +36,6 @@ public class IAPManager : MonoBehaviour
     /// </summary>
     public const string NoAdsProductID = "ghostpop_noads";
 
-    /// <summary>
-    /// Coins that come with the first-purchase offer.
-    /// </summary>
-    private const int FPPCoins = 50000;
-
     private const string FPPPrice = "$1.99";
     private const string SubscriptionPrice = "$4.99";
     private const string NoAdsPrice = "$2.99";
@@ -98,16 +93,11 @@ public class IAPManager : MonoBehaviour
     }
 
     /// <summary>
-    /// How many coins the product gives (the first-purchase offer), 1 for any other listed
-    /// product, 0 for one the store does not list.
+    /// 1 for a listed product, 0 for one the store does not list.
     /// </summary>
     public static int GetProductQuantity(string _productId)
     {
-        if (GetProduct(_productId) == null)
-        {
-            return 0;
-        }
-        return _productId == FPPProductID ? FPPCoins : 1;
+        return GetProduct(_productId) != null ? 1 : 0;
     }
 
     public static bool IsInitialized()
@@ -117,7 +107,7 @@ public class IAPManager : MonoBehaviour
 
     /// <summary>
     /// Asks the store for the products already bought and grants them again (items, no-ads, the
-    /// subscription); coins are not given twice.
+    /// subscription, the first-purchase record).
     /// </summary>
     public static void RestoreTransactions()
     {
@@ -204,7 +194,8 @@ public class IAPManager : MonoBehaviour
     #region Granting
     /// <summary>
     /// Grants what the product stands for and passes its receipt on. _restored: given back by a
-    /// restore, so nothing consumable (coins) is given again.
+    /// restore. The first-purchase package grants its purchase record ("FppPurchased", which ends
+    /// the offer): the game names nothing else in it.
     /// </summary>
     private void ProcessPurchase(Product _product, bool _restored)
     {
@@ -214,11 +205,6 @@ public class IAPManager : MonoBehaviour
         if (productId == FPPProductID)
         {
             SaveData.SetFPPPurchased();
-            GrantNoAds();
-            if (!_restored)
-            {
-                CurrencyManager.AddCurrency(FPPCoins);
-            }
         }
         else if (productId == NoAdsProductID)
         {
@@ -233,14 +219,7 @@ public class IAPManager : MonoBehaviour
             GrantStoreItem(productId.Substring(ProductPrefix.Length), _restored);
         }
 
-        try
-        {
-            UAManager.ValidateRecipt(_product);
-        }
-        catch (Exception e)
-        {
-            Debug.LogWarning("IAP: receipt of " + productId + " could not be read: " + e.Message);
-        }
+        UAManager.ValidateRecipt(_product);
     }
 
     private void GrantNoAds()
@@ -257,15 +236,8 @@ public class IAPManager : MonoBehaviour
     {
         string productId = _product.definition.id;
 
-        try
-        {
-            UAManager.SaveSubscriptionProduct(_product);
-            UAManager.SendSubscriptionEvent(productId);
-        }
-        catch (Exception e)
-        {
-            Debug.LogWarning("IAP: subscription receipt of " + productId + " could not be read: " + e.Message);
-        }
+        UAManager.SaveSubscriptionProduct(_product);
+        UAManager.SendSubscriptionEvent(productId);
 
         SaveData.SetSubscription(1);
 

@@ -65,4 +65,12 @@ public enum LocIDs
 
     // Character and torch names (the data's locID) and any other new ids are added below, each
     // with its row appended at the end of Resources/Loc_Strings.txt in the same order.
+    /// <summary>
+    /// A Resources sprite path per language (LocalisedImageSwitch).
+    /// </summary>
+    Image_Logo,
+    /// <summary>
+    /// The privacy policy's address per language (LocalisedURLOpener).
+    /// </summary>
+    URL_Privacy,
 }

@@ -85,42 +85,14 @@ public class Miniboss : MonoBehaviour {
         }
     }
 
-    /// <summary>
-    /// Returns null when there is no prefab or parent. Pools are keyed by prefab name, so two
-    /// prefabs sharing a name share one stack, and the pooled object must carry DestroyAfterPFX.
-    /// </summary>
-    ParticleSystem PlayPFX(GameObject _system, Vector3 _position, Transform _parent) {
-        if (_system == null || _parent == null) {
-            return null;
-        }
-
-        if (!PFXManager.recycledPFX.ContainsKey(_system.name)) {
-            PFXManager.recycledPFX.Add(_system.name, new RecycleStack());
-        }
-
-        GameObject newPFX = PFXManager.recycledPFX[_system.name].RetrieveOrCreate(_system, true);
-        newPFX.transform.SetParent(_parent);
-        newPFX.transform.position = _position;
-
-        ParticleSystem result = newPFX.GetComponent<DestroyAfterPFX>().particlesToPlay;
-
-        // A reused instance may still be playing; restart only a stopped system so a running burst
-        // is not cut off.
-        if (result.isStopped) {
-            result.Play();
-        }
-
-        return result;
-    }
-
     public void PlaySpawnPFX(Vector3 _pos) {
-        this.PlayPFX(this.bossSpawnPFX, _pos, PFXManager.Instance.transform);
+        PFXManager.PlayPFX(this.bossSpawnPFX, _pos, PFXManager.Instance.transform);
 
         AudioController.Play("Boss_GroundSpawn");
     }
 
     public void PlayDeathPFX(Vector3 _pos) {
-        this.PlayPFX(this.bossDeathPFX, _pos, PFXManager.Instance.transform);
+        PFXManager.PlayPFX(this.bossDeathPFX, _pos, PFXManager.Instance.transform);
     }
 
     public void PlayDeathAnim() {

@@ -62,9 +62,13 @@ public class MinigameManager : MonoBehaviour
 
         ApplyCharacterOverride(_data.characterOverrideID);
 
-        // The environment is laid again under the minigame's rules (a boss battle gets its
-        // graveyard at once).
+        // A minigame starts at 0 m, not at the last checkpoint; the environment and the obstacles
+        // are laid again there under the minigame's rules (a boss battle gets its graveyard at
+        // once).
+        Player.Instance.ResetPlayer(true);
         EnvKitSpawner.Instance.SpawnInitialKits();
+        EnemyManager.Instance.ClearAllEnemies();
+        ObsKitSpawner.Instance.SpawnMultipleKits();
     }
 
     /// <summary>

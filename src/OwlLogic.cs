@@ -69,7 +69,7 @@ public class OwlLogic : MonoBehaviour
 
     void OpenAdPopup()
     {
-
+        ShowAd();
     }
 
     private void ShowAd()

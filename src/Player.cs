@@ -178,9 +178,9 @@ public class Player : MonoBehaviour
             if (SaveData.GetCurrentMilestone() - 1 >= 0) //If i have completed at least one milestone...
             {
                 Vector3 newPos = playerNode.localPosition;
-                if (DataManager.MilestoneAvailable(SaveData.GetCurrentMilestoneValue() - 1))          
+                if (DataManager.MilestoneAvailable(SaveData.GetCurrentMilestone() - 1))          
                 {
-                    newPos.z = DataManager.GetMilestoneData(SaveData.GetCurrentMilestoneValue() - 1).milestoneTarget;
+                    newPos.z = DataManager.GetMilestoneData(SaveData.GetCurrentMilestone() - 1).milestoneTarget;
                 }
                 else
                 {

@@ -65,7 +65,7 @@ public class UI_Achievements : MonoBehaviour
                 tempReadyAchievements.Add(AchievementManager.AchievementsIterator[i]);
             else if(AchievementManager.AchievementsIterator[i].AchievementState == AchievementState.Achieved)
                 tempCompletedAchievements.Add(AchievementManager.AchievementsIterator[i]);
-            else if(AchievementManager.AchievementsIterator[i].AchievementState == AchievementState.Running)
+            else if(AchievementManager.AchievementsIterator[i].AchievementState == AchievementState.NotAchieved)
                 tempProgressAchievements.Add(AchievementManager.AchievementsIterator[i]);
         }
 

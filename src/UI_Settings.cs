@@ -111,7 +111,9 @@ public class UI_Settings : MonoBehaviour
 		PopupMessageBase.PopupInfo popInfo = new PopupMessageBase.PopupInfo(LocIDs.Purchase_Successful, null, LocIDs.Settings_Resetting, LocIDs.Confirm_Ok, PopupWindowContainer.PopupIDs.Loading);
 		PopupWindowUI.instance.PopupOrQueue(popInfo);
 
-		StartCoroutine(ResetData());
+		// Run by the PanelManager: DisableAllScreens turns this panel off, which would stop a
+		// coroutine of its own before the splash is shown.
+		PanelManager.Instance.StartCoroutine(ResetData());
 	}
 
 	/// <summary>

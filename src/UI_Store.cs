@@ -82,7 +82,7 @@ public class UI_Store : MonoBehaviour
   private void Awake()
   {
     // Keeps the name, rarity and buttons in step with the snapped item.
-    scrollSnap.OnValueChange += UpdateStoreUI;
+    scrollSnap.OnValueChange += (_position) => UpdateStoreUI(DataIndex(_position));
     UpdateRemoteVariables();
     // Stays true in this class, so SpawnAllCharacters and SpawnAllTorches never add subscription
     // items to the scroll list.
@@ -122,7 +122,7 @@ public class UI_Store : MonoBehaviour
           break;
       }
       UpdateStoreUI(index);
-      scrollSnap.SetToTargetPos(index);
+      scrollSnap.SetToTargetPos(CarouselIndex(index));
     }
     else
     {
@@ -312,7 +312,7 @@ public class UI_Store : MonoBehaviour
 
   public void SelectCharacter()
   {
-    int index = scrollSnap.GetCurrentIndex();
+    int index = DataIndex(scrollSnap.GetCurrentIndex());
     switch (currentStoreState)
     {
       case StoreState.Characters:
@@ -419,11 +419,13 @@ public class UI_Store : MonoBehaviour
     PanelManager.Instance.EnableScreen(PanelID.Loading);
     // The index is captured before the store call, so the item that gets equipped on success is
     // the one shown at purchase time, even if the user scrolls while it loads.
-    int index = scrollSnap.GetCurrentIndex();
+    int index = DataIndex(scrollSnap.GetCurrentIndex());
     IAPManager.BuyProduct(store_id, (_message) => { SelectCharacter(index); PurchaseIAPSuccess(_message); }, PurchaseIAPFailed);
   }
   private void PurchaseIAPSuccess(string _messgae)
   {
+    PanelManager.Instance.DisableScreen(PanelID.Loading);
+    UIManager.Instance.Toggle3DCamera(true);
     Debug.Log("IAP Purchase Successful: " + _messgae);
   }
   private void PurchaseIAPFailed(string _messgae)
@@ -504,7 +506,7 @@ public class UI_Store : MonoBehaviour
     }
 
     // Refreshes the buttons so the rented item shows as equipped.
-    UpdateStoreUI(scrollSnap.GetCurrentIndex());
+    UpdateStoreUI(DataIndex(scrollSnap.GetCurrentIndex()));
     Debug.Log("Ad Complete");
   }
   private void RentAdFailed()
@@ -517,21 +519,24 @@ public class UI_Store : MonoBehaviour
   }
   private void UpdateCharacterAdProgress()
   {
-    int itemsWatched = SaveData.GetItemAdsWatched(currentCharacter.store_id);
+    bool isCharStore = currentStoreState == StoreState.Characters;
+    string store_id = isCharStore ? currentCharacter.store_id : currentTorch.store_id;
+    int cost = isCharStore ? currentCharacter.cost : currentTorch.cost;
+    int itemsWatched = SaveData.GetItemAdsWatched(store_id);
 
     itemsWatched += 1;
 
-    if (itemsWatched >= currentCharacter.cost)
+    if (itemsWatched >= cost)
     {
-      UnlockCharacter(currentCharacter);
+      if (isCharStore) UnlockCharacter(currentCharacter); else UnlockTorch(currentTorch);
       SelectCharacter();
       // The stored count is capped at cost. With a cost of 3 and 2 watched, the third ad unlocks
       // the item and stores 3.
-      SaveData.SetItemAdsWatched(currentCharacter.store_id, currentCharacter.cost);
+      SaveData.SetItemAdsWatched(store_id, cost);
     }
     else
     {
-      SaveData.SetItemAdsWatched(currentCharacter.store_id, itemsWatched);
+      SaveData.SetItemAdsWatched(store_id, itemsWatched);
     }
 
     adsCurrentText.text = SaveData.GetItemAdsWatched(currentStoreState == StoreState.Characters ? currentCharacter.store_id : currentTorch.store_id).ToString();
@@ -619,7 +624,7 @@ public class UI_Store : MonoBehaviour
     // update and snap run.
     yield return new WaitForEndOfFrame();
     UpdateStoreUI(_index);
-    scrollSnap.SetToTargetPos(_index);
+    scrollSnap.SetToTargetPos(CarouselIndex(_index));
   }
 
   public void Update()
@@ -691,7 +696,7 @@ public class UI_Store : MonoBehaviour
 
         rentCooldownText.text = string.Empty;
 
-        UpdateStoreUI(scrollSnap.GetCurrentIndex());
+        UpdateStoreUI(DataIndex(scrollSnap.GetCurrentIndex()));
       }
     }
     if (!string.IsNullOrEmpty(storedTimeTorch))
@@ -715,7 +720,7 @@ public class UI_Store : MonoBehaviour
 
         rentCooldownText.text = string.Empty;
 
-        UpdateStoreUI(scrollSnap.GetCurrentIndex());
+        UpdateStoreUI(DataIndex(scrollSnap.GetCurrentIndex()));
       }
     }
   }
@@ -734,6 +739,37 @@ public class UI_Store : MonoBehaviour
   public int GetStoreIndex()
   {
     return scrollSnap.GetCurrentIndex();
+  }
+
+  /// <summary>
+  /// The data index (characterStrings / torchStrings) of the item at carousel position
+  /// _position. The carousel skips some items, so the two differ after the first skipped one.
+  /// Before the store is first built (a rental checked at start) the position is taken as is.
+  /// </summary>
+  private int DataIndex(int _position)
+  {
+    if (_position >= activeObjects.Count)
+    {
+      return _position;
+    }
+    GameObject item = activeObjects[_position];
+    return currentStoreState == StoreState.Characters ? item.GetComponent<CharacterStoreItem>().storeIndex : item.GetComponent<TorchStoreItem>().storeIndex;
+  }
+
+  /// <summary>
+  /// The carousel position of the item with data index _index; 0 (the first item) for an item
+  /// the carousel does not list.
+  /// </summary>
+  private int CarouselIndex(int _index)
+  {
+    for (int i = 0; i < activeObjects.Count; i++)
+    {
+      if (DataIndex(i) == _index)
+      {
+        return i;
+      }
+    }
+    return 0;
   }
 
     private void Start()

@@ -292,7 +292,7 @@ public class UI_Upgrades : MonoBehaviour
                 break;
             case AttributeType.BatteryLife:
                 _maxAmount = (float)Player.Instance.batteryLifeUpgradeIncrement.maxUpgradeAmount;
-                _attributeMultiplier = _upgSystem.BatteryLengthMultiplier;
+                _attributeMultiplier = _upgSystem.BatteryLifeMultiplier;
                 break;
             case AttributeType.CriticalHit:
                 _maxAmount = (float)Player.Instance.criticalUpgradeIncrement.maxUpgradeAmount;

@@ -2,7 +2,8 @@
 //   wait S                 run S seconds of frames (60 per second)
 //   step [N]               run N frames (default 1)
 //   press Type.Method [a]  call a public method on the first active, enabled component of that type (a button's
-//                          persistent call); the argument is converted to the parameter type
+//                          persistent call; its object becomes the EventSystem's selected object, as a click
+//                          selects its button); the argument is converted to the parameter type
 //   touch X Y / drag X Y / release / tap X Y
 //                          finger 0 (and mouse button 0) in screen pixels, origin bottom-left; each runs the
 //                          frame that sees it (tap: the touch frame and the release frame)
@@ -168,6 +169,8 @@ namespace StandIn
                     return;
                 }
             }
+            // A button press selects the pressed object in the EventSystem, as a click does in Unity.
+            if (UnityEngine.EventSystems.EventSystem.current != null) UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(target.gameObject);
             Messages.Call(target, method, args);
         }
 

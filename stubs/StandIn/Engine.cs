@@ -20,10 +20,14 @@ namespace StandIn
         /// <summary>True while LoadScene runs the scene's build (Awake is deferred).</summary>
         public static bool BuildingScene => Runtime.Building;
 
+        /// <summary>True from LoadScene until the first frame has raised RemoteSettings.Updated.</summary>
+        private static bool remoteSettingsPending;
+
         #region Scene
 
         /// <summary>Destroys every object (no messages), clears coroutines/invokes, Time back to 0, Input cleared,
-        /// PlayerPrefs reloaded from its file. For tests.</summary>
+        /// PlayerPrefs reloaded from its file, the plug-in stand-ins (store, ads, haptics, audio) back to new. For
+        /// tests.</summary>
         public static void Reset()
         {
             Runtime.Clear();
@@ -35,6 +39,14 @@ namespace StandIn
             Application.Reset();
             Resources.Reset();
             PlayerPrefs.Reload();
+            RemoteSettings.Reset();
+            UnityEngine.Purchasing.StandInStore.Reset();
+            Heyzap.HZIncentivizedAd.Reset();
+            Heyzap.HZInterstitialAd.Reset();
+            MoreMountains.NiceVibrations.MMVibrationManager.Reset();
+            AudioController.Reset();
+            UnityEngine.EventSystems.EventSystem.PointerOverUI = false;
+            remoteSettingsPending = false;
             QuitRequested = false;
             Paused = false;
         }
@@ -65,6 +77,7 @@ namespace StandIn
             {
                 Runtime.Building = false;
             }
+            remoteSettingsPending = true;
             var built = Runtime.BuildList;
             Runtime.BuildList = new System.Collections.Generic.List<Component>();
             built.Sort(Runtime.Compare);
@@ -132,6 +145,12 @@ namespace StandIn
             }
 
             Runtime.RunPendingStarts();
+            if (remoteSettingsPending)
+            {
+                // Unity's remote config service delivers its values once, after the scene has started.
+                remoteSettingsPending = false;
+                RemoteSettings.ForceUpdate();
+            }
             Runtime.CallAll(m => m.Update);
             Scheduler.InvokePass();
             Scheduler.UpdatePass();

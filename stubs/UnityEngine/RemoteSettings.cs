@@ -1,6 +1,7 @@
 // Stand-in for Unity's engine (RemoteSettings: Unity's remote config service), written for this project.
 // A key's value comes from the setting "remote.<key>" (e.g. remote.CrossPromoBundleVersion=2), else the caller's default.
-// Updated is raised by ForceUpdate (the moment Unity's service would deliver the values).
+// Updated is raised by ForceUpdate (the moment Unity's service would deliver the values); the engine stand-in raises it
+// once in the first frame after a scene loads.
 using System.Globalization;
 
 namespace UnityEngine
@@ -50,6 +51,18 @@ namespace UnityEngine
         public static string GetString(string _key, string _default = "")
         {
             return Raw(_key) ?? _default;
+        }
+
+        /// <summary>A new start (StandIn.Engine.Reset): the handlers of the objects that were destroyed are dropped.</summary>
+        internal static void Reset()
+        {
+            foreach (System.Delegate handler in Updated?.GetInvocationList() ?? new System.Delegate[0])
+            {
+                if (handler.Target is Object)
+                {
+                    Updated -= (UpdatedEventHandler)handler;
+                }
+            }
         }
 
         /// <summary>Delivers the values, as the service does after a fetch: raises Updated.</summary>
