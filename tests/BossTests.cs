@@ -152,13 +152,13 @@ public class BossTests
         Assert.False(Player.Instance.godMode);
     }
 
-    /// <summary>Holds the torch on while an enemy is close, as a player does, until _waves waves are burned.</summary>
+    /// <summary>Holds the torch on while an enemy is within the beam's reach, as a player does, until _waves waves are burned.</summary>
     private static void Burn(int _waves)
     {
         bool touching = false;
         for (int i = 0; i < 400 && MinibossManager.wavesPassed < _waves && GameManager.currentGameState == GameState.MiniBoss; i++)
         {
-            bool near = EnemyManager.Instance.activeEnemies.Any(e => e.position.z - Player.Instance.GetNodePositon().z < 7f);
+            bool near = EnemyManager.Instance.activeEnemies.Any(e => e.position.z - Player.Instance.GetNodePositon().z < 9.8f);
             if (near != touching)
             {
                 Game.Do(near ? "touch 540 1400" : "release");

@@ -24,6 +24,7 @@ public static class Game
         Settings.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Settings.PersistentDataPath);
         Engine.Reset();
+        UnityEngine.Random.InitState(1);
         Log.Echo = false;
         Log.Clear();
         _prepare?.Invoke();
