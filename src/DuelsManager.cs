@@ -451,6 +451,11 @@ public class DuelsManager : MonoBehaviour {
 	}
 
 	private void RegisterDevice() {
+		// Without the game public key setting nothing can be sent: the screen fails as a failed call does.
+		if (string.IsNullOrEmpty(gamePublicKey)) {
+			ShowError("NETWORK ERROR", "No game public key");
+			return;
+		}
 		// The device public key is sent encrypted with the game public key, and the server's reply
 		// is encrypted to this device key.
 		string encryptedPublicKey = DUELSEncryption.Crypto.Encrypt(gamePublicKey, publicKey);

@@ -191,4 +191,21 @@ public class DuelsTests
             Game.AssertNoExceptions();
         }
     }
+
+    [Fact]
+    public void WithoutTheGamePublicKeySettingANewPlayerGetsTheNetworkErrorPopup()
+    {
+        using (TournamentServer server = TournamentServer.Start().MapForGame())
+        {
+            Settings.Set("remote." + TournamentServer.PublicKeySetting, null);
+            Game.StartReturning();
+            OpenDuels();
+            Welcome("Ana");
+
+            string screen = Game.Screen();
+            Assert.Contains("Network Error", screen);
+            Assert.DoesNotContain("panel: Duels", screen);
+            Game.AssertNoExceptions();
+        }
+    }
 }
