@@ -83,6 +83,7 @@ public class UI_Distance : MonoBehaviour
 
     public void BeginGame(MinigameType _type)
     {
+        PanelManager.Instance.EnableScreen(PanelID.Distance);
         bossMarkers[0].SetActive(true);
         for (int i = 0; i < distanceHierachies.Length; i++)
         {

@@ -155,6 +155,10 @@ public class RunTests
         Assert.Equal(score, SaveData.GetHighscore());
         Assert.Empty(EnemyManager.Instance.activeEnemies);
         Assert.Equal(1f, Time.timeScale);
+
+        // The next run has its distance bar and pause button again.
+        Game.Do("press UI_MainMenu.StartGame", "wait 1", "press UI_Distance.PauseGame", "step");
+        Assert.Contains("panel: Pause", Game.Screen());
         Game.AssertNoExceptions();
     }
     #endregion
