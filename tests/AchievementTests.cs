@@ -5,15 +5,6 @@ using Xunit;
 
 public class AchievementTests
 {
-    /// <summary>
-    /// AchievementManager keeps its Achievement objects from an earlier scene load in the static
-    /// allAchievementArrays (Init clears only the database), so each test starts them from zero.
-    /// </summary>
-    private static void FreshAchievements()
-    {
-        if (AchievementManager.AchievementsIterator != null) AchievementManager.ResetAllAchievements();
-    }
-
     private static void Saved(string _id, string _state, int _amount)
     {
         SaveData.SetAchievement(_id, "{\"achievementState\":\"" + _state + "\",\"savedAmount\":" + _amount + "}");
@@ -34,7 +25,6 @@ public class AchievementTests
     {
         Game.StartReturning(() =>
         {
-            FreshAchievements();
             Saved("ach_achieve_score_3", "NotAchieved", 999);
         });
         Game.Do("press UI_Splash.ProceedToGame", "wait 1", "press UI_MainMenu.StartGame", "hold F", "wait 10", "unhold F");
@@ -54,7 +44,6 @@ public class AchievementTests
     {
         Game.StartReturning(() =>
         {
-            FreshAchievements();
             Saved("ach_achieve_score_2", "NotAchieved", 300);
             Saved("ach_collect_boost_1", "Achieved", 5);
             Saved("ach_collect_boost_2", "NotAchieved", 7);
@@ -90,7 +79,6 @@ public class AchievementTests
     {
         Game.StartReturning(() =>
         {
-            FreshAchievements();
             Saved("ach_defeat_enemy_1", "AchievedButNotSeen", 10);
             Saved("ach_defeat_enemy_2", "NotAchieved", 40);
             Saved("ach_defeat_fairy_1", "Achieved", 1);

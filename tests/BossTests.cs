@@ -89,7 +89,7 @@ public class BossTests
     [Fact]
     public void HordePaysByDistanceAndPlaysTheOverrideCharacter()
     {
-        StartReturning();
+        Game.StartReturning();
         // The bat gets art of its own (every character shares one body here) so the played one shows.
         CharacterLoaderScriptable bat = DataManager.characterData["character_bat"];
         bat.artObj = Object.Instantiate(bat.artObj);
@@ -120,23 +120,8 @@ public class BossTests
     /// <summary>A returning player from the menu into a run started by _button.</summary>
     private static void StartRun(string _button)
     {
-        StartReturning();
+        Game.StartReturning();
         Game.Do("press UI_Splash.ProceedToGame", "wait 1", _button, "wait 1");
-    }
-
-    /// <summary>
-    /// Game.StartReturning, first dropping the input statics Player.Start subscribes to
-    /// (CustomSlider.OnTouchDown/OnTouchRelease, JoyStick.OnAxisChange): they leak from earlier
-    /// tests' players, and a stale player's TurnTorchOn throws before this one's runs.
-    /// </summary>
-    private static void StartReturning()
-    {
-        Game.StartReturning(() =>
-        {
-            CustomSlider.OnTouchDown = null;
-            CustomSlider.OnTouchRelease = null;
-            JoyStick.OnAxisChange = null;
-        });
     }
 
     /// <summary>Walks with god mode on until the graveyard's trigger starts the fight, then switches it off.</summary>

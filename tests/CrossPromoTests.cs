@@ -119,8 +119,7 @@ public class CrossPromoTests
     [Fact]
     public void BackKeyPressesTheOpenScreensBackButton()
     {
-        // AndroidBack.ActiveBackButtons is a static count that Engine.Reset does not undo.
-        Game.StartReturning(() => AndroidBack.ActiveBackButtons = 0);
+        Game.StartReturning();
         Game.Do("press UI_Splash.ProceedToGame", "wait 1", "press PanelManager.EnableScreen Options", "wait 0.5");
         Assert.Contains("panel: Options", Game.Screen());
 

@@ -121,9 +121,7 @@ public class MenuTests
     [Fact]
     public void BackKeyOnTheMenuAsksToQuitAndCallsTheActivity()
     {
-        // AndroidBack.ActiveBackButtons is a static count that Engine.Reset does not undo (it
-        // destroys objects without OnDisable): earlier tests' open panels leave it above zero.
-        ToMenu(() => AndroidBack.ActiveBackButtons = 0);
+        ToMenu();
         Log.Clear();
 
         Game.Do("key Escape", "wait 0.2");

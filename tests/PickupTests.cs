@@ -252,12 +252,6 @@ public class PickupTests
     {
         Game.StartReturning(() =>
         {
-            // Leak between tests: these static delegates keep the players of earlier tests (the
-            // engine reset sends no OnDestroy), and one whose body was removed at its death throws
-            // in TurnTorchOn before this test's player hears the touch.
-            CustomSlider.OnTouchDown = null;
-            CustomSlider.OnTouchRelease = null;
-            Player.TorchTurnedOff = null;
             SaveData.SetCurrentMilestone(_milestone);
             SaveData.SetCurrentMilestoneValue(_value);
             _prepare?.Invoke();

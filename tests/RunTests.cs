@@ -9,19 +9,9 @@ using Xunit;
 public class RunTests
 {
     #region Helpers
-    /// <summary>
-    /// Static events outlive a scene: the Player of an earlier test stays subscribed to the input
-    /// events (reported to the lead for Game.Start), so they are cleared before the scene loads.
-    /// </summary>
     private static void StartRun(System.Action _prepare = null)
     {
-        Game.StartReturning(() =>
-        {
-            CustomSlider.OnTouchDown = null;
-            CustomSlider.OnTouchRelease = null;
-            JoyStick.OnAxisChange = null;
-            _prepare?.Invoke();
-        });
+        Game.StartReturning(_prepare);
         Game.Do("press UI_Splash.ProceedToGame", "wait 1", "press UI_MainMenu.StartGame");
     }
 

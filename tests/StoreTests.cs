@@ -11,8 +11,6 @@ using Xunit;
 /// <summary>
 /// The store (jobs M1.3-M1.10, M1.22, J19): browse and equip, rent and unlock by ads, purchases,
 /// restore, the subscription and the first-purchase offer.
-/// StandInStore's catalogue, ownership and paying switches are static and outlive Engine.Reset:
-/// each test starts with StandInStore.Reset().
 /// </summary>
 public class StoreTests
 {
@@ -20,8 +18,6 @@ public class StoreTests
     /// <summary>A returning player in the open store; _prepare runs on the fresh save data.</summary>
     private static void OpenStore(Action _prepare = null)
     {
-        StandInStore.Reset();
-        HZIncentivizedAd.NextResult = null;
         Game.StartReturning(_prepare);
         Game.Do("press UI_Splash.ProceedToGame", "wait 1", "press UI_MainMenu.OpenStore", "wait 0.5");
     }

@@ -165,10 +165,8 @@ public class UpgradeTests
     {
         foreach (bool noAds in new[] { false, true })
         {
-            // GameManager.previousAdWatchTime is static: an ad watched in an earlier test would hold the cooldown.
             ReturningWithCoins(0, () =>
             {
-                GameManager.previousAdWatchTime = DateTime.MinValue;
                 if (noAds) SaveData.SetNoAds();
             });
             int shown = HZInterstitialAd.ShownCount;
@@ -264,13 +262,8 @@ public class UpgradeTests
     [Fact]
     public void FailedOrCancelledAdsPayNoReward()
     {
-        // No ad ready: the owl stays hidden and a tap on its place pays nothing. (The ad stand-in keeps its
-        // listener from the last test; Reset drops it, so the failed fetch reaches no earlier test's objects.)
-        ReturningWithCoins(0, () =>
-        {
-            HZIncentivizedAd.Reset();
-            HZIncentivizedAd.FailNextFetch();
-        });
+        // No ad ready: the owl stays hidden and a tap on its place pays nothing.
+        ReturningWithCoins(0, () => HZIncentivizedAd.FailNextFetch());
         Assert.Null(GameObject.Find("OwlCharacter"));
         Game.Do("tap " + OwlOnScreen());
         Assert.Equal(0, (int)Coins);
