@@ -21,13 +21,16 @@ public class AchievementTests
     }
 
     [Fact]
-    public void ARunsScoreIsRegisteredAsTheBestAndSavedAtTheRoundsEnd()
+    public void ARunsKillsAndScoreAreRegisteredAndSavedAtTheRoundsEnd()
     {
         Game.StartReturning(() =>
         {
             Saved("ach_achieve_score_3", "NotAchieved", 999);
         });
-        Game.Do("press UI_Splash.ProceedToGame", "wait 1", "press UI_MainMenu.StartGame", "hold F", "wait 10", "unhold F");
+        // The first ghost is burned, then the run goes on without the torch until an enemy gets through.
+        Game.Do("press UI_Splash.ProceedToGame", "wait 1", "press UI_MainMenu.StartGame", "wait 2", "touch 540 1500", "wait 2.5", "release");
+        Assert.Equal(1, Ach("ach_defeat_enemy_1").savedAmount);
+        Game.Do("hold F", "wait 10", "unhold F");
 
         Assert.Contains("panel: EOR", Game.Screen());
         int score = GameManager.Instance.CurrentScore;
@@ -36,6 +39,7 @@ public class AchievementTests
         Assert.Equal(score, SavedData("ach_achieve_score_1").savedAmount);
         Assert.Equal(999, SavedData("ach_achieve_score_3").savedAmount);
         Assert.Equal("NotAchieved", SavedData("ach_achieve_score_1").achievementState);
+        Assert.True(SavedData("ach_defeat_enemy_1").savedAmount >= 1);
         Game.AssertNoExceptions();
     }
 
