@@ -70,25 +70,12 @@ public static class AudioController
             v.paused = false;
         }
     }
-
-    /// <summary>Ids playing now (for tests).</summary>
-    public static string[] PlayingIds()
-    {
-        Now();
-        return voices.Where(p => !p.Value.paused).Select(p => p.Key).ToArray();
-    }
     #endregion
 
     #region Volumes
     public static void SetCategoryVolume(string _name, float _volume)
     {
         categoryVolumes[_name] = _volume;
-    }
-
-    public static float GetCategoryVolume(string _name)
-    {
-        float volume;
-        return categoryVolumes.TryGetValue(_name, out volume) ? volume : 1f;
     }
 
     public static void SetGlobalVolume(float _volume)
@@ -100,19 +87,9 @@ public static class AudioController
     {
         return globalVolume;
     }
-
-    public static string CategoryOf(string _audioID)
-    {
-        return _audioID != null && _audioID.StartsWith("Music_") ? "Music" : "SFX";
-    }
     #endregion
 
     #region Stand-in data
-    /// <summary>Sets how long one id plays; 0 or less = loops until stopped.</summary>
-    public static void SetClipLength(string _audioID, float _seconds)
-    {
-        clipLengths[_audioID] = _seconds;
-    }
 
     /// <summary>Stops everything and restores default volumes and lengths.</summary>
     public static void Reset()

@@ -22,11 +22,6 @@ public class MediaPlayerCtrl : MonoBehaviour
     private MEDIAPLAYER_STATE state = MEDIAPLAYER_STATE.NOT_READY;
     private bool firstFramePending;
 
-    public MEDIAPLAYER_STATE GetCurrentState()
-    {
-        return state;
-    }
-
     public void Load(string _path)
     {
         m_strFileName = _path ?? "";
@@ -49,11 +44,6 @@ public class MediaPlayerCtrl : MonoBehaviour
     {
         if (state == MEDIAPLAYER_STATE.READY || state == MEDIAPLAYER_STATE.PAUSED || state == MEDIAPLAYER_STATE.STOPPED || state == MEDIAPLAYER_STATE.END)
             state = MEDIAPLAYER_STATE.PLAYING;
-    }
-
-    public void Stop()
-    {
-        if (state != MEDIAPLAYER_STATE.NOT_READY && state != MEDIAPLAYER_STATE.ERROR) state = MEDIAPLAYER_STATE.STOPPED;
     }
 
     private void Update()

@@ -93,11 +93,6 @@ namespace Heyzap
 
         public static int ShownCount { get; private set; }
 
-        public static void SetDisplayListener(AdDisplayListener _listener)
-        {
-            listener = _listener;
-        }
-
         public static void Fetch()
         {
             if (ready) return;

@@ -12,7 +12,6 @@ namespace Keiwando.BigInteger
         private readonly Num value;
 
         public BigInteger() : this(Num.Zero) { }
-        public BigInteger(long _value) : this(new Num(_value)) { }
 
         /// <summary>Decimal digits, optionally signed ("-123"); anything else throws FormatException.</summary>
         public BigInteger(string _digits)
@@ -29,11 +28,7 @@ namespace Keiwando.BigInteger
         #region Conversions
         public static implicit operator BigInteger(int _value) { return new BigInteger(new Num(_value)); }
         public static implicit operator BigInteger(long _value) { return new BigInteger(new Num(_value)); }
-        /// <summary>Truncates toward zero.</summary>
-        public static explicit operator BigInteger(double _value) { return new BigInteger(new Num(_value)); }
-        public static explicit operator long(BigInteger _value) { return (long)_value.value; }
         public static explicit operator int(BigInteger _value) { return (int)_value.value; }
-        public static explicit operator double(BigInteger _value) { return (double)_value.value; }
         #endregion
 
         #region Arithmetic
@@ -43,11 +38,7 @@ namespace Keiwando.BigInteger
         /// <summary>Truncates toward zero; throws DivideByZeroException on 0.</summary>
         public static BigInteger operator /(BigInteger _a, BigInteger _b) { return new BigInteger(_a.value / _b.value); }
         public static BigInteger operator %(BigInteger _a, BigInteger _b) { return new BigInteger(_a.value % _b.value); }
-        public static BigInteger operator -(BigInteger _a) { return new BigInteger(-_a.value); }
 
-        public static BigInteger Add(BigInteger _a, BigInteger _b) { return _a + _b; }
-        public static BigInteger Subtract(BigInteger _a, BigInteger _b) { return _a - _b; }
-        public static BigInteger Multiply(BigInteger _a, BigInteger _b) { return _a * _b; }
         public static BigInteger Divide(BigInteger _a, BigInteger _b) { return _a / _b; }
         #endregion
 

@@ -25,7 +25,6 @@ namespace Malee
         }
 
         public int Count => Items.Count;
-        public int Length => Items.Count;
         public bool IsReadOnly => false;
 
         public void Add(T _item) { Items.Add(_item); }
@@ -36,7 +35,6 @@ namespace Malee
         public bool Contains(T _item) { return Items.Contains(_item); }
         public int IndexOf(T _item) { return Items.IndexOf(_item); }
         public void CopyTo(T[] _array, int _arrayIndex) { Items.CopyTo(_array, _arrayIndex); }
-        public T[] ToArray() { return Items.ToArray(); }
         public IEnumerator<T> GetEnumerator() { return Items.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }

@@ -2,7 +2,7 @@
 // no device; each haptic is recorded (LastHaptic, HapticCount) for tests.
 namespace MoreMountains.NiceVibrations
 {
-    public enum HapticTypes { Selection, Success, Warning, Failure, LightImpact, MediumImpact, HeavyImpact }
+    public enum HapticTypes { Success, Warning, LightImpact }
 
     public static class MMVibrationManager
     {
@@ -20,11 +20,6 @@ namespace MoreMountains.NiceVibrations
         public static void iOSInitializeHaptics()
         {
             iOSHapticsInitialized = true;
-        }
-
-        public static void iOSReleaseHaptics()
-        {
-            iOSHapticsInitialized = false;
         }
 
         public static void Reset()

@@ -13,11 +13,5 @@ namespace StandIn
             Runtime.MarkAsset(go);
             return go;
         }
-
-        /// <summary>A blank asset of an engine type (Sprite, Material, Texture2D, ...) named _name.</summary>
-        public static T NewAsset<T>(string _name) where T : Object
-        {
-            return (T)Placeholders.BlankAsset(typeof(T), _name);
-        }
     }
 }

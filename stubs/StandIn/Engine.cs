@@ -17,9 +17,6 @@ namespace StandIn
         /// <summary>True between the host's `pause` and `resume`: frames do nothing but let real time pass.</summary>
         public static bool Paused { get; private set; }
 
-        /// <summary>True while LoadScene runs the scene's build (Awake is deferred).</summary>
-        public static bool BuildingScene => Runtime.Building;
-
         /// <summary>True from LoadScene until the first frame has raised RemoteSettings.Updated.</summary>
         private static bool remoteSettingsPending;
 

@@ -273,25 +273,6 @@ namespace StandIn
             coroutines.RemoveAll(c => c.m_Done);
         }
 
-        internal static void Stop(Coroutine _co)
-        {
-            if (_co != null)
-            {
-                _co.m_Done = true;
-            }
-        }
-
-        internal static void Stop(MonoBehaviour _owner, IEnumerator _routine)
-        {
-            foreach (Coroutine co in coroutines)
-            {
-                if (ReferenceEquals(co.m_Owner, _owner) && co.m_Routine == _routine)
-                {
-                    co.m_Done = true;
-                }
-            }
-        }
-
         /// <summary>StopCoroutine(string): only coroutines started by that method name.</summary>
         internal static void Stop(MonoBehaviour _owner, string _method)
         {
@@ -326,8 +307,6 @@ namespace StandIn
             }
         }
 
-        internal static int RunningCount => coroutines.Count(c => !c.m_Done);
-
         #endregion
 
         #region Invoke
@@ -340,23 +319,6 @@ namespace StandIn
                 return;
             }
             invokes.Add(new InvokeEntry { Owner = _owner, Method = _method, Due = Time.s_Time + Math.Max(0f, _delay), Rate = _rate });
-        }
-
-        internal static void Cancel(MonoBehaviour _owner, string _method)
-        {
-            foreach (InvokeEntry e in invokes)
-            {
-                if (ReferenceEquals(e.Owner, _owner) && (_method == null || e.Method == _method))
-                {
-                    e.Cancelled = true;
-                }
-            }
-            invokes.RemoveAll(e => e.Cancelled);
-        }
-
-        internal static bool IsInvoking(MonoBehaviour _owner, string _method)
-        {
-            return invokes.Any(e => !e.Cancelled && ReferenceEquals(e.Owner, _owner) && (_method == null || e.Method == _method));
         }
 
         /// <summary>Invokes run on disabled behaviours and inactive objects too (as in Unity); destroy cancels.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for TextMesh Pro (TMP_Text, TextMeshPro, TextMeshProUGUI) (engine package), written for this project:
+// Stand-in for TextMesh Pro (TMP_Text, TextMeshPro) (engine package), written for this project:
 // no glyphs, the text is held. The host's `screen` command lists the text of every visible one.
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,7 +8,6 @@ namespace TMPro
     public abstract class TMP_Text : MaskableGraphic, StandIn.ITextSource
     {
         [SerializeField] protected string m_text = "";
-        [SerializeField] protected float m_fontSize = 36f;
 
         public virtual string text
         {
@@ -16,22 +15,11 @@ namespace TMPro
             set { m_text = value; }
         }
 
-        public float fontSize
-        {
-            get { return m_fontSize; }
-            set { m_fontSize = value; }
-        }
-
         string StandIn.ITextSource.Text => m_text;
     }
 
     /// <summary>World-space text (a mesh in the 3D scene).</summary>
     public class TextMeshPro : TMP_Text
-    {
-    }
-
-    /// <summary>Text on a Canvas.</summary>
-    public class TextMeshProUGUI : TMP_Text
     {
     }
 }

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
+    public enum AnalyticsResult { Ok, InvalidData }
 
     public static class Analytics
     {
@@ -39,11 +39,6 @@ namespace UnityEngine.Analytics
         public static AnalyticsResult TutorialComplete(string _tutorialId = null, IDictionary<string, object> _eventData = null)
         {
             return Send("tutorial_complete", _eventData, "tutorial_id", _tutorialId);
-        }
-
-        public static AnalyticsResult Custom(string _eventName, IDictionary<string, object> _eventData = null)
-        {
-            return Analytics.CustomEvent(_eventName, _eventData);
         }
 
         /// <summary>_pairs: name, value, name, value...; null values are left out.</summary>

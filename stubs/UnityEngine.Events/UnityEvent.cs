@@ -20,11 +20,6 @@ namespace UnityEngine.Events
             if (_call != null) Listeners.Add(_call);
         }
 
-        protected void Remove(Delegate _call)
-        {
-            Listeners.Remove(_call);
-        }
-
         /// <summary>Listeners as they were when Invoke began, so a listener may add or remove others.</summary>
         protected Delegate[] Snapshot()
         {
@@ -35,16 +30,12 @@ namespace UnityEngine.Events
         {
             Listeners.Clear();
         }
-
-        /// <summary>Number of runtime listeners (stand-in helper for tests).</summary>
-        public int ListenerCount => Listeners.Count;
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction _call) { Add(_call); }
-        public void RemoveListener(UnityAction _call) { Remove(_call); }
 
         public void Invoke()
         {
@@ -55,9 +46,6 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> _call) { Add(_call); }
-        public void RemoveListener(UnityAction<T0> _call) { Remove(_call); }
-
         public void Invoke(T0 _arg0)
         {
             foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(_arg0);

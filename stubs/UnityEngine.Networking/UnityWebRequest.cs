@@ -13,11 +13,8 @@ namespace UnityEngine.Networking
     public class UnityWebRequest : IDisposable
     {
         public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbHEAD = "HEAD";
         public const string kHttpVerbPOST = "POST";
         public const string kHttpVerbPUT = "PUT";
-        public const string kHttpVerbCREATE = "CREATE";
-        public const string kHttpVerbDELETE = "DELETE";
 
         private readonly List<KeyValuePair<string, string>> requestHeaders = new List<KeyValuePair<string, string>>();
         private WebCall call;
@@ -31,8 +28,6 @@ namespace UnityEngine.Networking
         internal uint? cacheVersion;
 
         public UnityWebRequest() { }
-        public UnityWebRequest(string _url) { url = _url; }
-        public UnityWebRequest(string _url, string _method) { url = _url; method = _method; }
         public UnityWebRequest(string _url, string _method, DownloadHandler _downloadHandler, UploadHandler _uploadHandler)
         {
             url = _url; method = _method; downloadHandler = _downloadHandler; uploadHandler = _uploadHandler;
@@ -43,7 +38,6 @@ namespace UnityEngine.Networking
             get { return m_Url; }
             set { CheckModifiable(); m_Url = value != null && !value.Contains("://") && !value.StartsWith("/") ? "http://" + value : value; }
         }
-        public Uri uri { get { return new Uri(m_Url); } set { url = value.AbsoluteUri; } }
         public string method
         {
             get { return m_Method; }
@@ -52,13 +46,8 @@ namespace UnityEngine.Networking
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public bool chunkedTransfer { get; set; } = true;
-        public bool useHttpContinue { get; set; } = true;
-        public int redirectLimit { get; set; } = 32;
-        public int timeout { get; set; }
         public bool disposeDownloadHandlerOnDispose { get; set; } = true;
         public bool disposeUploadHandlerOnDispose { get; set; } = true;
-
-        public bool isModifiable => call == null;
 
         private void CheckModifiable()
         {
@@ -104,9 +93,6 @@ namespace UnityEngine.Networking
             return operation;
         }
 
-        [Obsolete("Use SendWebRequest.")]
-        public UnityWebRequestAsyncOperation Send() { return SendWebRequest(); }
-
         /// <summary>True once the reply (or the failure) is in. The first read while pending waits up to 10 s.</summary>
         public bool isDone
         {
@@ -130,7 +116,6 @@ namespace UnityEngine.Networking
         }
 
         public bool isNetworkError => isDone && reply.networkError != null;
-        public bool isHttpError => isDone && reply.networkError == null && reply.code >= 400;
         public long responseCode => isDone ? reply.code : 0L;
         public string error
         {
@@ -140,20 +125,6 @@ namespace UnityEngine.Networking
                 if (reply.networkError != null) return reply.networkError;
                 return reply.code >= 400 ? reply.statusLine : null;
             }
-        }
-        public float downloadProgress => isDone ? 1f : call == null ? -1f : 0f;
-        public float uploadProgress => isDone ? 1f : call == null ? -1f : 0f;
-        public ulong downloadedBytes => isDone ? (ulong)reply.body.Length : 0UL;
-        public ulong uploadedBytes => isDone && uploadHandler != null && uploadHandler.data != null ? (ulong)uploadHandler.data.Length : 0UL;
-
-        public string GetResponseHeader(string _name)
-        {
-            string v;
-            return isDone && reply.headers.TryGetValue(_name, out v) ? v : null;
-        }
-        public Dictionary<string, string> GetResponseHeaders()
-        {
-            return isDone && reply.headers.Count > 0 ? new Dictionary<string, string>(reply.headers, StringComparer.OrdinalIgnoreCase) : null;
         }
 
         public void Abort()
@@ -179,16 +150,6 @@ namespace UnityEngine.Networking
             return new UnityWebRequest(_uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
         }
 
-        public static UnityWebRequest Delete(string _uri)
-        {
-            return new UnityWebRequest(_uri, kHttpVerbDELETE);
-        }
-
-        public static UnityWebRequest Head(string _uri)
-        {
-            return new UnityWebRequest(_uri, kHttpVerbHEAD);
-        }
-
         /// <summary>A form POST: the fields url-encoded as application/x-www-form-urlencoded.</summary>
         public static UnityWebRequest Post(string _uri, Dictionary<string, string> _formFields)
         {
@@ -207,11 +168,6 @@ namespace UnityEngine.Networking
             return new UnityWebRequest(_uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(_bodyData));
         }
 
-        public static UnityWebRequest GetAssetBundle(string _uri) { return GetAssetBundle(_uri, 0u); }
-        public static UnityWebRequest GetAssetBundle(string _uri, uint _crc)
-        {
-            return new UnityWebRequest(_uri, kHttpVerbGET, new DownloadHandlerAssetBundle(_uri, _crc), null);
-        }
         /// <summary>With a version the bundle is cached (Caching): the same url and version load from the cache, without a request.</summary>
         public static UnityWebRequest GetAssetBundle(string _uri, uint _version, uint _crc)
         {
@@ -226,11 +182,6 @@ namespace UnityEngine.Networking
             if (_s == null) return null;
             return WebUtility.UrlEncode(_s);
         }
-        public static string UnEscapeURL(string _s)
-        {
-            if (_s == null) return null;
-            return WebUtility.UrlDecode(_s);
-        }
         #endregion
     }
 
@@ -241,7 +192,6 @@ namespace UnityEngine.Networking
         internal UnityWebRequestAsyncOperation(UnityWebRequest _request) { webRequest = _request; }
 
         public override bool isDone => webRequest.isDone;
-        public override float progress => webRequest.isDone ? 1f : 0f;
 
         internal void Finish() { Complete(); }
     }
@@ -254,20 +204,6 @@ namespace UnityEngine.Networking
 
         public bool isDone => m_Done;
         public byte[] data => m_Data;
-        /// <summary>The body as UTF-8 text (a BOM is dropped).</summary>
-        public string text
-        {
-            get
-            {
-                if (m_Data == null) return null;
-                if (m_Text == null)
-                {
-                    int skip = m_Data.Length >= 3 && m_Data[0] == 0xEF && m_Data[1] == 0xBB && m_Data[2] == 0xBF ? 3 : 0;
-                    m_Text = Encoding.UTF8.GetString(m_Data, skip, m_Data.Length - skip);
-                }
-                return m_Text;
-            }
-        }
 
         internal virtual void Receive(byte[] _body, long _code)
         {
@@ -281,7 +217,6 @@ namespace UnityEngine.Networking
 
     public sealed class DownloadHandlerBuffer : DownloadHandler
     {
-        public static string GetContent(UnityWebRequest _www) { return _www.downloadHandler != null ? _www.downloadHandler.text : null; }
     }
 
     /// <summary>The downloaded bytes are a zip of the stand-in's AssetBundle format (see AssetBundle).</summary>
@@ -291,7 +226,6 @@ namespace UnityEngine.Networking
         private bool m_Opened;
         private long m_Code;
 
-        public DownloadHandlerAssetBundle(string _url, uint _crc) { }
         public DownloadHandlerAssetBundle(string _url, uint _version, uint _crc) { }
 
         internal override void Receive(byte[] _body, long _code)
@@ -316,12 +250,6 @@ namespace UnityEngine.Networking
                 return m_Bundle;
             }
         }
-
-        public static AssetBundle GetContent(UnityWebRequest _www)
-        {
-            DownloadHandlerAssetBundle h = _www.downloadHandler as DownloadHandlerAssetBundle;
-            return h != null ? h.assetBundle : null;
-        }
     }
 
     public class UploadHandler : IDisposable
@@ -330,7 +258,6 @@ namespace UnityEngine.Networking
 
         public byte[] data => m_Data;
         public string contentType { get; set; } = "application/octet-stream";
-        public float progress => 1f;
 
         public virtual void Dispose() { }
     }

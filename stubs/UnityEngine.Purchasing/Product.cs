@@ -53,6 +53,5 @@ namespace UnityEngine.Purchasing
         /// <summary>The store's receipt of the last purchase (Unity IAP's JSON wrapper), null before any.</summary>
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
-        public bool hasReceipt => !string.IsNullOrEmpty(receipt);
     }
 }

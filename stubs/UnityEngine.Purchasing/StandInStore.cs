@@ -40,8 +40,6 @@ namespace UnityEngine.Purchasing
             Product product;
             return _id != null && products.TryGetValue(_id, out product) ? product : null;
         }
-
-        public static IEnumerable<Product> Products => products.Values;
         #endregion
 
         #region Test-only switches
@@ -49,12 +47,6 @@ namespace UnityEngine.Purchasing
         public static void PayNextPurchase()
         {
             paidAhead++;
-        }
-
-        /// <summary>Test-only: every purchase is paid while on.</summary>
-        public static void SetPaying(bool _paying)
-        {
-            paying = _paying;
         }
 
         /// <summary>Test-only: the user cancels the subscription in the store; IsSubscribed turns false.</summary>

@@ -13,9 +13,5 @@ namespace UnityEngine.UI
 
     public class ContentSizeFitter : UIBehaviour
     {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
-
-        public FitMode horizontalFit = FitMode.Unconstrained;
-        public FitMode verticalFit = FitMode.Unconstrained;
     }
 }

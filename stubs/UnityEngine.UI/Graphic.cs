@@ -13,15 +13,10 @@ namespace UnityEngine.UI
             get { return m_Color; }
             set { m_Color = value; }
         }
-
-        public bool raycastTarget = true;
-
-        public RectTransform rectTransform => GetComponent<RectTransform>();
     }
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable = true;
     }
 
     public class Image : MaskableGraphic

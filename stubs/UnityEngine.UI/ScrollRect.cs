@@ -27,11 +27,6 @@ namespace UnityEngine.UI
             set { m_Velocity = value; }
         }
 
-        public void StopMovement()
-        {
-            m_Velocity = Vector2.zero;
-        }
-
         public virtual void OnBeginDrag(PointerEventData _eventData)
         {
             if (_eventData.button != PointerEventData.InputButton.Left || !IsActive() || content == null) return;

@@ -10,25 +10,11 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour, IPointerDownHandler
     {
         [SerializeField] private bool m_Interactable = true;
-        [NonSerialized] private Graphic m_TargetGraphic;
 
         public bool interactable
         {
             get { return m_Interactable; }
             set { m_Interactable = value; }
-        }
-
-        /// <summary>The graphic the control tints; unset, the Graphic on this GameObject.</summary>
-        public Graphic targetGraphic
-        {
-            get { return m_TargetGraphic != null ? m_TargetGraphic : GetComponent<Graphic>(); }
-            set { m_TargetGraphic = value; }
-        }
-
-        public Image image
-        {
-            get { return targetGraphic as Image; }
-            set { m_TargetGraphic = value; }
         }
 
         /// <summary>The Animator on this GameObject (transition animations).</summary>
@@ -79,18 +65,6 @@ namespace UnityEngine.UI
         [SerializeField] private float m_Value = 0f;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set { m_MinValue = value; Set(m_Value, false); }
-        }
-
-        public float maxValue
-        {
-            get { return m_MaxValue; }
-            set { m_MaxValue = value; Set(m_Value, false); }
-        }
-
         /// <summary>Clamped to [minValue, maxValue]; a change invokes onValueChanged.</summary>
         public float value
         {
@@ -102,11 +76,6 @@ namespace UnityEngine.UI
         {
             get { return m_OnValueChanged ?? (m_OnValueChanged = new SliderEvent()); }
             set { m_OnValueChanged = value; }
-        }
-
-        public void SetValueWithoutNotify(float _value)
-        {
-            Set(_value, false);
         }
 
         private void Set(float _value, bool _notify)

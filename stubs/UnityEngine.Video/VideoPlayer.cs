@@ -33,13 +33,6 @@ namespace UnityEngine.Video
             isPaused = false;
         }
 
-        public void Pause()
-        {
-            if (!isPlaying) return;
-            isPlaying = false;
-            isPaused = true;
-        }
-
         public void Stop()
         {
             isPlaying = false;

@@ -38,13 +38,7 @@ namespace UnityEngine
         private AndroidJavaObject(bool _quiet, string _className) { className = _className; }
 
         public T GetStatic<T>(string _fieldName) { Print(_fieldName, null); return Answer<T>(_fieldName); }
-        public T Get<T>(string _fieldName) { Print(_fieldName, null); return Answer<T>(_fieldName); }
-        public void SetStatic<T>(string _fieldName, T _value) { Print(_fieldName + " = " + _value, null); }
-        public void Set<T>(string _fieldName, T _value) { Print(_fieldName + " = " + _value, null); }
         public void CallStatic(string _methodName, params object[] _args) { Print(_methodName, _args ?? new object[0]); }
-        public T CallStatic<T>(string _methodName, params object[] _args) { Print(_methodName, _args ?? new object[0]); return Answer<T>(_methodName + "()"); }
-        public void Call(string _methodName, params object[] _args) { Print(_methodName, _args ?? new object[0]); }
-        public T Call<T>(string _methodName, params object[] _args) { Print(_methodName, _args ?? new object[0]); return Answer<T>(_methodName + "()"); }
 
         public void Dispose() { }
     }

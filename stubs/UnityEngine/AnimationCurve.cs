@@ -15,10 +15,6 @@ namespace UnityEngine
         public float outTangent;
 
         public Keyframe(float _time, float _value) { time = _time; value = _value; inTangent = 0f; outTangent = 0f; }
-        public Keyframe(float _time, float _value, float _inTangent, float _outTangent)
-        {
-            time = _time; value = _value; inTangent = _inTangent; outTangent = _outTangent;
-        }
     }
 
     [Serializable]
@@ -28,20 +24,6 @@ namespace UnityEngine
 
         public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] _keys) { keys = _keys; }
-
-        public static AnimationCurve Linear(float _t0, float _v0, float _t1, float _v1)
-        {
-            float slope = _t1 != _t0 ? (_v1 - _v0) / (_t1 - _t0) : 0f;
-            return new AnimationCurve(new Keyframe(_t0, _v0, 0f, slope), new Keyframe(_t1, _v1, slope, 0f));
-        }
-        public static AnimationCurve EaseInOut(float _t0, float _v0, float _t1, float _v1)
-        {
-            return new AnimationCurve(new Keyframe(_t0, _v0), new Keyframe(_t1, _v1));
-        }
-        public static AnimationCurve Constant(float _t0, float _t1, float _value)
-        {
-            return new AnimationCurve(new Keyframe(_t0, _value), new Keyframe(_t1, _value));
-        }
 
         /// <summary>A copy of the keys, sorted by time; setting replaces them all.</summary>
         public Keyframe[] keys
@@ -54,7 +36,6 @@ namespace UnityEngine
             }
         }
         public int length => m_Keys.Count;
-        public Keyframe this[int _index] => m_Keys[_index];
 
         /// <summary>Adds a key at a time that has none; returns its index, or -1 if a key already sits there.</summary>
         public int AddKey(Keyframe _key)
@@ -63,18 +44,6 @@ namespace UnityEngine
             while (i < m_Keys.Count && m_Keys[i].time < _key.time) i++;
             if (i < m_Keys.Count && m_Keys[i].time == _key.time) return -1;
             m_Keys.Insert(i, _key);
-            return i;
-        }
-        /// <summary>Adds a key with smooth tangents (the slope between its neighbours).</summary>
-        public int AddKey(float _time, float _value)
-        {
-            int i = AddKey(new Keyframe(_time, _value));
-            if (i < 0) return i;
-            Keyframe k = m_Keys[i];
-            Keyframe prev = i > 0 ? m_Keys[i - 1] : k, next = i < m_Keys.Count - 1 ? m_Keys[i + 1] : k;
-            float slope = next.time != prev.time ? (next.value - prev.value) / (next.time - prev.time) : 0f;
-            k.inTangent = k.outTangent = slope;
-            m_Keys[i] = k;
             return i;
         }
         /// <summary>Replaces key _index; returns the index it ends at (keys stay sorted by time), or -1 if the time is taken.</summary>
@@ -89,7 +58,6 @@ namespace UnityEngine
             }
             return i;
         }
-        public void RemoveKey(int _index) { m_Keys.RemoveAt(_index); }
 
         public float Evaluate(float _time)
         {

@@ -11,8 +11,6 @@ namespace UnityEngine
 {
     public enum AnimatorUpdateMode
     {
-        Normal = 0,
-        AnimatePhysics = 1,
         UnscaledTime = 2,
     }
 
@@ -28,20 +26,8 @@ namespace UnityEngine
             return m_Name != null && (name == m_Name || name == "Base Layer." + m_Name);
         }
 
-        public bool IsTag(string tag)
-        {
-            return false;
-        }
-
         public float length => m_Length;
         public float normalizedTime => m_NormalizedTime;
-        public float speed => m_Speed;
-        public float speedMultiplier => 1f;
-        public bool loop => false;
-        public int shortNameHash => m_Name == null ? 0 : Animator.StringToHash(m_Name);
-        public int nameHash => m_Name == null ? 0 : Animator.StringToHash("Base Layer." + m_Name);
-        public int fullPathHash => nameHash;
-        public int tagHash => 0;
     }
 
     public class Animator : Behaviour
@@ -63,11 +49,7 @@ namespace UnityEngine
 
         public float speed { get; set; } = 1f;
         public AnimatorUpdateMode updateMode { get; set; }
-        public bool applyRootMotion { get; set; }
         public bool keepAnimatorControllerStateOnDisable { get; set; }
-        public int layerCount => 1;
-        public bool isInitialized => current != null;
-        public bool hasBoundPlayables => states.Count > 0;
 
         /// <summary>Stable hash of a name (parameters and states are stored by it).</summary>
         public static int StringToHash(string name)
@@ -127,20 +109,9 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) { parameters[StringToHash(name)] = value; }
         public void SetBool(int id, bool value) { parameters[id] = value; }
-        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-        public bool GetBool(int id) { object v; return parameters.TryGetValue(id, out v) && v is bool b && b; }
 
         public void SetFloat(string name, float value) { parameters[StringToHash(name)] = value; }
         public void SetFloat(int id, float value) { parameters[id] = value; }
-        public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(name, value); }
-        public void SetFloat(int id, float value, float dampTime, float deltaTime) { SetFloat(id, value); }
-        public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
-        public float GetFloat(int id) { object v; return parameters.TryGetValue(id, out v) && v is float f ? f : 0f; }
-
-        public void SetInteger(string name, int value) { parameters[StringToHash(name)] = value; }
-        public void SetInteger(int id, int value) { parameters[id] = value; }
-        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-        public int GetInteger(int id) { object v; return parameters.TryGetValue(id, out v) && v is int i ? i : 0; }
 
         public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
 
@@ -158,11 +129,6 @@ namespace UnityEngine
                 parameters[id] = true;
             }
         }
-
-        public void ResetTrigger(string name) { parameters.Remove(StringToHash(name)); }
-        public void ResetTrigger(int id) { parameters.Remove(id); }
-
-        public bool IsParameterSet(string name) { return parameters.ContainsKey(StringToHash(name)); }
 
         #endregion
 
@@ -196,33 +162,9 @@ namespace UnityEngine
             Enter(state, start);
         }
 
-        public void PlayInFixedTime(string stateName, int layer = -1, float fixedTime = 0f)
-        {
-            State state = FindState(StringToHash(StripLayer(stateName)));
-            if (state != null)
-            {
-                Enter(state, fixedTime);
-            }
-        }
-
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity)
-        {
-            Play(stateName, layer, normalizedTimeOffset);
-        }
-
-        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f)
-        {
-            PlayInFixedTime(stateName, layer, fixedTimeOffset);
-        }
-
         private static string StripLayer(string _name)
         {
             return _name != null && _name.StartsWith("Base Layer.") ? _name.Substring("Base Layer.".Length) : _name;
-        }
-
-        public bool HasState(int layerIndex, int stateID)
-        {
-            return FindState(stateID) != null;
         }
 
         private void Enter(State _state, float _time)
@@ -240,30 +182,6 @@ namespace UnityEngine
             }
             float normalized = current.Length > 0f ? stateTime / current.Length : 0f;
             return new AnimatorStateInfo { m_Name = current.Name, m_Length = current.Length, m_NormalizedTime = normalized, m_Speed = speed };
-        }
-
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
-        {
-            return new AnimatorStateInfo { m_Speed = speed };
-        }
-
-        public bool IsInTransition(int layerIndex)
-        {
-            return false;
-        }
-
-        public string GetLayerName(int layerIndex)
-        {
-            return "Base Layer";
-        }
-
-        public float GetLayerWeight(int layerIndex)
-        {
-            return 1f;
-        }
-
-        public void SetLayerWeight(int layerIndex, float weight)
-        {
         }
 
         /// <summary>Back to the default state (parameters kept).</summary>

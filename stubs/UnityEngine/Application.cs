@@ -1,5 +1,5 @@
 // Stand-in for Unity's engine (Application, RuntimePlatform), written for this project: an Android phone.
-// Paths and identity come from StandIn.Settings; OpenURL only prints the address; Quit asks the host to stop.
+// Paths and identity come from StandIn.Settings; OpenURL only prints the address.
 using System;
 using System.IO;
 using StandIn;
@@ -8,29 +8,8 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16,
-        WebGLPlayer = 17,
-    }
-
-    public enum NetworkReachability
-    {
-        NotReachable = 0,
-        ReachableViaCarrierDataNetwork = 1,
-        ReachableViaLocalAreaNetwork = 2,
-    }
-
-    public enum SystemLanguage
-    {
-        Arabic = 1, Chinese = 6, English = 10, French = 14, German = 15, Italian = 21, Japanese = 22, Korean = 23,
-        Portuguese = 28, Russian = 30, Spanish = 34, Thai = 36, ChineseSimplified = 40, ChineseTraditional = 41,
-        Unknown = 42,
     }
 
     public static class Application
@@ -47,12 +26,6 @@ namespace UnityEngine
 
         public static bool isEditor => false;
 
-        public static bool isMobilePlatform => true;
-
-        public static bool isPlaying => true;
-
-        public static bool isFocused => !Engine.Paused;
-
         public static string persistentDataPath
         {
             get
@@ -64,30 +37,9 @@ namespace UnityEngine
 
         public static string streamingAssetsPath => Settings.Get("streamingAssetsPath", Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
 
-        public static string dataPath => Settings.Get("dataPath", AppContext.BaseDirectory.TrimEnd('/', '\\'));
-
-        public static string temporaryCachePath => Settings.Get("temporaryCachePath", Path.Combine(Path.GetTempPath(), "standin-cache"));
-
         public static string identifier => Settings.Get("identifier", "com.standin.game");
 
         public static string productName => Settings.Get("productName", "Game");
-
-        public static string companyName => Settings.Get("companyName", "Company");
-
-        public static string version => Settings.Get("version", "1.0");
-
-        public static string unityVersion => "2018.4.0f1";
-
-        public static SystemLanguage systemLanguage
-        {
-            get
-            {
-                SystemLanguage language;
-                return Enum.TryParse(Settings.Get("systemLanguage", "English"), true, out language) ? language : SystemLanguage.English;
-            }
-        }
-
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
 
         public static int targetFrameRate { get; set; } = -1;
 
@@ -96,16 +48,6 @@ namespace UnityEngine
         public static void OpenURL(string url)
         {
             Log.Write("OpenURL: " + url);
-        }
-
-        public static void Quit()
-        {
-            Engine.Quit();
-        }
-
-        public static void Quit(int exitCode)
-        {
-            Engine.Quit();
         }
 
         /// <summary>Calls back at once with the device's advertising id (setting "advertisingId").</summary>

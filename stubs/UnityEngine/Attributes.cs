@@ -7,7 +7,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public abstract class PropertyAttribute : Attribute
     {
-        public int order { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -38,31 +37,6 @@ namespace UnityEngine
         public TooltipAttribute(string _tooltip) { tooltip = _tooltip; }
     }
 
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
-    public class SpaceAttribute : PropertyAttribute
-    {
-        public readonly float height;
-        public SpaceAttribute() { height = 8f; }
-        public SpaceAttribute(float _height) { height = _height; }
-    }
-
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public sealed class TextAreaAttribute : PropertyAttribute
-    {
-        public readonly int minLines;
-        public readonly int maxLines;
-        public TextAreaAttribute() { minLines = 3; maxLines = 3; }
-        public TextAreaAttribute(int _minLines, int _maxLines) { minLines = _minLines; maxLines = _maxLines; }
-    }
-
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public sealed class MultilineAttribute : PropertyAttribute
-    {
-        public readonly int lines;
-        public MultilineAttribute() { lines = 3; }
-        public MultilineAttribute(int _lines) { lines = _lines; }
-    }
-
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public sealed class DelayedAttribute : PropertyAttribute { }
 
@@ -85,32 +59,7 @@ namespace UnityEngine
     public sealed class RequireComponent : Attribute
     {
         public Type m_Type0;
-        public Type m_Type1;
-        public Type m_Type2;
         public RequireComponent(Type _requiredComponent) { m_Type0 = _requiredComponent; }
-        public RequireComponent(Type _requiredComponent, Type _requiredComponent2) { m_Type0 = _requiredComponent; m_Type1 = _requiredComponent2; }
-        public RequireComponent(Type _requiredComponent, Type _requiredComponent2, Type _requiredComponent3)
-        {
-            m_Type0 = _requiredComponent; m_Type1 = _requiredComponent2; m_Type2 = _requiredComponent3;
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
-    public sealed class DisallowMultipleComponent : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
-    public sealed class ExecuteInEditMode : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Class, Inherited = true)]
-    public sealed class SelectionBase : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
-    public sealed class AddComponentMenu : Attribute
-    {
-        public readonly string componentMenu;
-        public readonly int componentOrder;
-        public AddComponentMenu(string _menuName) { componentMenu = _menuName; }
-        public AddComponentMenu(string _menuName, int _order) { componentMenu = _menuName; componentOrder = _order; }
     }
 }
 
@@ -119,8 +68,5 @@ namespace UnityEngine.Serialization
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true, Inherited = false)]
     public class FormerlySerializedAsAttribute : Attribute
     {
-        private readonly string m_oldName;
-        public FormerlySerializedAsAttribute(string _oldName) { m_oldName = _oldName; }
-        public string oldName => m_oldName;
     }
 }

@@ -27,8 +27,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy;
-
         internal virtual void StandInEnabledChanged()
         {
         }

@@ -7,14 +7,6 @@ using StandIn;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags
-    {
-        Skybox = 1,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4,
-    }
-
     public class Camera : Behaviour
     {
         public float fieldOfView { get; set; } = 60f;
@@ -22,12 +14,6 @@ namespace UnityEngine
         public float farClipPlane { get; set; } = 1000f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
-        public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
-        public Color backgroundColor { get; set; } = Color.black;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public bool allowHDR { get; set; }
-        public bool allowMSAA { get; set; }
 
         private float aspectOverride = -1f;
 
@@ -37,11 +23,6 @@ namespace UnityEngine
             set { aspectOverride = value; }
         }
 
-        public void ResetAspect()
-        {
-            aspectOverride = -1f;
-        }
-
         public int pixelWidth => Screen.width;
 
         public int pixelHeight => Screen.height;
@@ -49,8 +30,6 @@ namespace UnityEngine
         public static Camera main => Runtime.Cameras.FirstOrDefault(c => Usable(c) && c.gameObject.CompareTag("MainCamera"));
 
         public static Camera[] allCameras => Runtime.Cameras.Where(Usable).ToArray();
-
-        public static int allCamerasCount => allCameras.Length;
 
         internal static bool Usable(Camera _c)
         {
@@ -96,11 +75,6 @@ namespace UnityEngine
             return t.position + t.rotation * local;
         }
 
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            return ViewportToWorldPoint(ScreenToViewportPoint(position));
-        }
-
         public Vector3 ScreenToViewportPoint(Vector3 position)
         {
             return new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);
@@ -136,9 +110,5 @@ namespace UnityEngine
         }
 
         #endregion
-
-        public void Render()
-        {
-        }
     }
 }

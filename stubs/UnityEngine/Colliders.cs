@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine (Collider, BoxCollider, SphereCollider, CapsuleCollider, MeshCollider, Rigidbody),
+// Stand-in for Unity's engine (Collider, BoxCollider, SphereCollider),
 // written for this project: a collider is a box in world space (its shape's box moved, turned and scaled by the
 // transform) used for trigger events (StandIn.Triggers) and Physics.Raycast. No dynamics.
 using System;
@@ -29,10 +29,6 @@ namespace UnityEngine
 
         public bool isTrigger { get; set; }
 
-        public float contactOffset { get; set; } = 0.01f;
-
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>(true);
-
         /// <summary>The shape's box in local space (center, full size).</summary>
         internal abstract void LocalBox(out Vector3 _center, out Vector3 _size);
 
@@ -55,32 +51,6 @@ namespace UnityEngine
             Vector3 worldCenter = t.TransformPoint(center);
             _min = worldCenter - extent;
             _max = worldCenter + extent;
-        }
-
-        public Bounds bounds
-        {
-            get
-            {
-                if (!Triggers.Live(this))
-                {
-                    return new Bounds(Vector3.zero, Vector3.zero);
-                }
-                Vector3 min, max;
-                WorldBox(out min, out max);
-                return new Bounds((min + max) * 0.5f, max - min);
-            }
-        }
-
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            return Physics.RaycastCollider(this, ray, maxDistance, out hitInfo);
-        }
-
-        public Vector3 ClosestPoint(Vector3 position)
-        {
-            Vector3 min, max;
-            WorldBox(out min, out max);
-            return new Vector3(Mathf.Clamp(position.x, min.x, max.x), Mathf.Clamp(position.y, min.y, max.y), Mathf.Clamp(position.z, min.z, max.z));
         }
 
         internal override void StandInActiveChanged(bool _active)
@@ -118,103 +88,6 @@ namespace UnityEngine
         {
             _center = center;
             _size = Vector3.one * (radius * 2f);
-        }
-    }
-
-    public class CapsuleCollider : Collider
-    {
-        public Vector3 center { get; set; } = Vector3.zero;
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
-        /// <summary>0 = X, 1 = Y, 2 = Z.</summary>
-        public int direction { get; set; } = 1;
-
-        internal override void LocalBox(out Vector3 _center, out Vector3 _size)
-        {
-            _center = center;
-            float d = radius * 2f;
-            float h = Math.Max(height, d);
-            _size = direction == 0 ? new Vector3(h, d, d) : direction == 2 ? new Vector3(d, d, h) : new Vector3(d, h, d);
-        }
-    }
-
-    /// <summary>Stand-in: a unit box (no mesh data).</summary>
-    public class MeshCollider : Collider
-    {
-        public bool convex { get; set; }
-        public Mesh sharedMesh { get; set; }
-
-        internal override void LocalBox(out Vector3 _center, out Vector3 _size)
-        {
-            _center = Vector3.zero;
-            _size = Vector3.one;
-        }
-    }
-
-    public enum RigidbodyInterpolation
-    {
-        None = 0,
-        Interpolate = 1,
-        Extrapolate = 2,
-    }
-
-    public enum ForceMode
-    {
-        Force = 0,
-        Acceleration = 5,
-        Impulse = 1,
-        VelocityChange = 2,
-    }
-
-    /// <summary>Holds its values; Move* set the transform at once. No simulation.</summary>
-    public class Rigidbody : Component
-    {
-        public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
-        public float mass { get; set; } = 1f;
-        public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
-        public Vector3 velocity { get; set; } = Vector3.zero;
-        public Vector3 angularVelocity { get; set; } = Vector3.zero;
-        public bool detectCollisions { get; set; } = true;
-        public RigidbodyInterpolation interpolation { get; set; }
-
-        public Vector3 position
-        {
-            get { return transform.position; }
-            set { transform.position = value; }
-        }
-
-        public Quaternion rotation
-        {
-            get { return transform.rotation; }
-            set { transform.rotation = value; }
-        }
-
-        public void MovePosition(Vector3 position)
-        {
-            transform.position = position;
-        }
-
-        public void MoveRotation(Quaternion rot)
-        {
-            transform.rotation = rot;
-        }
-
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-        }
-
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
-        {
-        }
-
-        public void Sleep()
-        {
-        }
-
-        public void WakeUp()
-        {
         }
     }
 }

@@ -6,13 +6,9 @@ namespace UnityEngine
     {
         public string text;
         public string tooltip;
-        public Texture image;
 
         public GUIContent() { text = ""; tooltip = ""; }
         public GUIContent(string _text) { text = _text ?? ""; tooltip = ""; }
-        public GUIContent(string _text, string _tooltip) { text = _text ?? ""; tooltip = _tooltip ?? ""; }
-        public GUIContent(Texture _image) { image = _image; text = ""; tooltip = ""; }
-        public static GUIContent none => new GUIContent("");
     }
 
     public class GUIStyle
@@ -21,13 +17,6 @@ namespace UnityEngine
         /// <summary>0 means the default size (13 px, as Unity's default skin).</summary>
         public int fontSize;
         public bool wordWrap = true;
-        public Font font;
-
-        public GUIStyle() { }
-        public GUIStyle(GUIStyle _other)
-        {
-            name = _other.name; fontSize = _other.fontSize; wordWrap = _other.wordWrap; font = _other.font;
-        }
 
         public float lineHeight => (fontSize > 0 ? fontSize : 13) * 1.2f;
 
@@ -49,9 +38,6 @@ namespace UnityEngine
     public sealed class GUISkin : ScriptableObject
     {
         public GUIStyle label = new GUIStyle { name = "label" };
-        public GUIStyle button = new GUIStyle { name = "button", wordWrap = false };
-        public GUIStyle box = new GUIStyle { name = "box" };
-        public Font font;
     }
 
     public static class GUI
@@ -59,10 +45,6 @@ namespace UnityEngine
         private static GUISkin s_Skin;
 
         public static Color color { get; set; } = Color.white;
-        public static Color backgroundColor { get; set; } = Color.white;
-        public static Color contentColor { get; set; } = Color.white;
-        public static bool enabled { get; set; } = true;
-        public static int depth { get; set; }
 
         public static GUISkin skin
         {
@@ -71,7 +53,5 @@ namespace UnityEngine
         }
 
         public static void Label(Rect _position, string _text) { }
-        public static void Label(Rect _position, string _text, GUIStyle _style) { }
-        public static void Label(Rect _position, GUIContent _content) { }
     }
 }

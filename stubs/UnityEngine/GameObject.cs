@@ -31,21 +31,6 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name, params Type[] components) : this(name, components != null && components.Contains(typeof(RectTransform)), false)
-        {
-            if (components == null)
-            {
-                return;
-            }
-            foreach (Type t in components)
-            {
-                if (t != typeof(Transform) && t != typeof(RectTransform))
-                {
-                    AddComponent(t);
-                }
-            }
-        }
-
         /// <summary>_raw: a clone under construction (inactive in hierarchy until the clone is activated).</summary>
         internal GameObject(string _name, bool _rect, bool _raw)
         {
@@ -77,8 +62,6 @@ namespace UnityEngine
             m_ActiveSelf = value;
             Runtime.HierarchyChanged(this);
         }
-
-        public bool isStatic { get; set; }
 
         #endregion
 
@@ -205,33 +188,6 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            return m_Components.FirstOrDefault(c => !c.m_Destroyed && c.GetType().Name == type);
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return GetComponents(typeof(T)).Cast<T>().ToArray();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            return m_Components.Where(c => !c.m_Destroyed && type.IsInstanceOfType(c)).ToArray();
-        }
-
         public T GetComponentInChildren<T>()
         {
             return GetComponentInChildren<T>(false);
@@ -240,11 +196,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return GetComponentInChildren(type, false);
         }
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
@@ -262,22 +213,6 @@ namespace UnityEngine
             return InChildren(typeof(T), includeInactive).Cast<T>().ToArray();
         }
 
-        public void GetComponentsInChildren<T>(List<T> results)
-        {
-            GetComponentsInChildren(false, results);
-        }
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponentsInChildren<T>(includeInactive));
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            return InChildren(type, includeInactive).ToArray();
-        }
-
         public T GetComponentInParent<T>()
         {
             return GetComponentInParent<T>(false);
@@ -288,29 +223,9 @@ namespace UnityEngine
             return (T)(object)GetComponentInParent(typeof(T), includeInactive);
         }
 
-        public Component GetComponentInParent(Type type)
-        {
-            return GetComponentInParent(type, false);
-        }
-
         public Component GetComponentInParent(Type type, bool includeInactive)
         {
             return InParents(type, includeInactive).FirstOrDefault();
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            return GetComponentsInParent<T>(false);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            return InParents(typeof(T), includeInactive).Cast<T>().ToArray();
-        }
-
-        public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
-        {
-            return InParents(type, includeInactive).ToArray();
         }
 
         /// <summary>This object and its descendants depth first; inactive objects skipped unless asked for.</summary>
@@ -359,21 +274,6 @@ namespace UnityEngine
 
         #region Messages
 
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            SendMessage(methodName, null, options);
-        }
-
         /// <summary>Calls the method by name on every MonoBehaviour of this object (disabled ones included).</summary>
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
@@ -393,18 +293,6 @@ namespace UnityEngine
             if (!received && options == SendMessageOptions.RequireReceiver)
             {
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (Transform t in m_Transform.m_Children.ToArray())
-            {
-                t.m_GameObject.BroadcastMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-            }
-            if (m_ActiveInHierarchy)
-            {
-                SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
             }
         }
 

@@ -18,8 +18,6 @@ namespace UnityEngine
     public enum TouchType
     {
         Direct = 0,
-        Indirect = 1,
-        Stylus = 2,
     }
 
     public struct Touch
@@ -34,8 +32,6 @@ namespace UnityEngine
         public float pressure { get; set; }
         public float maximumPossiblePressure { get; set; }
         public TouchType type { get; set; }
-        public float radius { get; set; }
-        public float radiusVariance { get; set; }
     }
 
     public static class Input
@@ -189,16 +185,6 @@ namespace UnityEngine
             return touch;
         }
 
-        public static Touch[] touches => touching ? new[] { touch } : new Touch[0];
-
-        public static bool touchSupported => true;
-
-        public static bool multiTouchEnabled { get; set; } = true;
-
-        public static bool simulateMouseWithTouches { get; set; } = true;
-
-        public static bool mousePresent => false;
-
         public static Vector3 mousePosition => mouse;
 
         public static bool GetMouseButton(int button)
@@ -220,11 +206,6 @@ namespace UnityEngine
 
         #region Keys
 
-        public static bool GetKey(KeyCode key)
-        {
-            return held.Contains(key);
-        }
-
         public static bool GetKeyDown(KeyCode key)
         {
             return down.Contains(key);
@@ -234,12 +215,6 @@ namespace UnityEngine
         {
             return up.Contains(key);
         }
-
-        public static bool anyKey => held.Count > 0 || touching;
-
-        public static bool anyKeyDown => down.Count > 0 || mouseDown;
-
-        public static string inputString => "";
 
         #endregion
     }

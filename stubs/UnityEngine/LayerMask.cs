@@ -10,10 +10,7 @@ namespace UnityEngine
     {
         [SerializeField] private int m_Mask;
 
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-
         public static implicit operator int(LayerMask _mask) { return _mask.m_Mask; }
-        public static implicit operator LayerMask(int _mask) { return new LayerMask { m_Mask = _mask }; }
 
         private static string[] names;
 
@@ -40,20 +37,6 @@ namespace UnityEngine
         public static int NameToLayer(string _name)
         {
             return _name == null ? -1 : Array.IndexOf(Names, _name);
-        }
-        public static string LayerToName(int _layer)
-        {
-            return _layer >= 0 && _layer < 32 ? Names[_layer] ?? "" : "";
-        }
-        public static int GetMask(params string[] _names)
-        {
-            int mask = 0;
-            foreach (string s in _names)
-            {
-                int l = NameToLayer(s);
-                if (l >= 0) mask |= 1 << l;
-            }
-            return mask;
         }
     }
 }

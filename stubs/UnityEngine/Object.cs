@@ -51,8 +51,6 @@ namespace UnityEngine
             }
         }
 
-        public HideFlags hideFlags { get; set; }
-
         public int GetInstanceID()
         {
             if (m_InstanceID == 0)
@@ -138,16 +136,6 @@ namespace UnityEngine
             return Cloner.Instantiate(original, parent, instantiateInWorldSpace, false, Vector3.zero, Quaternion.identity);
         }
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.Instantiate(original, null, true, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Cloner.Instantiate(original, parent, true, true, position, rotation);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Instantiate((Object)original);
@@ -163,16 +151,6 @@ namespace UnityEngine
             return (T)Instantiate((Object)original, parent, worldPositionStays);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Instantiate((Object)original, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, position, rotation, parent);
-        }
-
         #endregion
 
         #region Destroy and find
@@ -184,11 +162,6 @@ namespace UnityEngine
         }
 
         public static void DestroyImmediate(Object obj)
-        {
-            Runtime.DestroyImmediate(obj);
-        }
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
         {
             Runtime.DestroyImmediate(obj);
         }
@@ -239,19 +212,5 @@ namespace UnityEngine
         }
 
         #endregion
-    }
-
-    [Flags]
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61,
     }
 }

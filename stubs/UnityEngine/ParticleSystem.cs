@@ -9,17 +9,12 @@ namespace UnityEngine
 {
     public enum ParticleSystemStopBehavior
     {
-        StopEmittingAndClear = 0,
         StopEmitting = 1,
     }
 
     public enum ParticleSystemGradientMode
     {
         Color = 0,
-        Gradient = 1,
-        TwoColors = 2,
-        TwoGradients = 3,
-        RandomColor = 4,
     }
 
     public sealed class ParticleSystem : Component
@@ -39,46 +34,9 @@ namespace UnityEngine
                 colorMax = color;
             }
 
-            public MinMaxGradient(Color min, Color max)
-            {
-                mode = ParticleSystemGradientMode.TwoColors;
-                color = max;
-                colorMin = min;
-                colorMax = max;
-            }
-
-            public Color Evaluate(float time)
-            {
-                return color;
-            }
-
             public static implicit operator MinMaxGradient(Color color)
             {
                 return new MinMaxGradient(color);
-            }
-        }
-
-        public struct MinMaxCurve
-        {
-            public float constant { get; set; }
-            public float constantMin { get; set; }
-            public float constantMax { get; set; }
-
-            public MinMaxCurve(float constant)
-            {
-                this.constant = constant;
-                constantMin = constant;
-                constantMax = constant;
-            }
-
-            public float Evaluate(float time)
-            {
-                return constant;
-            }
-
-            public static implicit operator MinMaxCurve(float constant)
-            {
-                return new MinMaxCurve(constant);
             }
         }
 
@@ -93,31 +51,6 @@ namespace UnityEngine
             }
 
             public MinMaxGradient startColor { get { return system.startColorValue; } set { system.startColorValue = value; } }
-            public float duration { get { return system.durationValue; } set { system.durationValue = value; } }
-            public bool loop { get { return system.loopValue; } set { system.loopValue = value; } }
-            public bool playOnAwake { get { return system.playOnAwakeValue; } set { system.playOnAwakeValue = value; } }
-            public MinMaxCurve startLifetime { get { return system.lifetimeValue; } set { system.lifetimeValue = value.constant; } }
-            public float startLifetimeMultiplier { get { return system.lifetimeValue; } set { system.lifetimeValue = value; } }
-            public MinMaxCurve startSize { get { return system.startSizeValue; } set { system.startSizeValue = value.constant; } }
-            public MinMaxCurve startSpeed { get { return system.startSpeedValue; } set { system.startSpeedValue = value.constant; } }
-            public MinMaxCurve startDelay { get { return 0f; } set { } }
-            public float simulationSpeed { get { return system.simulationSpeedValue; } set { system.simulationSpeedValue = value; } }
-            public bool useUnscaledTime { get { return system.unscaledValue; } set { system.unscaledValue = value; } }
-            public int maxParticles { get { return system.maxParticlesValue; } set { system.maxParticlesValue = value; } }
-        }
-
-        public struct EmissionModule
-        {
-            private readonly ParticleSystem system;
-
-            internal EmissionModule(ParticleSystem _system)
-            {
-                system = _system;
-            }
-
-            public bool enabled { get { return system.emissionEnabled; } set { system.emissionEnabled = value; } }
-            public MinMaxCurve rateOverTime { get { return system.rateValue; } set { system.rateValue = value.constant; } }
-            public float rateOverTimeMultiplier { get { return system.rateValue; } set { system.rateValue = value; } }
         }
 
         private MinMaxGradient startColorValue = new MinMaxGradient(Color.white);
@@ -125,13 +58,8 @@ namespace UnityEngine
         private bool loopValue;
         private bool playOnAwakeValue = true;
         private float lifetimeValue;
-        private float startSizeValue = 1f;
-        private float startSpeedValue = 5f;
         private float simulationSpeedValue = 1f;
         private bool unscaledValue;
-        private int maxParticlesValue = 1000;
-        private bool emissionEnabled = true;
-        private float rateValue = 10f;
 
         private bool playing;
         private bool paused;
@@ -140,25 +68,9 @@ namespace UnityEngine
 
         public MainModule main => new MainModule(this);
 
-        public EmissionModule emission => new EmissionModule(this);
-
         public bool isPlaying => playing && !paused;
 
-        public bool isPaused => paused;
-
         public bool isStopped => !playing && !paused;
-
-        public bool isEmitting => playing && emitting && !paused;
-
-        public float time
-        {
-            get { return elapsed; }
-            set { elapsed = value; }
-        }
-
-        public float duration => durationValue;
-
-        public int particleCount => isPlaying ? 1 : 0;
 
         public void Play()
         {
@@ -185,11 +97,6 @@ namespace UnityEngine
             Stop(true, ParticleSystemStopBehavior.StopEmitting);
         }
 
-        public void Stop(bool withChildren)
-        {
-            Stop(withChildren, ParticleSystemStopBehavior.StopEmitting);
-        }
-
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
         {
             playing = false;
@@ -199,44 +106,6 @@ namespace UnityEngine
             {
                 ForChildren(p => p.Stop(false, stopBehavior));
             }
-        }
-
-        public void Pause(bool withChildren = true)
-        {
-            if (playing)
-            {
-                paused = true;
-            }
-            if (withChildren)
-            {
-                ForChildren(p => p.Pause(false));
-            }
-        }
-
-        public void Clear(bool withChildren = true)
-        {
-            if (withChildren)
-            {
-                ForChildren(p => p.Clear(false));
-            }
-        }
-
-        public void Emit(int count)
-        {
-        }
-
-        public void Simulate(float t, bool withChildren = true, bool restart = true)
-        {
-            if (restart)
-            {
-                elapsed = 0f;
-            }
-            Advance(t);
-        }
-
-        public bool IsAlive(bool withChildren = true)
-        {
-            return playing;
         }
 
         private void ForChildren(Action<ParticleSystem> _action)

@@ -10,7 +10,6 @@ namespace UnityEngine
     public enum QueryTriggerInteraction
     {
         UseGlobal = 0,
-        Ignore = 1,
         Collide = 2,
     }
 
@@ -37,11 +36,6 @@ namespace UnityEngine
             set { m_Direction = value.normalized; }
         }
 
-        public Vector3 GetPoint(float distance)
-        {
-            return m_Origin + m_Direction * distance;
-        }
-
         public override string ToString()
         {
             return "Origin: " + m_Origin + ", Dir: " + m_Direction;
@@ -54,31 +48,13 @@ namespace UnityEngine
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
         public float distance { get; set; }
-        public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
 
         public static bool queriesHitTriggers { get; set; } = true;
-
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-
-        public static bool Raycast(Ray ray)
-        {
-            RaycastHit hit;
-            return Raycast(ray, out hit, float.PositiveInfinity, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
-        }
-
-        public static bool Raycast(Ray ray, float maxDistance, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            RaycastHit hit;
-            return Raycast(ray, out hit, maxDistance, layerMask, queryTriggerInteraction);
-        }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
@@ -90,22 +66,6 @@ namespace UnityEngine
             List<RaycastHit> hits = Cast(ray, maxDistance, layerMask, queryTriggerInteraction);
             hitInfo = hits.Count > 0 ? hits[0] : default(RaycastHit);
             return hits.Count > 0;
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            RaycastHit hit;
-            return Raycast(new Ray(origin, direction), out hit, maxDistance, layerMask, queryTriggerInteraction);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-        }
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Cast(ray, maxDistance, layerMask, queryTriggerInteraction).ToArray();
         }
 
         private static List<RaycastHit> Cast(Ray _ray, float _maxDistance, int _layerMask, QueryTriggerInteraction _triggers)

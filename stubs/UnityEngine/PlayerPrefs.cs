@@ -137,7 +137,6 @@ namespace UnityEngine
 
         public static int GetInt(string key) { return Get(key, 0); }
         public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
-        public static float GetFloat(string key) { return Get(key, 0f); }
         public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
         public static string GetString(string key) { return Get(key, ""); }
         public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
@@ -148,18 +147,6 @@ namespace UnityEngine
             {
                 Ensure();
                 return key != null && values.ContainsKey(key);
-            }
-        }
-
-        public static void DeleteKey(string key)
-        {
-            lock (gate)
-            {
-                Ensure();
-                if (key != null && values.Remove(key))
-                {
-                    Write();
-                }
             }
         }
 

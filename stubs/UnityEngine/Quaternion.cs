@@ -17,12 +17,6 @@ namespace UnityEngine
 
         public static Quaternion identity => new Quaternion(0f, 0f, 0f, 1f);
 
-        public float this[int _i]
-        {
-            get { switch (_i) { case 0: return x; case 1: return y; case 2: return z; case 3: return w; default: throw new IndexOutOfRangeException("Invalid Quaternion index!"); } }
-            set { switch (_i) { case 0: x = value; break; case 1: y = value; break; case 2: z = value; break; case 3: w = value; break; default: throw new IndexOutOfRangeException("Invalid Quaternion index!"); } }
-        }
-
         public static Quaternion AngleAxis(float _angle, Vector3 _axis)
         {
             Vector3 a = _axis.normalized;
@@ -119,26 +113,7 @@ namespace UnityEngine
             return Normalize(q);
         }
 
-        public static Quaternion FromToRotation(Vector3 _from, Vector3 _to)
-        {
-            Vector3 a = _from.normalized, b = _to.normalized;
-            float d = Vector3.Dot(a, b);
-            if (d < -0.999999f)
-            {
-                Vector3 axis = Vector3.Cross(Vector3.right, a);
-                if (axis.sqrMagnitude < 1e-6f) axis = Vector3.Cross(Vector3.up, a);
-                return AngleAxis(180f, axis);
-            }
-            Vector3 c = Vector3.Cross(a, b);
-            return Normalize(new Quaternion(c.x, c.y, c.z, 1f + d));
-        }
-
         public static float Dot(Quaternion _a, Quaternion _b) { return _a.x * _b.x + _a.y * _b.y + _a.z * _b.z + _a.w * _b.w; }
-        public static float Angle(Quaternion _a, Quaternion _b)
-        {
-            float d = Math.Min(Math.Abs(Dot(_a, _b)), 1f);
-            return d > 1f - 1e-6f ? 0f : (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;
-        }
         public static Quaternion Inverse(Quaternion _q)
         {
             float n = Dot(_q, _q);
@@ -150,8 +125,6 @@ namespace UnityEngine
             float m = (float)Math.Sqrt(Dot(_q, _q));
             return m < Mathf.Epsilon ? identity : new Quaternion(_q.x / m, _q.y / m, _q.z / m, _q.w / m);
         }
-        public Quaternion normalized => Normalize(this);
-        public void Normalize() { this = Normalize(this); }
 
         public static Quaternion Lerp(Quaternion _a, Quaternion _b, float _t) { return LerpUnclamped(_a, _b, Mathf.Clamp01(_t)); }
         public static Quaternion LerpUnclamped(Quaternion _a, Quaternion _b, float _t)
@@ -160,33 +133,6 @@ namespace UnityEngine
             Quaternion q = new Quaternion(_a.x + (s * _b.x - _a.x) * _t, _a.y + (s * _b.y - _a.y) * _t, _a.z + (s * _b.z - _a.z) * _t, _a.w + (s * _b.w - _a.w) * _t);
             return Normalize(q);
         }
-        public static Quaternion Slerp(Quaternion _a, Quaternion _b, float _t) { return SlerpUnclamped(_a, _b, Mathf.Clamp01(_t)); }
-        public static Quaternion SlerpUnclamped(Quaternion _a, Quaternion _b, float _t)
-        {
-            float d = Dot(_a, _b);
-            if (d < 0f) { _b = new Quaternion(-_b.x, -_b.y, -_b.z, -_b.w); d = -d; }
-            if (d > 0.9995f) return LerpUnclamped(_a, _b, _t);
-            double theta = Math.Acos(d), sin = Math.Sin(theta);
-            float wa = (float)(Math.Sin((1 - _t) * theta) / sin), wb = (float)(Math.Sin(_t * theta) / sin);
-            return Normalize(new Quaternion(_a.x * wa + _b.x * wb, _a.y * wa + _b.y * wb, _a.z * wa + _b.z * wb, _a.w * wa + _b.w * wb));
-        }
-        public static Quaternion RotateTowards(Quaternion _from, Quaternion _to, float _maxDegreesDelta)
-        {
-            float angle = Angle(_from, _to);
-            if (angle == 0f) return _to;
-            return SlerpUnclamped(_from, _to, Math.Min(1f, _maxDegreesDelta / angle));
-        }
-
-        public void ToAngleAxis(out float _angle, out Vector3 _axis)
-        {
-            Quaternion q = Normalize(this);
-            if (q.w < 0f) q = new Quaternion(-q.x, -q.y, -q.z, -q.w);
-            _angle = 2f * (float)Math.Acos(Math.Min(q.w, 1f)) * Mathf.Rad2Deg;
-            float s = (float)Math.Sqrt(Math.Max(0f, 1f - q.w * q.w));
-            _axis = s < 1e-6f ? Vector3.right : new Vector3(q.x / s, q.y / s, q.z / s);
-        }
-        public void SetLookRotation(Vector3 _view) { this = LookRotation(_view); }
-        public void SetLookRotation(Vector3 _view, Vector3 _up) { this = LookRotation(_view, _up); }
 
         public static Quaternion operator *(Quaternion _a, Quaternion _b)
         {

@@ -22,13 +22,6 @@ namespace UnityEngine
             if ((s0 | s1 | s2 | s3) == 0) s3 = 1u;
         }
 
-        [Obsolete("Deprecated. Use InitState() function instead.")]
-        public static int seed
-        {
-            get { EnsureSeeded(); return lastSeed; }
-            set { InitState(value); }
-        }
-
         private static void EnsureSeeded()
         {
             if (seeded) return;

@@ -14,8 +14,6 @@ namespace UnityEngine
 
         private static string Raw(string _key) { return _key == null ? null : StandIn.Settings.Get("remote." + _key, null); }
 
-        public static bool HasKey(string _key) { return Raw(_key) != null; }
-
         public static bool GetBool(string _key, bool _default = false)
         {
             string s = Raw(_key);
@@ -32,13 +30,6 @@ namespace UnityEngine
             string s = Raw(_key);
             int i;
             return s != null && int.TryParse(s.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out i) ? i : _default;
-        }
-
-        public static long GetLong(string _key, long _default = 0L)
-        {
-            string s = Raw(_key);
-            long l;
-            return s != null && long.TryParse(s.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out l) ? l : _default;
         }
 
         public static float GetFloat(string _key, float _default = 0f)

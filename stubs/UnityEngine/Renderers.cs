@@ -1,5 +1,5 @@
-// Stand-in for Unity's engine (Renderer, MeshRenderer, SkinnedMeshRenderer, SpriteRenderer, LineRenderer,
-// TrailRenderer, MeshFilter), written for this project: nothing is drawn; they hold what the game sets.
+// Stand-in for Unity's engine (Renderer, MeshRenderer, SpriteRenderer, LineRenderer,
+// MeshFilter), written for this project: nothing is drawn; they hold what the game sets.
 // Reading materials/material gives this renderer's own copies (as Unity does); bounds is a box around the
 // transform; isVisible asks whether an active camera sees that box.
 using System;
@@ -15,10 +15,6 @@ namespace UnityEngine
         private MaterialPropertyBlock block;
 
         public bool enabled { get; set; } = true;
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
-        public bool receiveShadows { get; set; } = true;
 
         private Material[] Slots
         {
@@ -30,28 +26,6 @@ namespace UnityEngine
                     materialSlots = new[] { blank };
                 }
                 return materialSlots;
-            }
-        }
-
-        public Material sharedMaterial
-        {
-            get { return Slots.Length > 0 ? Slots[0] : null; }
-            set
-            {
-                Material[] slots = Slots.Length > 0 ? Slots.ToArray() : new Material[1];
-                slots[0] = value;
-                materialSlots = slots;
-                instanced = false;
-            }
-        }
-
-        public Material[] sharedMaterials
-        {
-            get { return Slots.ToArray(); }
-            set
-            {
-                materialSlots = value?.ToArray() ?? new Material[0];
-                instanced = false;
             }
         }
 
@@ -96,11 +70,6 @@ namespace UnityEngine
                 materialSlots = value?.ToArray() ?? new Material[0];
                 instanced = true;
             }
-        }
-
-        public bool HasPropertyBlock()
-        {
-            return block != null;
         }
 
         /// <summary>Fills dest with this renderer's block (or clears it when none was set).</summary>
@@ -167,32 +136,14 @@ namespace UnityEngine
     {
     }
 
-    public class SkinnedMeshRenderer : Renderer
-    {
-        public Mesh sharedMesh { get; set; }
-        public bool updateWhenOffscreen { get; set; }
-    }
-
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
-        public Vector2 size { get; set; } = new Vector2(1f, 1f);
     }
 
     public class LineRenderer : Renderer
     {
         private Vector3[] points = new Vector3[0];
-
-        public bool useWorldSpace { get; set; } = true;
-        public bool loop { get; set; }
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
 
         public int positionCount
         {
@@ -205,56 +156,15 @@ namespace UnityEngine
             }
         }
 
-        public void SetPosition(int index, Vector3 position)
-        {
-            points[index] = position;
-        }
-
-        public Vector3 GetPosition(int index)
-        {
-            return points[index];
-        }
-
         /// <summary>Copies up to positionCount points.</summary>
         public void SetPositions(Vector3[] positions)
         {
             Array.Copy(positions, points, Math.Min(positions.Length, points.Length));
-        }
-
-        public int GetPositions(Vector3[] positions)
-        {
-            int count = Math.Min(positions.Length, points.Length);
-            Array.Copy(points, positions, count);
-            return count;
-        }
-    }
-
-    public class TrailRenderer : Renderer
-    {
-        public float time { get; set; } = 5f;
-        public bool emitting { get; set; } = true;
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
-        public float minVertexDistance { get; set; } = 0.1f;
-        public bool autodestruct { get; set; }
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
-        public int positionCount => 0;
-
-        public void Clear()
-        {
         }
     }
 
     public class MeshFilter : Component
     {
         public Mesh sharedMesh { get; set; }
-
-        public Mesh mesh
-        {
-            get { return sharedMesh; }
-            set { sharedMesh = value; }
-        }
     }
 }

@@ -10,13 +10,6 @@ using StandIn;
 
 namespace UnityEngine
 {
-    public class ResourceRequest : AsyncOperation
-    {
-        internal Object m_Asset;
-
-        public Object asset => m_Asset;
-    }
-
     public static class Resources
     {
         private static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
@@ -67,11 +60,6 @@ namespace UnityEngine
             return Placeholders.BlankAsset(_type, _name);
         }
 
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
-        }
-
         public static Object Load(string path, Type systemTypeInstance)
         {
             Object cached;
@@ -95,50 +83,6 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object
         {
             return Load(path, typeof(T)) as T;
-        }
-
-        public static ResourceRequest LoadAsync(string path)
-        {
-            return LoadAsync(path, typeof(Object));
-        }
-
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object
-        {
-            return LoadAsync(path, typeof(T));
-        }
-
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            var request = new ResourceRequest { m_Asset = Load(path, type) };
-            request.Complete();
-            return request;
-        }
-
-        public static Object[] LoadAll(string path)
-        {
-            return LoadAll(path, typeof(Object));
-        }
-
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            return LoadAll(path, typeof(T)).OfType<T>().ToArray();
-        }
-
-        /// <summary>Every file in the folder (and its subfolders), loaded as the given type.</summary>
-        public static Object[] LoadAll(string path, Type systemTypeInstance)
-        {
-            string dir = Path.Combine(Root, (path ?? "").Replace('\\', '/'));
-            if (!Directory.Exists(dir))
-            {
-                return new Object[0];
-            }
-            return Directory.GetFiles(dir, "*", SearchOption.AllDirectories)
-                .Where(f => !f.EndsWith(".meta", StringComparison.OrdinalIgnoreCase))
-                .OrderBy(f => f, StringComparer.Ordinal)
-                .Select(f => Path.Combine(Path.GetRelativePath(Root, Path.GetDirectoryName(f)), Path.GetFileNameWithoutExtension(f)).Replace('\\', '/'))
-                .Select(p => Load(p.StartsWith("./") ? p.Substring(2) : p, systemTypeInstance))
-                .Where(o => o != null)
-                .ToArray();
         }
 
         public static AsyncOperation UnloadUnusedAssets()

@@ -16,20 +16,7 @@ namespace UnityEngine
 
     public enum ScreenOrientation
     {
-        Unknown = 0,
         Portrait = 1,
-        PortraitUpsideDown = 2,
-        LandscapeLeft = 3,
-        LandscapeRight = 4,
-        AutoRotation = 5,
-    }
-
-    public enum FullScreenMode
-    {
-        ExclusiveFullScreen = 0,
-        FullScreenWindow = 1,
-        MaximizedWindow = 2,
-        Windowed = 3,
     }
 
     public static class Screen
@@ -57,25 +44,11 @@ namespace UnityEngine
 
         public static Resolution currentResolution => new Resolution { width = NativeWidth, height = NativeHeight, refreshRate = 60 };
 
-        public static Resolution[] resolutions => new[] { currentResolution };
-
-        public static Rect safeArea => new Rect(0f, 0f, renderWidth, renderHeight);
-
         public static bool fullScreen { get; set; } = true;
 
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
 
-        public static bool autorotateToPortrait { get; set; } = true;
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static bool autorotateToLandscapeLeft { get; set; }
-        public static bool autorotateToLandscapeRight { get; set; }
-
         public static int sleepTimeout { get; set; } = -2;
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            SetResolution(width, height, fullscreen, 0);
-        }
 
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
         {
@@ -85,11 +58,6 @@ namespace UnityEngine
                 renderHeight = height;
             }
             fullScreen = fullscreen;
-        }
-
-        public static void SetResolution(int width, int height, FullScreenMode fullscreenMode, int preferredRefreshRate = 0)
-        {
-            SetResolution(width, height, fullscreenMode != FullScreenMode.Windowed, preferredRefreshRate);
         }
     }
 }

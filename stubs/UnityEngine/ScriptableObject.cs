@@ -14,17 +14,6 @@ namespace UnityEngine
             return (T)CreateInstance(typeof(T));
         }
 
-        public static ScriptableObject CreateInstance(string _className)
-        {
-            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type t = a.GetType(_className, false);
-                if (t != null && typeof(ScriptableObject).IsAssignableFrom(t)) return CreateInstance(t);
-            }
-            Debug.LogWarning("Instance of " + _className + " couldn't be created because there is no script with that name.");
-            return null;
-        }
-
         public static ScriptableObject CreateInstance(Type _type)
         {
             if (_type == null || !typeof(ScriptableObject).IsAssignableFrom(_type) || _type.IsAbstract)

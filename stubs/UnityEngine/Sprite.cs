@@ -39,12 +39,5 @@ namespace UnityEngine
                 return m_Texture;
             }
         }
-        public Rect rect { get { if (m_Texture == null) { Texture2D t = texture; } return m_Rect; } }
-        public Rect textureRect => rect;
-        /// <summary>Pivot in pixels from the rect's corner (Create takes it normalised).</summary>
-        public Vector2 pivot => new Vector2(m_Pivot.x * rect.width, m_Pivot.y * rect.height);
-        public float pixelsPerUnit => m_PixelsPerUnit;
-        public Bounds bounds => new Bounds(new Vector3((0.5f - m_Pivot.x) * rect.width, (0.5f - m_Pivot.y) * rect.height, 0f) / m_PixelsPerUnit,
-            new Vector3(rect.width, rect.height, 0f) / m_PixelsPerUnit);
     }
 }

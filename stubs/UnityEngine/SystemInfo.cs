@@ -1,7 +1,7 @@
 // Stand-in for Unity's engine (SystemInfo: the device), written for this project.
 // deviceUniqueIdentifier is 32 hex digits kept in the file "device-id" in the persistent data folder (so it is stable
 // per PlayerPrefs folder); if that folder cannot be written it is derived from the machine and user names.
-// The setting "deviceUniqueIdentifier" overrides it; "deviceModel" and "deviceName" override those two.
+// The setting "deviceUniqueIdentifier" overrides it.
 using System;
 using System.IO;
 using System.Security.Cryptography;
@@ -54,13 +54,5 @@ namespace UnityEngine
                 }
             }
         }
-
-        public static string deviceModel => StandIn.Settings.Get("deviceModel", "StandIn Phone");
-        public static string deviceName => StandIn.Settings.Get("deviceName", "StandIn");
-        public static string operatingSystem => "Android OS 9 / API-28 (stand-in)";
-        public static int systemMemorySize => 3072;
-        public static int processorCount => Environment.ProcessorCount;
-        public static string graphicsDeviceName => "Stand-in GPU";
-        public static int graphicsMemorySize => 512;
     }
 }

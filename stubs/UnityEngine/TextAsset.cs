@@ -32,7 +32,6 @@ namespace UnityEngine
                 return m_Text;
             }
         }
-        public byte[] bytes => (byte[])m_Bytes.Clone();
 
         public override string ToString() { return text; }
     }

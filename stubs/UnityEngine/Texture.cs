@@ -21,9 +21,6 @@ namespace UnityEngine
         public Texture2D() : this(2, 2) { }
         public Texture2D(int _width, int _height) { m_Width = _width; m_Height = _height; }
 
-        /// <summary>The image file this texture was loaded from, if any (PNG/JPEG bytes as given to LoadImage).</summary>
-        internal byte[] EncodedBytes => encoded;
-
         /// <summary>Takes the size from the image header. An unreadable image leaves the 8x8 error texture and returns false.</summary>
         public bool LoadImage(byte[] _data)
         {
@@ -40,11 +37,6 @@ namespace UnityEngine
             encoded = null;
             return false;
         }
-        public bool LoadImage(byte[] _data, bool _markNonReadable) { return LoadImage(_data); }
-
-        public void Apply() { }
-        public void Apply(bool _updateMipmaps) { }
-        public void Apply(bool _updateMipmaps, bool _makeNoLongerReadable) { }
 
         /// <summary>Width and height from a PNG (IHDR), GIF or JPEG (SOFn marker) header.</summary>
         internal static bool ReadImageSize(byte[] _d, out int _w, out int _h)

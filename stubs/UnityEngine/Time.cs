@@ -46,25 +46,13 @@ namespace UnityEngine
 
         public static float time => s_InFixed ? (float)s_FixedTime : (float)s_Time;
 
-        public static double timeAsDouble => s_InFixed ? s_FixedTime : s_Time;
-
         public static float deltaTime => s_InFixed ? fixedDeltaTime : s_DeltaTime;
 
         public static float unscaledTime => (float)s_UnscaledTime;
 
         public static float unscaledDeltaTime => s_UnscaledDeltaTime;
 
-        public static float smoothDeltaTime => s_DeltaTime;
-
-        public static float timeSinceLevelLoad => (float)s_Time;
-
         public static float realtimeSinceStartup => (float)s_Realtime;
-
-        public static double realtimeSinceStartupAsDouble => s_Realtime;
-
-        public static float fixedTime => (float)s_FixedTime;
-
-        public static float fixedUnscaledDeltaTime => scale > 0f ? fixedDeltaTime / scale : fixedDeltaTime;
 
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
@@ -72,14 +60,10 @@ namespace UnityEngine
 
         public static int frameCount => s_FrameCount;
 
-        public static bool inFixedTimeStep => s_InFixed;
-
         public static float timeScale
         {
             get { return scale; }
             set { scale = value < 0f ? 0f : value; }
         }
-
-        public static int captureFramerate { get; set; }
     }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
 {
     public enum Space
     {
-        World = 0,
         Self = 1,
     }
 
@@ -43,19 +42,6 @@ namespace UnityEngine
         {
             get { return m_Parent; }
             set { SetParent(value, true); }
-        }
-
-        public Transform root
-        {
-            get
-            {
-                Transform t = this;
-                while (t.m_Parent != null)
-                {
-                    t = t.m_Parent;
-                }
-                return t;
-            }
         }
 
         public int childCount => m_Children.Count;
@@ -125,19 +111,6 @@ namespace UnityEngine
             return false;
         }
 
-        public void DetachChildren()
-        {
-            foreach (Transform child in m_Children.ToArray())
-            {
-                child.SetParent(null, true);
-            }
-        }
-
-        public int GetSiblingIndex()
-        {
-            return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
-        }
-
         public void SetSiblingIndex(int index)
         {
             if (m_Parent == null)
@@ -147,11 +120,6 @@ namespace UnityEngine
             List<Transform> siblings = m_Parent.m_Children;
             siblings.Remove(this);
             siblings.Insert(Mathf.Clamp(index, 0, siblings.Count), this);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
         }
 
         public void SetAsLastSibling()
@@ -238,12 +206,6 @@ namespace UnityEngine
             set { localRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 lossyScale => m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
 
         public Vector3 forward
@@ -252,28 +214,10 @@ namespace UnityEngine
             set { rotation = Quaternion.LookRotation(value); }
         }
 
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
-            set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
-        }
-
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
-            set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
-        }
-
         public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
         {
             this.position = position;
             this.rotation = rotation;
-        }
-
-        public void SetLocalPositionAndRotation(Vector3 localPosition, Quaternion localRotation)
-        {
-            this.localPosition = localPosition;
-            this.localRotation = localRotation;
         }
 
         public Vector3 TransformPoint(Vector3 position)
@@ -282,45 +226,10 @@ namespace UnityEngine
             return m_Parent == null ? p : m_Parent.TransformPoint(p);
         }
 
-        public Vector3 TransformPoint(float x, float y, float z)
-        {
-            return TransformPoint(new Vector3(x, y, z));
-        }
-
         public Vector3 InverseTransformPoint(Vector3 position)
         {
             Vector3 p = m_Parent == null ? position : m_Parent.InverseTransformPoint(position);
             return Divide(Quaternion.Inverse(m_LocalRotation) * (p - m_LocalPosition), m_LocalScale);
-        }
-
-        public Vector3 InverseTransformPoint(float x, float y, float z)
-        {
-            return InverseTransformPoint(new Vector3(x, y, z));
-        }
-
-        public Vector3 TransformDirection(Vector3 direction)
-        {
-            return rotation * direction;
-        }
-
-        public Vector3 TransformDirection(float x, float y, float z)
-        {
-            return TransformDirection(new Vector3(x, y, z));
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
-        }
-
-        public Vector3 TransformVector(Vector3 vector)
-        {
-            return TransformPoint(vector) - TransformPoint(Vector3.zero);
-        }
-
-        public Vector3 InverseTransformVector(Vector3 vector)
-        {
-            return InverseTransformPoint(vector) - InverseTransformPoint(Vector3.zero);
         }
 
         private static Vector3 Divide(Vector3 _v, Vector3 _s)
@@ -331,26 +240,6 @@ namespace UnityEngine
         #endregion
 
         #region Moving
-
-        public void Translate(Vector3 translation)
-        {
-            Translate(translation, Space.Self);
-        }
-
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position = relativeTo == Space.World ? position + translation : position + TransformDirection(translation);
-        }
-
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self)
-        {
-            Translate(new Vector3(x, y, z), relativeTo);
-        }
-
-        public void Translate(Vector3 translation, Transform relativeTo)
-        {
-            position = relativeTo == null ? position + translation : position + relativeTo.TransformDirection(translation);
-        }
 
         public void Rotate(Vector3 eulers)
         {
@@ -367,53 +256,6 @@ namespace UnityEngine
             else
             {
                 rotation = turn * rotation;
-            }
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self)
-        {
-            Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
-        }
-
-        public void Rotate(Vector3 axis, float angle)
-        {
-            Rotate(axis, angle, Space.Self);
-        }
-
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
-        {
-            Vector3 worldAxis = relativeTo == Space.Self ? TransformDirection(axis) : axis;
-            rotation = Quaternion.AngleAxis(angle, worldAxis) * rotation;
-        }
-
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion turn = Quaternion.AngleAxis(angle, axis);
-            position = point + turn * (position - point);
-            rotation = turn * rotation;
-        }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position, Vector3.up);
-        }
-
-        public void LookAt(Transform target, Vector3 worldUp)
-        {
-            LookAt(target.position, worldUp);
-        }
-
-        public void LookAt(Vector3 worldPosition)
-        {
-            LookAt(worldPosition, Vector3.up);
-        }
-
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            Vector3 direction = worldPosition - position;
-            if (direction.sqrMagnitude > 1e-12f)
-            {
-                rotation = Quaternion.LookRotation(direction, worldUp);
             }
         }
 

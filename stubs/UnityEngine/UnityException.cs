@@ -8,6 +8,5 @@ namespace UnityEngine
     {
         public UnityException() : base("A Unity Runtime error occurred!") { }
         public UnityException(string _message) : base(_message) { }
-        public UnityException(string _message, Exception _innerException) : base(_message, _innerException) { }
     }
 }

@@ -12,7 +12,6 @@ namespace UnityEngine
         public float z;
 
         public Vector3(float _x, float _y, float _z) { x = _x; y = _y; z = _z; }
-        public Vector3(float _x, float _y) { x = _x; y = _y; z = 0f; }
 
         public float this[int _i]
         {
@@ -23,27 +22,18 @@ namespace UnityEngine
         public static Vector3 zero => new Vector3(0f, 0f, 0f);
         public static Vector3 one => new Vector3(1f, 1f, 1f);
         public static Vector3 up => new Vector3(0f, 1f, 0f);
-        public static Vector3 down => new Vector3(0f, -1f, 0f);
-        public static Vector3 left => new Vector3(-1f, 0f, 0f);
         public static Vector3 right => new Vector3(1f, 0f, 0f);
         public static Vector3 forward => new Vector3(0f, 0f, 1f);
-        public static Vector3 back => new Vector3(0f, 0f, -1f);
-        public static Vector3 positiveInfinity => new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity);
-        public static Vector3 negativeInfinity => new Vector3(float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity);
 
         public float sqrMagnitude => x * x + y * y + z * z;
         public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
         public Vector3 normalized => Normalize(this);
 
-        public void Set(float _x, float _y, float _z) { x = _x; y = _y; z = _z; }
-        public void Normalize() { this = Normalize(this); }
         public static Vector3 Normalize(Vector3 _v)
         {
             float m = _v.magnitude;
             return m > 1e-5f ? _v / m : zero;
         }
-        public static float Magnitude(Vector3 _v) { return _v.magnitude; }
-        public static float SqrMagnitude(Vector3 _v) { return _v.sqrMagnitude; }
 
         public static Vector3 Lerp(Vector3 _a, Vector3 _b, float _t) { return LerpUnclamped(_a, _b, Mathf.Clamp01(_t)); }
         public static Vector3 LerpUnclamped(Vector3 _a, Vector3 _b, float _t)
@@ -68,26 +58,6 @@ namespace UnityEngine
         {
             return new Vector3(_a.y * _b.z - _a.z * _b.y, _a.z * _b.x - _a.x * _b.z, _a.x * _b.y - _a.y * _b.x);
         }
-        public static float Angle(Vector3 _from, Vector3 _to)
-        {
-            float d = (float)Math.Sqrt(_from.sqrMagnitude * _to.sqrMagnitude);
-            if (d < 1e-15f) return 0f;
-            return (float)Math.Acos(Mathf.Clamp(Dot(_from, _to) / d, -1f, 1f)) * Mathf.Rad2Deg;
-        }
-        public static float SignedAngle(Vector3 _from, Vector3 _to, Vector3 _axis)
-        {
-            float s = Dot(_axis, Cross(_from, _to));
-            return Angle(_from, _to) * (s < 0f ? -1f : 1f);
-        }
-        public static Vector3 Project(Vector3 _v, Vector3 _onNormal)
-        {
-            float sq = _onNormal.sqrMagnitude;
-            return sq < Mathf.Epsilon ? zero : _onNormal * (Dot(_v, _onNormal) / sq);
-        }
-        public static Vector3 ProjectOnPlane(Vector3 _v, Vector3 _planeNormal) { return _v - Project(_v, _planeNormal); }
-        public static Vector3 Reflect(Vector3 _dir, Vector3 _normal) { return _dir - 2f * Dot(_dir, _normal) * _normal; }
-        public static Vector3 Min(Vector3 _a, Vector3 _b) { return new Vector3(Math.Min(_a.x, _b.x), Math.Min(_a.y, _b.y), Math.Min(_a.z, _b.z)); }
-        public static Vector3 Max(Vector3 _a, Vector3 _b) { return new Vector3(Math.Max(_a.x, _b.x), Math.Max(_a.y, _b.y), Math.Max(_a.z, _b.z)); }
 
         /// <summary>Turns the direction of _current towards _target by at most _maxRadiansDelta and moves its length by at most _maxMagnitudeDelta.</summary>
         public static Vector3 RotateTowards(Vector3 _current, Vector3 _target, float _maxRadiansDelta, float _maxMagnitudeDelta)
@@ -105,15 +75,6 @@ namespace UnityEngine
             }
             float step = Math.Min(angle, _maxRadiansDelta);
             return Quaternion.AngleAxis(step * Mathf.Rad2Deg, axis.normalized) * dc * len;
-        }
-
-        public static Vector3 Slerp(Vector3 _a, Vector3 _b, float _t)
-        {
-            _t = Mathf.Clamp01(_t);
-            float la = _a.magnitude, lb = _b.magnitude;
-            float angle = Angle(_a, _b) * Mathf.Deg2Rad;
-            Vector3 dir = RotateTowards(_a, _b, angle * _t, 0f).normalized;
-            return dir * Mathf.Lerp(la, lb, _t);
         }
 
         public static Vector3 SmoothDamp(Vector3 _current, Vector3 _target, ref Vector3 _velocity, float _smoothTime, float _maxSpeed = float.PositiveInfinity)

@@ -17,7 +17,6 @@ namespace UnityEngine
         private bool disposed;
 
         public WWW(string _url) : this(_url, null, null) { }
-        public WWW(string _url, byte[] _postData) : this(_url, _postData, null) { }
         public WWW(string _url, byte[] _postData, Dictionary<string, string> _headers)
         {
             m_Url = _url;
@@ -50,10 +49,6 @@ namespace UnityEngine
 
         public override bool keepWaiting => !disposed && !isDone;
 
-        public float progress => isDone ? 1f : 0f;
-        public float uploadProgress => isDone ? 1f : 0f;
-        public int bytesDownloaded => isDone ? reply.body.Length : 0;
-
         /// <summary>null on success; the transport error, or "404 Not Found" for an HTTP error status.</summary>
         public string error
         {
@@ -71,17 +66,6 @@ namespace UnityEngine
         }
 
         public byte[] bytes => isDone ? (byte[])reply.body.Clone() : new byte[0];
-
-        public string text
-        {
-            get
-            {
-                if (!isDone) return "";
-                byte[] b = reply.body;
-                int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
-                return Encoding.UTF8.GetString(b, skip, b.Length - skip);
-            }
-        }
 
         public Dictionary<string, string> responseHeaders
         {
@@ -112,9 +96,6 @@ namespace UnityEngine
         {
             _texture.LoadImage(isDone ? reply.body : null);
         }
-
-        public static string EscapeURL(string _s) { return UnityWebRequest.EscapeURL(_s); }
-        public static string UnEscapeURL(string _s) { return UnityWebRequest.UnEscapeURL(_s); }
 
         public void Dispose()
         {

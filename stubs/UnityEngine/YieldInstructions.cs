@@ -70,105 +70,14 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Waits for the given seconds of unscaled (real) time.</summary>
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private double waitUntil = -1;
-
-        public float waitTime { get; set; }
-
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = time;
-        }
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (waitUntil < 0)
-                {
-                    waitUntil = Time.s_Realtime + waitTime;
-                }
-                if (Time.s_Realtime + 1e-9 < waitUntil)
-                {
-                    return true;
-                }
-                waitUntil = -1;
-                return false;
-            }
-        }
-
-        public override void Reset()
-        {
-            waitUntil = -1;
-        }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting => predicate();
-    }
-
     /// <summary>An operation that finishes later; a coroutine yielding it resumes once isDone is true (polled each
     /// frame after Update). Subclasses (web requests, loads) override isDone/progress or call Complete().</summary>
     public class AsyncOperation : YieldInstruction
     {
         private bool done;
-        private float progressValue;
         private Action<AsyncOperation> completedHandlers;
 
         public virtual bool isDone => done;
-
-        public virtual float progress => done ? 1f : progressValue;
-
-        public int priority { get; set; }
-
-        public bool allowSceneActivation { get; set; } = true;
-
-        /// <summary>Called when the operation completes (at once if it already has).</summary>
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (isDone)
-                {
-                    value?.Invoke(this);
-                }
-                else
-                {
-                    completedHandlers += value;
-                }
-            }
-            remove
-            {
-                completedHandlers -= value;
-            }
-        }
-
-        protected void SetProgress(float _progress)
-        {
-            progressValue = _progress;
-        }
 
         /// <summary>Marks the operation done and raises completed.</summary>
         protected internal void Complete()
