@@ -68,7 +68,6 @@ public class IAPManager : MonoBehaviour
             return;
         }
 
-        instance.ListProducts();
         StandInStore.Purchase(_productId,
             (_product) =>
             {
@@ -117,7 +116,6 @@ public class IAPManager : MonoBehaviour
             return;
         }
 
-        instance.ListProducts();
         int restored = 0;
         StandInStore.Restore(
             (_success) => { Debug.Log("IAP: restore finished, " + restored + " product(s) restored"); },
@@ -135,7 +133,6 @@ public class IAPManager : MonoBehaviour
             return null;
         }
 
-        instance.ListProducts();
         return StandInStore.GetProduct(_productId);
     }
     #endregion
