@@ -73,4 +73,18 @@ public enum LocIDs
     /// The privacy policy's address per language (LocalisedURLOpener).
     /// </summary>
     URL_Privacy,
+    Character_Default,
+    Character_Bat,
+    Character_Witch,
+    Character_Vampire,
+    Character_GhostKing,
+    Character_Pumpkin,
+    Character_PPChallenge,
+    Torch_Default,
+    Torch_Blue,
+    Torch_Green,
+    Torch_Fire,
+    Torch_Uranium,
+    Torch_Gold,
+    Torch_Halloween,
 }

@@ -95,9 +95,7 @@ public class BossTests
         bat.artObj = Object.Instantiate(bat.artObj);
         bat.artObj.gameObject.SetActive(false);
         bat.artObj.name = "BatArt";
-        Game.Do("press UI_Splash.ProceedToGame", "wait 1");
-        GameObject.Find("Btn_Horde").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-        Game.Do("wait 1");
+        Game.Do("press UI_Splash.ProceedToGame", "wait 1", "click Btn_Horde", "wait 1");
 
         Assert.Equal(MinigameType.Horde, MinigameManager.currentMinigame);
         Assert.StartsWith("BatArt", Player.Instance.artParent.name);

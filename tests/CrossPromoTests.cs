@@ -1,6 +1,5 @@
 using StandIn;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -17,11 +16,6 @@ public class CrossPromoTests
         return host;
     }
 
-    private static void Click(string _object)
-    {
-        GameObject.Find(_object).GetComponent<Button>().onClick.Invoke();
-    }
-
     [Fact]
     public void TheShippedBundleLoadsAndItsPromosShowAndOpenTheirTrackingAddress()
     {
@@ -32,20 +26,20 @@ public class CrossPromoTests
             Assert.Contains("panel: IconWindow", screen);
             Assert.True(screen.Contains("Lantern Trail") || screen.Contains("Ghost Garden") || screen.Contains("Moth Night"));
             Log.Clear();
-            Click("IconWindow");
+            Game.Do("click IconWindow");
             Assert.Contains(Log.Lines, l => l.StartsWith("OpenURL: https://track.tenjin.io/v0/click/") && l.Contains("-code?advertising_id=38400000-8cf0-11bd-b23e-10b96e40000d"));
 
             Game.Do("press CrossPromoPopUp.ClosePopup", "press CrossPromoPopUp.ShowPromoPanel");
             Assert.Contains("panel: PanelWindow", Game.Screen());
             Log.Clear();
-            Click("PanelImage");
+            Game.Do("click PanelImage");
             Assert.Contains(Log.Lines, l => l.StartsWith("OpenURL: https://track.tenjin.io/v0/click/"));
 
             Game.Do("press CrossPromoPopUp.ClosePopup", "press CrossPromoPopUp.ShowMultiPromoBanners");
             Assert.Contains("panel: TripleWindow", Game.Screen());
             Assert.Equal(CrossPromoPopUp.PopupTypes.TripleWindow, CrossPromoPopUp.instance.currentPopupType);
             Log.Clear();
-            Click("Banner_3");
+            Game.Do("click Banner_3");
             Assert.Contains(Log.Lines, l => l.StartsWith("OpenURL: https://track.tenjin.io/v0/click/"));
             Game.AssertNoExceptions();
         }

@@ -1,7 +1,5 @@
-using System.Linq;
 using StandIn;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -16,17 +14,10 @@ public class DuelsTests
         Game.Do("press UI_Splash.ProceedToGame", "wait 1", "press PanelManager.EnableScreen Duels", "wait 0.2");
     }
 
-    /// <summary>The welcome screen: the player's name typed into its label, then accepted.</summary>
+    /// <summary>The welcome screen: the player's name typed into its field, then accepted.</summary>
     private static void Welcome(string _name)
     {
-        GameObject.Find("Text_PlayerName").GetComponent<Text>().text = _name;
-        Game.Do("press DuelsManager.WelcomeScreenAccepted", "wait 0.2");
-    }
-
-    private static void Select(string _title)
-    {
-        Object.FindObjectsOfType<TournamentListItem>().First(t => t.GetComponentsInChildren<Text>().Any(x => x.text == _title)).GetComponentInChildren<Button>().onClick.Invoke();
-        Game.Do("wait 0.2");
+        Game.Do("type Text_PlayerName " + _name, "press DuelsManager.WelcomeScreenAccepted", "wait 0.2");
     }
 
     /// <summary>Plays the selected tournament: the run ends when an enemy reaches the player (no torch), then the coins are collected.</summary>
@@ -87,7 +78,8 @@ public class DuelsTests
             Game.StartReturning();
             OpenDuels();
             Welcome("Ana");
-            Select("Night Run");
+            // The second row (the featured Voucher Cup comes first).
+            Game.Do("click selectButton 2", "wait 0.2");
             Assert.Contains("#1: First Prize", Game.Screen());
 
             PlayMatch();

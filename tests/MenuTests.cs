@@ -129,6 +129,9 @@ public class MenuTests
         string screen = Game.Screen();
         Assert.Contains("panel: Popups", screen);
         Assert.Contains("Do you want to quit?", screen);
+        Assert.Contains("text: " + LocManager.instance.Get(LocIDs.Confirm_Ok), screen);
+        Assert.DoesNotContain("text: " + LocManager.instance.Get(LocIDs.Confirm_Yes), screen);
+        Assert.DoesNotContain("panel: HalloweenDecoration", screen);
         Assert.Contains(Log.Lines, l => l.Contains("QuiteGame"));
 
         // A second back while the prompt is up asks nothing more; closing it leaves the menu.
@@ -186,6 +189,7 @@ public class MenuTests
         try
         {
             ToMenu();
+            Assert.Contains("panel: HalloweenDecoration", Game.Screen());
             PlayARound();
             string screen = Game.Screen();
             Assert.Contains("panel: MainMenu", screen);

@@ -99,6 +99,18 @@ public class RunTests
     }
 
     [Fact]
+    public void ATorchTurnedAwayFromAnEnemyLetsItReachThePlayer()
+    {
+        StartRun();
+
+        // The torch on, turned away as the first ghost comes from ahead: the beam misses it.
+        Game.Do("wait 3", "touch 540 1500", "step 2", "drag 790 1500", "wait 3.5");
+
+        Assert.True(GameManager.IsCurrentGameState(GameState.GameOver));
+        Game.AssertNoExceptions();
+    }
+
+    [Fact]
     public void AnEnemyReachingThePlayerEndsTheRoundAndItsCoinsArePaid()
     {
         StartRun();

@@ -44,9 +44,11 @@ public class StoreTests
         Assert.Contains("panel: Store", screen);
         Assert.Contains("普通", screen);
         Assert.Contains("已装备", screen);
+        Assert.Contains("text: Lantern Kid", screen);
 
         Game.Do("press HorizontalScrollSnap.NextItem", "wait 0.5");
         Assert.Contains("稀有", Game.Screen());
+        Assert.Contains("text: Bat", Game.Screen());
         Assert.Contains("装备", Game.Screen());
         Click("Btn_Equip");
         Assert.Equal("character_bat", SaveData.GetCurrentCharacterString());
@@ -58,6 +60,7 @@ public class StoreTests
         Assert.Contains("普通", Game.Screen());
 
         Game.Do("press UI_Store.SwitchStoreState 1", "wait 0.2", "press HorizontalScrollSnap.NextItem", "wait 0.5");
+        Assert.Contains("text: Moonlight", Game.Screen());
         Click("Btn_Equip");
         Assert.Equal("torch_blue", SaveData.GetCurrentTorchString());
         Assert.Equal("character_bat", SaveData.GetCurrentCharacterString());

@@ -4,6 +4,9 @@
 //   press Type.Method [a]  call a public method on the first active, enabled component of that type (a button's
 //                          persistent call; its object becomes the EventSystem's selected object, as a click
 //                          selects its button); the argument is converted to the parameter type
+//   click NAME [N]        a tap on the N-th (default 1st) active object named NAME that has a Button: its
+//                          OnPointerClick (selects it, runs onClick when interactable)
+//   type NAME TEXT         the phone's keyboard: TEXT becomes the text of the active object named NAME holding a Text
 //   touch X Y / drag X Y / release / tap X Y
 //                          finger 0 (and mouse button 0) in screen pixels, origin bottom-left; each runs the
 //                          frame that sees it (tap: the touch frame and the release frame)
@@ -47,6 +50,20 @@ namespace StandIn
                     break;
                 case "press":
                     Press(parts.Length > 1 ? parts[1] : "", parts.Length > 2 ? string.Join(" ", parts.Skip(2)) : null);
+                    break;
+                case "click":
+                    UnityEngine.UI.Button button = Named<UnityEngine.UI.Button>(parts, parts.Length > 2 ? (int)Number(parts, 2) : 1);
+                    if (button != null)
+                    {
+                        Messages.Call(button, typeof(UnityEngine.UI.Button).GetMethod("OnPointerClick"), new UnityEngine.EventSystems.PointerEventData());
+                    }
+                    break;
+                case "type":
+                    UnityEngine.UI.Text field = Named<UnityEngine.UI.Text>(parts, 1);
+                    if (field != null)
+                    {
+                        field.text = string.Join(" ", parts.Skip(2));
+                    }
                     break;
                 case "touch":
                     Input.HostTouch(Number(parts, 1), Number(parts, 2));
@@ -125,6 +142,23 @@ namespace StandIn
                 throw new ArgumentException("unknown key: " + name);
             }
             return key;
+        }
+
+        /// <summary>The _nth active object named _parts[1] that has an enabled T; null (and a refusal printed) when none.</summary>
+        private static T Named<T>(string[] _parts, int _nth) where T : Behaviour
+        {
+            string name = _parts.Length > 1 ? _parts[1] : "";
+            T found = Runtime.SceneOrder()
+                .Where(g => g.m_ActiveInHierarchy && g.name == name)
+                .Select(g => g.GetComponent<T>())
+                .Where(c => c != null && c.enabled)
+                .Skip(_nth - 1)
+                .FirstOrDefault();
+            if (found == null)
+            {
+                Log.Print(_parts[0] + " refused: no active " + name + " with a " + typeof(T).Name);
+            }
+            return found;
         }
 
         #region press
