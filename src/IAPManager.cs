@@ -3,13 +3,11 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 
 /// <summary>
-/// In-app purchases, over the store's billing service (here the billing stand-in,
-/// UnityEngine.Purchasing.StandInStore, which charges nothing and answers "unpaid" unless a test
-/// has said the purchase is paid). Lists the game's products with the store, buys and restores
+/// In-app purchases, over Unity IAP. Lists the game's products with the store, buys and restores
 /// them, and on a paid purchase grants what was bought and hands the product to UAManager's
-/// receipt helpers.
+/// receipt helpers. Prices and the subscription's state are what the store reports.
 /// </summary>
-public class IAPManager : MonoBehaviour
+public class IAPManager : MonoBehaviour, IStoreListener
 {
     public static IAPManager instance;
 
@@ -35,14 +33,20 @@ public class IAPManager : MonoBehaviour
     /// Removes the interstitial ads and the cross-promo panel.
     /// </summary>
     public const string NoAdsProductID = "ghostpop_noads";
-
-    private const string FPPPrice = "$1.99";
-    private const string SubscriptionPrice = "$4.99";
-    private const string NoAdsPrice = "$2.99";
-    private const string StoreItemPrice = "$0.99";
     #endregion
 
-    private bool initialized = false;
+    /// <summary>
+    /// Set once the store has answered (OnInitialized); null until then.
+    /// </summary>
+    private IStoreController storeController;
+    private IExtensionProvider storeExtensions;
+
+    /// <summary>
+    /// The purchase in progress and its callers' callbacks.
+    /// </summary>
+    private string pendingProductId;
+    private Action<string> onPurchaseSuccess;
+    private Action<string> onPurchaseFailure;
 
     void Awake()
     {
@@ -51,14 +55,13 @@ public class IAPManager : MonoBehaviour
             instance = this;
         }
 
-        ListProducts();
-        initialized = true;
+        InitializePurchasing();
     }
 
     #region Static API
     /// <summary>
     /// Buys a product. _onSuccess gets the product id once the purchase is paid and granted;
-    /// _onFailure gets the store's reason otherwise ("unpaid", "product unavailable", ...).
+    /// _onFailure gets the store's reason otherwise ("PaymentDeclined", "ProductUnavailable", ...).
     /// </summary>
     public static void BuyProduct(string _productId, Action<string> _onSuccess, Action<string> _onFailure)
     {
@@ -68,22 +71,15 @@ public class IAPManager : MonoBehaviour
             return;
         }
 
-        StandInStore.Purchase(_productId,
-            (_product) =>
-            {
-                instance.ProcessPurchase(_product, false);
-                _onSuccess?.Invoke(_product.definition.id);
-            },
-            (_reason) =>
-            {
-                Debug.Log("IAP: " + _productId + " not bought: " + _reason);
-                _onFailure?.Invoke(_reason);
-            });
+        instance.pendingProductId = _productId;
+        instance.onPurchaseSuccess = _onSuccess;
+        instance.onPurchaseFailure = _onFailure;
+        instance.storeController.InitiatePurchase(_productId);
     }
 
     /// <summary>
     /// The product's price as the store shows it (e.g. "$0.99"); empty for a product the store
-    /// does not list.
+    /// does not list, or before the store has answered.
     /// </summary>
     public static string GetCostText(string _productId)
     {
@@ -96,12 +92,13 @@ public class IAPManager : MonoBehaviour
     /// </summary>
     public static int GetProductQuantity(string _productId)
     {
-        return GetProduct(_productId) != null ? 1 : 0;
+        Product product = GetProduct(_productId);
+        return product != null && product.availableToPurchase ? 1 : 0;
     }
 
     public static bool IsInitialized()
     {
-        return instance != null && instance.initialized;
+        return instance != null && instance.storeController != null;
     }
 
     /// <summary>
@@ -116,14 +113,8 @@ public class IAPManager : MonoBehaviour
             return;
         }
 
-        int restored = 0;
-        StandInStore.Restore(
-            (_success) => { Debug.Log("IAP: restore finished, " + restored + " product(s) restored"); },
-            (_product) =>
-            {
-                restored++;
-                instance.ProcessPurchase(_product, true);
-            });
+        instance.storeExtensions.GetExtension<IGooglePlayStoreExtensions>().RestoreTransactions(
+            (_success) => { Debug.Log("IAP: restore finished: " + _success); });
     }
 
     private static Product GetProduct(string _productId)
@@ -133,28 +124,32 @@ public class IAPManager : MonoBehaviour
             return null;
         }
 
-        return StandInStore.GetProduct(_productId);
+        return instance.storeController.products.WithID(_productId);
     }
     #endregion
 
     /// <summary>
-    /// True while the store reports the subscription as bought and not cancelled.
+    /// True while the store holds a receipt for the subscription (bought and not lapsed); false
+    /// before the store has answered.
     /// </summary>
     public bool IsSubscriptionActive(string _productId)
     {
-        return StandInStore.IsSubscribed(_productId);
+        Product product = GetProduct(_productId);
+        return product != null && product.hasReceipt;
     }
 
     #region Catalogue
     /// <summary>
-    /// Lists with the store every product the game sells that it does not list yet: the offer,
-    /// the subscription, no-ads, and each character and torch bought by IAP.
+    /// Lists every product the game sells with Unity IAP and starts its initialisation, which
+    /// answers in OnInitialized or OnInitializeFailed: the offer, the subscription, no-ads, and
+    /// each character and torch bought by IAP.
     /// </summary>
-    private void ListProducts()
+    private void InitializePurchasing()
     {
-        ListProduct(FPPProductID, ProductType.NonConsumable, FPPPrice);
-        ListProduct(SubscriptionProductID, ProductType.Subscription, SubscriptionPrice);
-        ListProduct(NoAdsProductID, ProductType.NonConsumable, NoAdsPrice);
+        ConfigurationBuilder builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
+        builder.AddProduct(FPPProductID, ProductType.NonConsumable);
+        builder.AddProduct(SubscriptionProductID, ProductType.Subscription);
+        builder.AddProduct(NoAdsProductID, ProductType.NonConsumable);
 
         if (DataManager.characterData != null)
         {
@@ -162,7 +157,7 @@ public class IAPManager : MonoBehaviour
             {
                 if (item.Value.purchaseType == PurchaseType.IAP)
                 {
-                    ListProduct(ProductPrefix + item.Value.store_id, ProductType.NonConsumable, StoreItemPrice);
+                    builder.AddProduct(ProductPrefix + item.Value.store_id, ProductType.NonConsumable);
                 }
             }
         }
@@ -173,18 +168,58 @@ public class IAPManager : MonoBehaviour
             {
                 if (item.Value.purchaseType == PurchaseType.IAP)
                 {
-                    ListProduct(ProductPrefix + item.Value.store_id, ProductType.NonConsumable, StoreItemPrice);
+                    builder.AddProduct(ProductPrefix + item.Value.store_id, ProductType.NonConsumable);
                 }
             }
         }
+
+        UnityPurchasing.Initialize(this, builder);
+    }
+    #endregion
+
+    #region IStoreListener
+    public void OnInitialized(IStoreController _controller, IExtensionProvider _extensions)
+    {
+        storeController = _controller;
+        storeExtensions = _extensions;
     }
 
-    private void ListProduct(string _productId, ProductType _type, string _price)
+    public void OnInitializeFailed(InitializationFailureReason _error)
     {
-        if (StandInStore.GetProduct(_productId) == null)
+        Debug.Log("IAP: store not initialized: " + _error);
+    }
+
+    /// <summary>
+    /// A paid purchase, or a product the store hands back (a restore): grants it; the purchase in
+    /// progress then reports success.
+    /// </summary>
+    public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs _args)
+    {
+        Product product = _args.purchasedProduct;
+        bool restored = product.definition.id != pendingProductId;
+        GrantPurchase(product, restored);
+        if (!restored)
         {
-            StandInStore.AddProduct(_productId, _type, _price);
+            EndPurchase(onPurchaseSuccess)?.Invoke(product.definition.id);
         }
+        return PurchaseProcessingResult.Complete;
+    }
+
+    public void OnPurchaseFailed(Product _product, PurchaseFailureReason _reason)
+    {
+        Debug.Log("IAP: " + pendingProductId + " not bought: " + _reason);
+        EndPurchase(onPurchaseFailure)?.Invoke(_reason.ToString());
+    }
+
+    /// <summary>
+    /// Clears the purchase in progress and returns _callback, its caller's callback to call.
+    /// </summary>
+    private Action<string> EndPurchase(Action<string> _callback)
+    {
+        pendingProductId = null;
+        onPurchaseSuccess = null;
+        onPurchaseFailure = null;
+        return _callback;
     }
     #endregion
 
@@ -194,7 +229,7 @@ public class IAPManager : MonoBehaviour
     /// restore. The first-purchase package grants its purchase record ("FppPurchased", which ends
     /// the offer): the game names nothing else in it.
     /// </summary>
-    private void ProcessPurchase(Product _product, bool _restored)
+    private void GrantPurchase(Product _product, bool _restored)
     {
         string productId = _product.definition.id;
         Debug.Log("IAP: " + (_restored ? "restored " : "bought ") + productId);

@@ -85,7 +85,7 @@ public class MenuTests
 
         Game.Do("press UI_Settings.RestorePurchases", "wait 0.5");
 
-        Assert.Contains(Log.Lines, l => l.Contains("IAP: restore finished, 0 product(s) restored"));
+        Assert.Contains(Log.Lines, l => l.Contains("IAP: restore finished: True"));
         Assert.False(SaveData.GetNoAds());
         Game.AssertNoExceptions();
     }

@@ -110,6 +110,8 @@ public class StoreTests
         OpenStore();
         Game.Do("press HorizontalScrollSnap.NextItem", "press HorizontalScrollSnap.NextItem", "press HorizontalScrollSnap.NextItem", "wait 0.5",
             "press UI_Store.PurchaseIAP", "wait 0.5");
+        // The price the store lists for the item (the game keeps the label hidden).
+        Assert.Equal("$0.99", Field<Text>(UIManager.UI_Store, "iapCostText").text);
         Assert.Contains(LocManager.instance.Get(LocIDs.Purcahse_Failed), Game.Screen());
         Assert.False(PanelManager.Instance.IsScreenEnabled(PanelID.Loading));
         Assert.Equal(CharacterLockState.Locked, SaveData.IsCharacterUnlocked("character_vampire"));
@@ -213,6 +215,17 @@ public class StoreTests
         Log.Clear();
         FirstPurchasePackage.instance.OpenFPP();
         Assert.DoesNotContain(Log.Lines, l => l.Contains("UI_FPP"));
+        Game.AssertNoExceptions();
+    }
+
+    [Fact]
+    public void SubscriptionLapsedSinceLastLaunchShowsEndedOnFirstStoreVisit()
+    {
+        // The store answers a frame after the scene starts, so the saved state is read first.
+        OpenStore(() => SaveData.SetSubscription(1));
+        Assert.Contains("Sub Active: True", Log.Lines);
+        Assert.Contains(LocManager.instance.Get(LocIDs.Sub_Cancelled_Title), Game.Screen());
+        Assert.False(SaveData.IsSubscriptionActive());
         Game.AssertNoExceptions();
     }
 

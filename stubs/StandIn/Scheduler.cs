@@ -1,6 +1,7 @@
 // Stand-in for Unity's engine (host side), written for this project: runs coroutines (yield null,
 // WaitForSeconds in scaled time, WaitForEndOfFrame, WaitForFixedUpdate, nested coroutines, custom yield
-// instructions, async operations) and Invoke/InvokeRepeating, at the points of the frame where Unity does.
+// instructions, async operations), Invoke/InvokeRepeating and plug-ins' next-frame callbacks, at the points of the frame
+// where Unity does.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -33,6 +34,7 @@ namespace StandIn
     {
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
+        private static readonly List<(int frame, Action action)> later = new List<(int, Action)>();
         private static bool inEndOfFrame;
         internal static long FixedSteps;
 
@@ -44,6 +46,7 @@ namespace StandIn
             }
             coroutines.Clear();
             invokes.Clear();
+            later.Clear();
             FixedSteps = 0;
             inEndOfFrame = false;
         }
@@ -193,9 +196,28 @@ namespace StandIn
             return true;
         }
 
-        /// <summary>After Update: coroutines waiting for the next frame, for seconds, or for a condition.</summary>
+        /// <summary>A plug-in's callback that the engine delivers in a later frame, after Update (e.g. the store's answer).</summary>
+        internal static void NextFrame(Action _action)
+        {
+            later.Add((Time.s_FrameCount, _action));
+        }
+
+        /// <summary>After Update: callbacks due (NextFrame), coroutines waiting for the next frame, for seconds, or for a condition.</summary>
         internal static void UpdatePass()
         {
+            var due = later.Where(l => Time.s_FrameCount > l.frame).ToArray();
+            later.RemoveAll(l => Time.s_FrameCount > l.frame);
+            foreach (var l in due)
+            {
+                try
+                {
+                    l.action();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
             foreach (Coroutine co in coroutines.ToArray())
             {
                 if (!Alive(co))

@@ -1,57 +1,69 @@
-// Stand-in for Unity IAP's product types (Product, ProductDefinition, ProductType, ProductMetadata) (third-party),
-// written for this project. Products come from the billing stand-in, StandInStore.
+// Stand-in for Unity IAP's product types (Product, ProductDefinition, ProductType, ProductMetadata, ProductCollection)
+// (third-party), written for this project. Products come from the billing stand-in, StandInStore.
+using System.Collections.Generic;
+using System.Linq;
+
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { NonConsumable, Subscription }
 
     public class ProductDefinition
     {
-        public ProductDefinition(string _id, string _storeSpecificId, ProductType _type)
+        internal ProductDefinition(string _id, ProductType _type)
         {
             id = _id;
-            storeSpecificId = _storeSpecificId ?? _id;
             type = _type;
         }
 
-        public ProductDefinition(string _id, ProductType _type) : this(_id, _id, _type) { }
-
         public string id { get; }
-        public string storeSpecificId { get; }
         public ProductType type { get; }
     }
 
     public class ProductMetadata
     {
-        public ProductMetadata(string _priceString, string _title, string _description, string _currencyCode, decimal _localizedPrice)
+        internal ProductMetadata(string _priceString, string _currencyCode)
         {
             localizedPriceString = _priceString;
-            localizedTitle = _title;
-            localizedDescription = _description;
             isoCurrencyCode = _currencyCode;
-            localizedPrice = _localizedPrice;
         }
 
         public string localizedPriceString { get; }
-        public string localizedTitle { get; }
-        public string localizedDescription { get; }
         public string isoCurrencyCode { get; }
-        public decimal localizedPrice { get; }
     }
 
     public class Product
     {
-        public Product(ProductDefinition _definition, ProductMetadata _metadata)
+        internal Product(ProductDefinition _definition, ProductMetadata _metadata, bool _available)
         {
             definition = _definition;
             metadata = _metadata;
-            availableToPurchase = true;
+            availableToPurchase = _available;
         }
 
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; }
-        public bool availableToPurchase { get; internal set; }
-        /// <summary>The store's receipt of the last purchase (Unity IAP's JSON wrapper), null before any.</summary>
+        /// <summary>False for a product the store does not list.</summary>
+        public bool availableToPurchase { get; }
+        /// <summary>The store's receipt (Unity IAP's JSON wrapper) while the product is owned, else null.</summary>
         public string receipt { get; internal set; }
+        public bool hasReceipt => !string.IsNullOrEmpty(receipt);
         public string transactionID { get; internal set; }
+    }
+
+    /// <summary>The products the game listed with its ConfigurationBuilder, as the store answered for them.</summary>
+    public class ProductCollection
+    {
+        internal readonly List<Product> all;
+
+        internal ProductCollection(List<Product> _all)
+        {
+            all = _all;
+        }
+
+        /// <summary>The product with that id, or null.</summary>
+        public Product WithID(string _id)
+        {
+            return all.FirstOrDefault(p => p.definition.id == _id);
+        }
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for the app store's billing service (Google Play billing behind Unity IAP) (third-party), written for
 // this project. THIS IS THE BILLING STAND-IN: nothing is ever charged and no store is contacted.
-// A purchase FAILS with "unpaid" unless a test's own call has said it is paid: PayNextPurchase() (one purchase)
-// or SetPaying(true) (every purchase until SetPaying(false)). Nothing else sets them; by default all are unpaid.
+// The store lists its own products and prices (listing, below); UnityPurchasing.Initialize is answered a frame later.
+// A purchase FAILS with PaymentDeclined ("unpaid") unless a test's own call has said it is paid: PayNextPurchase()
+// (one purchase). Nothing else sets it; by default every purchase is unpaid.
 // A paid purchase gets a Google-format receipt: {"Store":"GooglePlay","TransactionID":..,"Payload":"{\"json\":..,\"signature\":..}"}.
 using System;
 using System.Collections.Generic;
@@ -14,33 +15,19 @@ namespace UnityEngine.Purchasing
 {
     public static class StandInStore
     {
-        public const string Unpaid = "unpaid";
-        public const string Unavailable = "product unavailable";
-        public const string AlreadyOwned = "already owned";
+        // The products the store sells, with their prices, as set up in the store's console.
+        private static readonly Dictionary<string, string> listing = new Dictionary<string, string>
+        {
+            { "ghostpop_fpp", "$1.99" },
+            { "ghostpop_subscription", "$4.99" },
+            { "ghostpop_noads", "$2.99" },
+            { "ghostpop_character_vampire", "$0.99" },
+            { "ghostpop_torch_uranium", "$0.99" },
+        };
 
-        private static readonly Dictionary<string, Product> products = new Dictionary<string, Product>();
-        // Non-consumables and subscriptions bought (and not cancelled) in this session.
-        private static readonly HashSet<string> owned = new HashSet<string>();
+        private static Controller controller;
         private static int paidAhead;
-        private static bool paying;
         private static int orders;
-
-        #region Catalogue
-        /// <summary>Lists a product in the store, e.g. AddProduct("coins_small", ProductType.Consumable, "$0.99").</summary>
-        public static Product AddProduct(string _id, ProductType _type, string _price, string _currency = "USD", string _title = null)
-        {
-            var product = new Product(new ProductDefinition(_id, _type), new ProductMetadata(_price, _title ?? _id, "", _currency, ParsePrice(_price)));
-            products[_id] = product;
-            return product;
-        }
-
-        /// <summary>The listed product with that id, or null.</summary>
-        public static Product GetProduct(string _id)
-        {
-            Product product;
-            return _id != null && products.TryGetValue(_id, out product) ? product : null;
-        }
-        #endregion
 
         #region Test-only switches
         /// <summary>Test-only: the next purchase is paid.</summary>
@@ -49,64 +36,96 @@ namespace UnityEngine.Purchasing
             paidAhead++;
         }
 
-        /// <summary>Test-only: the user cancels the subscription in the store; IsSubscribed turns false.</summary>
+        /// <summary>Test-only: the user cancels the subscription in the store; the product loses its receipt.</summary>
         public static void CancelSubscription(string _id)
         {
-            owned.Remove(_id);
+            Product product = controller?.products.WithID(_id);
+            if (product != null) product.receipt = null;
         }
 
-        /// <summary>Empties the catalogue and ownership, and clears the paying switches.</summary>
+        /// <summary>Forgets the game's products and the paying switch.</summary>
         public static void Reset()
         {
-            products.Clear();
-            owned.Clear();
+            controller = null;
             paidAhead = 0;
-            paying = false;
             orders = 0;
         }
         #endregion
 
         #region Store calls
         /// <summary>
-        /// Buys a product. Calls _onPaid with the product (receipt and transactionID set) when paid, else _onFailed with
-        /// "unpaid", "product unavailable" (not listed) or "already owned" (a non-consumable or subscription owned).
+        /// Answers for each product the game lists (unlisted ones are unavailable, with no price) and, in a later frame,
+        /// hands the listener the controller, or NoProductsAvailable when the store sells none of them.
         /// </summary>
-        public static void Purchase(string _id, Action<Product> _onPaid, Action<string> _onFailed)
+        internal static void Initialize(IStoreListener _listener, List<ProductDefinition> _definitions)
         {
-            Product product = GetProduct(_id);
-            string failure = null;
-            if (product == null || !product.availableToPurchase) failure = Unavailable;
-            else if (owned.Contains(_id)) failure = AlreadyOwned;
-            else if (paidAhead == 0 && !paying) failure = Unpaid;
-            if (failure != null)
+            var products = _definitions.Select(d => listing.TryGetValue(d.id, out string price)
+                ? new Product(d, new ProductMetadata(price, "USD"), true)
+                : new Product(d, new ProductMetadata("", ""), false)).ToList();
+            StandIn.Scheduler.NextFrame(() =>
             {
-                Debug.Log("Store: purchase " + _id + " failed: " + failure);
-                _onFailed?.Invoke(failure);
-                return;
+                int available = products.Count(p => p.availableToPurchase);
+                Debug.Log("Store: initialised, " + available + " of " + products.Count + " product(s) available");
+                if (available == 0)
+                {
+                    _listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
+                    return;
+                }
+                controller = new Controller(_listener, new ProductCollection(products));
+                _listener.OnInitialized(controller, controller);
+            });
+        }
+
+        private sealed class Controller : IStoreController, IExtensionProvider, IGooglePlayStoreExtensions
+        {
+            private readonly IStoreListener listener;
+
+            public Controller(IStoreListener _listener, ProductCollection _products)
+            {
+                listener = _listener;
+                products = _products;
             }
 
-            if (paidAhead > 0) paidAhead--;
-            orders++;
-            product.transactionID = "GPA.3300-0000-0000-" + orders.ToString("00000", CultureInfo.InvariantCulture);
-            product.receipt = Receipt(product);
-            if (product.definition.type != ProductType.Consumable) owned.Add(_id);
-            Debug.Log("Store: purchase " + _id + " paid " + product.metadata.localizedPriceString);
-            _onPaid?.Invoke(product);
-        }
+            public ProductCollection products { get; }
 
-        /// <summary>Hands back each owned non-consumable and subscription to _onRestored, then _onDone(true).</summary>
-        public static void Restore(Action<bool> _onDone, Action<Product> _onRestored = null)
-        {
-            Product[] restored = owned.Select(GetProduct).Where(p => p != null).ToArray();
-            Debug.Log("Store: restore, " + restored.Length + " product(s)");
-            foreach (Product product in restored) _onRestored?.Invoke(product);
-            _onDone?.Invoke(true);
-        }
+            public T GetExtension<T>() where T : IStoreExtension
+            {
+                return (T)(IStoreExtension)this;
+            }
 
-        public static bool IsSubscribed(string _id)
-        {
-            Product product = GetProduct(_id);
-            return product != null && product.definition.type == ProductType.Subscription && owned.Contains(_id);
+            /// <summary>
+            /// Fails with ProductUnavailable (not listed), DuplicateTransaction (owned: it has a receipt) or
+            /// PaymentDeclined (unpaid); a paid purchase gets its receipt and goes to ProcessPurchase.
+            /// </summary>
+            public void InitiatePurchase(string _productId)
+            {
+                Product product = products.WithID(_productId);
+                PurchaseFailureReason? failure = null;
+                if (product == null || !product.availableToPurchase) failure = PurchaseFailureReason.ProductUnavailable;
+                else if (product.hasReceipt) failure = PurchaseFailureReason.DuplicateTransaction;
+                else if (paidAhead == 0) failure = PurchaseFailureReason.PaymentDeclined;
+                if (failure != null)
+                {
+                    Debug.Log("Store: purchase " + _productId + " failed: " + failure);
+                    listener.OnPurchaseFailed(product, failure.Value);
+                    return;
+                }
+
+                paidAhead--;
+                orders++;
+                product.transactionID = "GPA.3300-0000-0000-" + orders.ToString("00000", CultureInfo.InvariantCulture);
+                product.receipt = Receipt(product);
+                Debug.Log("Store: purchase " + _productId + " paid " + product.metadata.localizedPriceString);
+                listener.ProcessPurchase(new PurchaseEventArgs(product));
+            }
+
+            public void RestoreTransactions(Action<bool> _callback)
+            {
+                Product[] owned = products.all.Where(p => p.hasReceipt).ToArray();
+                Debug.Log("Store: restore, " + owned.Length + " product(s)");
+                foreach (Product product in owned) listener.ProcessPurchase(new PurchaseEventArgs(product));
+                _callback?.Invoke(true);
+            }
         }
         #endregion
 
@@ -117,7 +136,7 @@ namespace UnityEngine.Purchasing
             {
                 { "orderId", _product.transactionID },
                 { "packageName", Application.identifier },
-                { "productId", _product.definition.storeSpecificId },
+                { "productId", _product.definition.id },
                 { "purchaseTime", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() },
                 { "purchaseState", 0 },
                 { "purchaseToken", "standin." + _product.transactionID },
@@ -133,15 +152,6 @@ namespace UnityEngine.Purchasing
                 { "TransactionID", _product.transactionID },
                 { "Payload", payload },
             });
-        }
-
-        /// <summary>"$4.99" -> 4.99, "4,99 €" -> 4.99; 0 when no number.</summary>
-        private static decimal ParsePrice(string _price)
-        {
-            string digits = new string((_price ?? "").Where(c => char.IsDigit(c) || c == '.' || c == ',').ToArray());
-            digits = digits.Contains('.') ? digits.Replace(",", "") : digits.Replace(',', '.');
-            decimal value;
-            return decimal.TryParse(digits, NumberStyles.Number, CultureInfo.InvariantCulture, out value) ? value : 0m;
         }
         #endregion
     }
