@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using StandIn;
 using UnityEngine;
@@ -33,6 +34,13 @@ public class DuelsTests
     private static void PlayMatch()
     {
         Game.Do("press TournamentDetails.PlayTournament", "wait 60", "press UI_EOR.CollectCoins 0", "wait 2");
+    }
+
+    /// <summary>The tournament screen's part of the screen's print.</summary>
+    private static string DuelsPanel(string _screen)
+    {
+        string panel = _screen.Substring(_screen.IndexOf("panel: Duels") + 1);
+        return panel.Substring(0, panel.IndexOf("panel: "));
     }
 
     [Fact]
@@ -136,6 +144,62 @@ public class DuelsTests
             Log.Clear();
             Game.Do("press RecentTournamentPopup.ClaimOrClose", "wait 0.2");
             Assert.Contains(Log.Lines, l => l.StartsWith("OpenURL: https://prizes.example.com/claim?prize="));
+
+            // Claimed once, it is not offered again.
+            Game.Do("press DuelsManager.CloseDuels", "wait 121", "press PanelManager.EnableScreen Duels", "wait 0.2");
+            Assert.DoesNotContain("Gift Voucher", Game.Screen());
+            Assert.DoesNotContain("matchId", PlayerPrefs.GetString("MatchesAndTournamentsRecentlyPlayed"));
+            Game.AssertNoExceptions();
+        }
+    }
+
+    [Fact]
+    public void ARunEnteredWithNoAttemptLeftIsNotScored()
+    {
+        using (TournamentServer server = TournamentServer.Start().MapForGame())
+        {
+            Game.StartReturning();
+            OpenDuels();
+            Welcome("Ana");
+            Game.Do("press TournamentListItem.SelectTournament", "wait 0.2");
+            PlayMatch();
+            for (int i = 0; i < 2; i++)
+            {
+                Game.Do("press DuelsManager.CloseLeaderboardsScreen", "wait 0.2");
+                PlayMatch();
+            }
+            string board = Game.Screen();
+
+            // The Voucher Cup's 4th attempt: entering is refused, and the longer run (god mode) does not reach the leaderboard.
+            Game.Do("press DuelsManager.CloseLeaderboardsScreen", "wait 0.2", "press TournamentDetails.PlayTournament", "wait 1", "key G", "wait 60", "key G", "wait 60", "press UI_EOR.CollectCoins 0", "wait 2");
+            Assert.Equal(DuelsPanel(board), DuelsPanel(Game.Screen()));
+            Game.AssertNoExceptions();
+        }
+    }
+
+    [Fact]
+    public void ALaterLaunchOnTheSameSavedDataAndServerStateListsTheTournamentsWithoutTheWelcome()
+    {
+        string state = Path.Combine(Path.GetTempPath(), "duels-tests-" + System.Guid.NewGuid().ToString("N"), "server.json");
+        string saved;
+        using (TournamentServer server = TournamentServer.Start(state).MapForGame())
+        {
+            Game.StartReturning();
+            saved = Settings.PersistentDataPath;
+            OpenDuels();
+            Welcome("Ana");
+            Assert.Contains("Night Run", Game.Screen());
+            Game.Do("quit");
+        }
+
+        using (TournamentServer server = TournamentServer.Start(state).MapForGame())
+        {
+            Game.Start(() => Settings.PersistentDataPath = saved);
+            OpenDuels();
+            string screen = Game.Screen();
+            Assert.DoesNotContain("欢迎参加锦标赛", screen);
+            Assert.DoesNotContain("Network Error", screen);
+            Assert.Contains("Night Run", screen);
             Game.AssertNoExceptions();
         }
     }

@@ -4,8 +4,11 @@
 // the device key), auth (the token, re-encrypted to the server key, opens a session), the live tournament list, enter
 // tournament / match, match details, leaderboard (ranked from the scores sent), submit score and prize claim (the claim
 // address goes back encrypted to the device key). Tournaments come from tournaments.json beside this file (hours
-// relative to the server's start). Prizes are awarded by rank once a tournament has ended. MapForGame points the
-// game's API host here and puts the server's public key and API key in the game's remote settings.
+// relative to the server's first start). Prizes are awarded by rank once a tournament has ended; a claimed prize is
+// fulfilled (its claim address is the prize). A score is taken only for an entered attempt that has none yet. The
+// server keeps its state (keys, tournaments with their times, matches, entries and scores, players, awards and
+// claims; not the sessions) in a state file, written after every call and read back when it starts. MapForGame
+// points the game's API host here and puts the server's public key and API key in the game's remote settings.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,6 +19,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.Json.Serialization;
 using System.Threading;
 
 namespace StandIn
@@ -29,17 +33,27 @@ namespace StandIn
         public const string ApiKeySetting = "DuelsGameApiKey";
 
         private sealed class Player { public string id, token, devicePublicKey, name; }
-        private sealed class Entry { public string playerId, playerName; public int score, lastScore, attempts; public long scoreDate; }
+        private sealed class Entry { public string playerId, playerName; public int score, lastScore, attempts, scored; public long scoreDate; }
         private sealed class Awarded { public string id, playerId, matchId, bundleTitle, status = "UNCLAIMED"; }
-        private sealed class Match { public string id; public Tournament tournament; public List<Entry> entries = new List<Entry>(); }
+        private sealed class Match { public string id; [JsonIgnore] public Tournament tournament; public List<Entry> entries = new List<Entry>(); }
         private sealed class Tournament
         {
-            public JsonObject data;
+            [JsonIgnore] public JsonObject data;
             public string id;
             public long start, end;
             public bool awarded;
             public List<Match> matches = new List<Match>();
         }
+        /// <summary>What the state file holds.</summary>
+        private sealed class State
+        {
+            public string key, apiKey;
+            public int nextId;
+            public Dictionary<string, Player> players;
+            public List<Tournament> tournaments;
+            public Dictionary<string, Awarded> awards;
+        }
+        private static readonly JsonSerializerOptions stateOptions = new JsonSerializerOptions { IncludeFields = true };
 
         private readonly RSA key = RSA.Create(2048);
         private readonly HttpListener listener = new HttpListener();
@@ -48,30 +62,57 @@ namespace StandIn
         private readonly List<Tournament> tournaments = new List<Tournament>();
         private readonly Dictionary<string, Match> matches = new Dictionary<string, Match>();
         private readonly Dictionary<string, Awarded> awards = new Dictionary<string, Awarded>();
+        private readonly string stateFile;
         private int nextId;
 
         public string Address { get; }
         public string GamePublicKey { get; }
         public string ApiKey { get; } = Guid.NewGuid().ToString("N");
 
-        private TournamentServer(string _dataFile)
+        private TournamentServer(string _dataFile, string _stateFile)
         {
-            GamePublicKey = Convert.ToBase64String(key.ExportSubjectPublicKeyInfo());
+            stateFile = _stateFile;
             long now = Now();
             JsonNode root = JsonNode.Parse(File.ReadAllText(_dataFile), null, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip });
-            foreach (JsonObject t in root["tournaments"].AsArray().Cast<JsonObject>())
+            JsonObject[] data = root["tournaments"].AsArray().Cast<JsonObject>().ToArray();
+            if (File.Exists(stateFile))
             {
-                Tournament tournament = new Tournament { data = t, id = (string)t["tournamentId"] };
-                tournament.start = now + (long)((double)t["startHours"] * 3600000d);
-                tournament.end = now + (long)((double)t["endHours"] * 3600000d);
-                // Scores already sent by other players: they sit in the tournament's first match.
-                Match first = NewMatch(tournament);
-                foreach (JsonNode s in t["scores"]?.AsArray() ?? new JsonArray())
+                // A later start: the state of the earlier ones, with the tournaments' times of the first start.
+                State state = JsonSerializer.Deserialize<State>(File.ReadAllText(stateFile), stateOptions);
+                key.ImportPkcs8PrivateKey(Convert.FromBase64String(state.key), out _);
+                ApiKey = state.apiKey;
+                nextId = state.nextId;
+                foreach (KeyValuePair<string, Player> p in state.players) players.Add(p.Key, p.Value);
+                foreach (KeyValuePair<string, Awarded> a in state.awards) awards.Add(a.Key, a.Value);
+                foreach (Tournament tournament in state.tournaments)
                 {
-                    first.entries.Add(new Entry { playerId = "p" + (++nextId), playerName = (string)s["playerName"], score = (int)s["score"], lastScore = (int)s["score"] });
+                    tournament.data = data.First(t => (string)t["tournamentId"] == tournament.id);
+                    foreach (Match match in tournament.matches)
+                    {
+                        match.tournament = tournament;
+                        matches[match.id] = match;
+                    }
+                    tournaments.Add(tournament);
                 }
-                tournaments.Add(tournament);
             }
+            else
+            {
+                foreach (JsonObject t in data)
+                {
+                    Tournament tournament = new Tournament { data = t, id = (string)t["tournamentId"] };
+                    tournament.start = now + (long)((double)t["startHours"] * 3600000d);
+                    tournament.end = now + (long)((double)t["endHours"] * 3600000d);
+                    // Scores already sent by other players: they sit in the tournament's first match.
+                    Match first = NewMatch(tournament);
+                    foreach (JsonNode s in t["scores"]?.AsArray() ?? new JsonArray())
+                    {
+                        first.entries.Add(new Entry { playerId = "p" + (++nextId), playerName = (string)s["playerName"], score = (int)s["score"], lastScore = (int)s["score"] });
+                    }
+                    tournaments.Add(tournament);
+                }
+                Save();
+            }
+            GamePublicKey = Convert.ToBase64String(key.ExportSubjectPublicKeyInfo());
 
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -83,10 +124,14 @@ namespace StandIn
             new Thread(Serve) { IsBackground = true, Name = "TournamentServer" }.Start();
         }
 
-        /// <summary>Starts a server on a free port of 127.0.0.1 with the tournaments of _dataFile (default: tournaments.json beside this assembly).</summary>
-        public static TournamentServer Start(string _dataFile = null)
+        /// <summary>
+        /// Starts a server on a free port of 127.0.0.1 with the state of _stateFile (default: a new file in the temp folder;
+        /// a missing file starts afresh) and the tournaments of _dataFile (default: tournaments.json beside this assembly).
+        /// </summary>
+        public static TournamentServer Start(string _stateFile = null, string _dataFile = null)
         {
-            return new TournamentServer(_dataFile ?? Path.Combine(AppContext.BaseDirectory, "TournamentServer", "tournaments.json"));
+            return new TournamentServer(_dataFile ?? Path.Combine(AppContext.BaseDirectory, "TournamentServer", "tournaments.json"),
+                _stateFile ?? Path.Combine(Path.GetTempPath(), "tournament-server-" + Guid.NewGuid().ToString("N") + ".json"));
         }
 
         /// <summary>The host's part: the game's API host goes to this server, and the game's key settings hold this server's keys.</summary>
@@ -104,6 +149,7 @@ namespace StandIn
             lock (this)
             {
                 tournaments.First(t => t.id == _tournamentId).end = Now() - 1000L;
+                Save();
             }
         }
 
@@ -121,6 +167,13 @@ namespace StandIn
 
         private static long Now() { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
 
+        private void Save()
+        {
+            State state = new State { key = Convert.ToBase64String(key.ExportPkcs8PrivateKey()), apiKey = ApiKey, nextId = nextId, players = players, tournaments = tournaments, awards = awards };
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(stateFile)));
+            File.WriteAllText(stateFile, JsonSerializer.Serialize(state, stateOptions));
+        }
+
         private void Serve()
         {
             while (listener.IsListening)
@@ -133,7 +186,11 @@ namespace StandIn
                 try
                 {
                     string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
-                    lock (this) { code = Answer(context.Request, body.Length > 0 ? JsonNode.Parse(body) : null, out reply); }
+                    lock (this)
+                    {
+                        code = Answer(context.Request, body.Length > 0 ? JsonNode.Parse(body) : null, out reply);
+                        Save();
+                    }
                 }
                 catch (Exception e)
                 {
@@ -205,6 +262,8 @@ namespace StandIn
                 case "PUT matches/{id}/score":
                     Entry entry = matches[path[1]].entries.FirstOrDefault(e => e.playerId == me.id);
                     if (entry == null || now >= matches[path[1]].tournament.end) return Fail("Not in this match or the tournament has ended", out _reply);
+                    if (entry.scored >= entry.attempts) return Fail("No unused attempt", out _reply);
+                    entry.scored++;
                     entry.lastScore = (int)_body["score"];
                     entry.score = Math.Max(entry.score, entry.lastScore);
                     entry.scoreDate = now;
@@ -224,7 +283,7 @@ namespace StandIn
                             failed.Add(id);
                             continue;
                         }
-                        award.status = "CLAIMED";
+                        award.status = "FULFILLED";
                         string address = (string)Bundle(award)["claimUrl"] + "?prize=" + award.id;
                         claimed.Add(new JsonObject { ["matchId"] = award.matchId, ["encryptedPrizeInfo"] = EncryptTo(me.devicePublicKey, address), ["prizeInfotype"] = "URL", ["status"] = award.status });
                     }
