@@ -96,6 +96,9 @@ public class MinigameManager : MonoBehaviour
 
         // The saved upgrade levels are read again, as when a minigame is quit from the pause menu.
         Player.Instance.upgradeSystem = new UpgradeSystem();
+
+        // The distance panel shows the normal game's bar again instead of the minigame's counter.
+        UIManager.UI_Distance.BeginGame(MinigameType.Normal);
     }
     #endregion
 }

@@ -473,7 +473,7 @@ public class Player : MonoBehaviour
     void CheckForCheckpoint()
     {
         float distToNext = (SaveData.GetCurrentMilestoneValue() - GetNodePositon().z);
-        if (distToNext <= 0)
+        if (distToNext <= 0 && !MinigameManager.minigameActive)
         {
             CheckpointManager.Instance.CheckForDifficultyIncrease();
         }

@@ -87,7 +87,7 @@ public class BossTests
     }
 
     [Fact]
-    public void HordePaysByDistanceAndPlaysTheOverrideCharacter()
+    public void HordePaysByDistancePlaysTheOverrideCharacterAndPassesNoCheckpoint()
     {
         Game.StartReturning();
         // The bat gets art of its own (every character shares one body here) so the played one shows.
@@ -103,17 +103,27 @@ public class BossTests
         Assert.StartsWith("BatArt", Player.Instance.artParent.name);
         Assert.Equal("character_default", SaveData.GetCurrentCharacterString());
 
+        // Past the first checkpoint's 200 m (god mode, ten times speed): the normal game's progress stays.
+        Game.Do("key G", "hold F", "wait 8", "unhold F", "key G");
         for (int i = 0; i < 120 && GameManager.currentGameState != GameState.GameOver; i++)
         {
             Game.Do("wait 0.5");
         }
         int distance = GameManager.Instance.DistanceThisRound;
-        Assert.True(distance > 5);
+        Assert.True(distance > 200);
         Game.Do("wait 2");
         Assert.Equal(GameManager.MultiplierBigIntByFloat(distance, GameManager.Instance.currentCurrencyMultiplier), GameManager.Instance.CoinsEarnedThisRound);
+        Assert.Equal(0, SaveData.GetCurrentMilestone());
         string screen = Game.Screen();
         Assert.Contains("panel: EOR", screen);
         Assert.Contains("text: " + distance, screen);
+
+        // Back on the menu the distance panel shows the normal bar, not the horde's counter.
+        Game.Do("press UI_EOR.CollectCoins 0", "wait 2");
+        screen = Game.Screen();
+        Assert.Contains("panel: MainMenu", screen);
+        Assert.Contains("下个阶段！", screen);
+        Assert.DoesNotContain("距离", screen);
         Game.AssertNoExceptions();
     }
 
