@@ -1,9 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Opens the device's game-services leaderboard screen. The social service here is a stand-in:
-/// there is no game-services account on this host, so showing the leaderboards writes
-/// "Leaderboards: shown" to the log instead of opening the device's screen.
+/// Opens the device's game-services leaderboard screen through Unity's Social API.
 /// </summary>
 public class LeaderboardsManager : MonoBehaviour
 {
@@ -19,6 +17,6 @@ public class LeaderboardsManager : MonoBehaviour
 
     public void ShowLeaderboards()
     {
-        Debug.Log("Leaderboards: shown");
+        Social.ShowLeaderboardUI();
     }
 }

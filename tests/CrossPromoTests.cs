@@ -138,7 +138,7 @@ public class CrossPromoTests
         Game.Do("press UI_Splash.ProceedToGame", "wait 1");
         Log.Clear();
         Game.Do("press UI_MainMenu.OpenLeaderboards");
-        Assert.Contains(Log.Lines, l => l.Contains("Leaderboards: shown"));
+        Assert.Contains(Log.Lines, l => l == "Social.ShowLeaderboardUI");
         Assert.Contains(Log.Lines, l => l.Contains("Screen Visited"));
     }
 }
