@@ -1,7 +1,7 @@
 // Stand-in for Easy Movie Texture's MediaPlayerCtrl (third-party video plugin), written for this project: no
 // decoding. Load(path) opens the file ("file://" prefix allowed); when it exists, OnVideoFirstFrameReady is raised
 // on the next frame (the component must be active to get its Update, as with the plugin) and the video plays
-// (m_bAutoPlay). A missing file logs a warning and raises OnVideoError.
+// (m_bAutoPlay). A missing file logs a warning.
 using System.IO;
 using UnityEngine;
 
@@ -10,14 +10,12 @@ public class MediaPlayerCtrl : MonoBehaviour
     public enum MEDIAPLAYER_STATE { NOT_READY, READY, END, PLAYING, PAUSED, STOPPED, ERROR }
 
     public delegate void VideoFirstFrameReady();
-    public delegate void VideoError();
 
     public string m_strFileName = "";
     public bool m_bLoop;
     public bool m_bAutoPlay = true;
 
     [System.NonSerialized] public VideoFirstFrameReady OnVideoFirstFrameReady;
-    [System.NonSerialized] public VideoError OnVideoError;
 
     private MEDIAPLAYER_STATE state = MEDIAPLAYER_STATE.NOT_READY;
     private bool firstFramePending;
@@ -36,7 +34,6 @@ public class MediaPlayerCtrl : MonoBehaviour
             state = MEDIAPLAYER_STATE.ERROR;
             firstFramePending = false;
             Debug.LogWarning("MediaPlayerCtrl: cannot open " + m_strFileName);
-            OnVideoError?.Invoke();
         }
     }
 

@@ -1,6 +1,6 @@
 // Stand-in for the Heyzap ads SDK (HZIncentivizedAd, HZInterstitialAd) (third-party), written for this project:
 // no network. An ad is ready after Fetch() and until it is shown; Show() plays it at once and completes it:
-// the listener gets "show", then (rewarded) "incentivized_result_complete", then "hide".
+// the rewarded ad's listener gets "show", then "incentivized_result_complete", then "hide".
 // Test-only switches: NextResult (the next rewarded ad ends with that state instead, e.g.
 // "incentivized_result_incomplete" = the user skipped it), FailNextFetch() (the next fetch reports "fetch_failed").
 namespace Heyzap
@@ -86,18 +86,13 @@ namespace Heyzap
 
     public static class HZInterstitialAd
     {
-        public delegate void AdDisplayListener(string _state, string _tag);
-
-        private static AdDisplayListener listener;
         private static bool ready;
 
         public static int ShownCount { get; private set; }
 
         public static void Fetch()
         {
-            if (ready) return;
             ready = true;
-            listener?.Invoke("available", HZIncentivizedAd.DefaultTag);
         }
 
         public static bool IsAvailable()
@@ -107,21 +102,14 @@ namespace Heyzap
 
         public static void Show()
         {
-            if (!ready)
-            {
-                listener?.Invoke("failed", HZIncentivizedAd.DefaultTag);
-                return;
-            }
+            if (!ready) return;
             ready = false;
             ShownCount++;
             UnityEngine.Debug.Log("Ad: interstitial shown");
-            listener?.Invoke("show", HZIncentivizedAd.DefaultTag);
-            listener?.Invoke("hide", HZIncentivizedAd.DefaultTag);
         }
 
         public static void Reset()
         {
-            listener = null;
             ready = false;
             ShownCount = 0;
         }
