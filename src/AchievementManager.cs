@@ -420,7 +420,7 @@ public class Achievement
             string locAchievement = LocManager.instance.Get(localisationID);
 
             //replace the # with the required amount
-           return locAchievement.Replace("#", requiredAmount.ToString("n2"));
+           return locAchievement.Replace("#", requiredAmount.ToString("n0"));
         }
     }
 

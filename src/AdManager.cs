@@ -53,10 +53,12 @@ public class AdManager : MonoBehaviour
 				HZIncentivizedAd.Fetch ();
 			}
 			if (state.Equals ("fetch_failed")) {
+				// Only a fetch that fails while this call's ad is still awaited is its failure; the
+				// refetch after an outcome and its retries call back nothing.
+				if (failedToShowAdCallback != null && GameManager.watchingAd)
+					failedToShowAdCallback.Invoke ();
 				GameManager.watchingAd = false;
 				GameManager.lastWatchAdEndTime = Time.time;
-				if (failedToShowAdCallback != null)
-					failedToShowAdCallback.Invoke ();
 				// HZInitialized always returns false here, so a failed fetch always retries after
 				// 60 seconds through the instance, which must exist.
 				if (HZInitialized ())

@@ -278,11 +278,11 @@ public class CrossPromoPopUp : MonoBehaviour
 
     public void RemoveSmallIcon(System.Action onIconRemove)
     {
-        // If we're using a statically created icon, hide it immediately
+        // If we're using a statically created icon, close it immediately
         if (CrossPromoBundleLoader.inst.forceStaticIcon)
         {
             if (staticIconPanel != null)
-                iconWindow.SetActive(false);
+                ClosePopup();
             onIconRemove?.Invoke();
         }
         // Otherwise, disable and have a coroutine wait until ready to kill it

@@ -728,7 +728,7 @@ public class DuelsManager : MonoBehaviour {
 			// Bundles cover inclusive rank ranges. For example, rankFrom 1 and rankTo 3 match
 			// ranks 1, 2 and 3. If several bundles match, each one calls Init again and the last
 			// one wins.
-			for (int i = 0; i < prizeBundles.Length; i++) {
+			for (int i = 0; prizeBundles != null && i < prizeBundles.Length; i++) {
 				GetMatchDetailsResponse_PrizeBundle prizeBundle = prizeBundles[i];
 				if (prizeBundle.rankFrom <= rank && prizeBundle.rankTo >= rank) {
 					DebugLog("Player's rank (" + rank + ") matches prize '" + prizeBundle.title + "'");
@@ -993,9 +993,10 @@ public class DuelsManager : MonoBehaviour {
 
 		DuelsPutRequest(url, parameters, gameApiKey, (responseCode, text) => {
 			DebugLog("Submitted score for match '" + currentMatch.matchId + "', response text:\n" + text);
-			// The match is remembered only after the score has been accepted, so unplayed entries
-			// never reach the results check.
-			SetMatchRecentlyPlayed(currentMatch);
+			// The match is remembered only after the score has been accepted (an error status is a
+			// refusal), so unplayed entries never reach the results check.
+			if (responseCode < 400L)
+				SetMatchRecentlyPlayed(currentMatch);
 			ViewLeaderboard();
 		}, (responseCode, text) => {
 			DebugLog("Failed to submitted score! Response text:\n" + text);

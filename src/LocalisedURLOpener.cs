@@ -17,12 +17,15 @@ public class LocalisedURLOpener : MonoBehaviour {
 		bool useExtraSupportFont;
 		float? overrideFontSize;
 		
-		// An empty cell for the current language falls back to defaultUrlToOpen.
+		// An empty cell for the current language, or a line outside the table, falls back to
+		// defaultUrlToOpen.
 		if (LocManager.instance.Get(csvLineNo, out urlToOpen, out useExtraSupportFont, out overrideFontSize))
 		{
             if (string.IsNullOrEmpty(urlToOpen))
                 urlToOpen = defaultUrlToOpen;
         }
+		else
+			urlToOpen = defaultUrlToOpen;
 	}
 	
 	public void OpenURL()

@@ -139,7 +139,8 @@ public class ProbabilitySet<T>
         }
         for (int i = 0; i < count; i++)
         {
-            float extraWeight = weightings[i] / currentLimitless;
+            // With every weighting at zero the free weight is shared evenly.
+            float extraWeight = currentLimitless > 0 ? weightings[i] / currentLimitless : 1f / count;
             extraWeight = unweightedWeight * extraWeight;
             weightings[i] += extraWeight;
         }

@@ -43,6 +43,13 @@ public class CrossPromoTests
             Assert.Contains(Log.Lines, l => l.StartsWith("OpenURL: https://track.tenjin.io/v0/click/"));
             Game.AssertNoExceptions();
         }
+
+        // A promo the game drops (not on this platform) leaves its weight to the others, evenly when they have none.
+        PromoDataProbabilitySet promos = new PromoDataProbabilitySet(new PromoData());
+        promos.Add(new PromoData());
+        promos.Add(new PromoData());
+        promos.RemoveAt(0);
+        Assert.Equal(new[] { 50f, 50f }, promos.weightings);
     }
 
     [Fact]

@@ -116,10 +116,13 @@ public class UpgradeTests
         Assert.Equal(120, (int)Coins);
         Assert.DoesNotContain("panel: OfflineCoins", Game.Screen());
 
+        // The refetch after the ad fails: the ad still counts as watched, not as failed.
         AwayFor(30);
+        HZIncentivizedAd.FailNextFetch();
         Game.Do("press UI_OfflineCoins.PlayAdForDouble");
         Assert.Equal(120 + 360, (int)Coins);
         Assert.DoesNotContain("panel: OfflineCoins", Game.Screen());
+        Assert.DoesNotContain("Ad Failed", Log.Lines);
         Game.AssertNoExceptions();
     }
 
