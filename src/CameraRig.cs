@@ -100,7 +100,8 @@ public class CameraRig : MonoBehaviour
     public void GoToDeathPos()
     {
         // Starts from the last transition target, not the live pose; before any transition or
-        // reset that is zero.
+        // reset that is zero. A transition still running is stopped so it cannot overwrite this one.
+        StopAllCoroutines();
         StartCoroutine(MoveCameraToPosition(currentCameraPos, deathCameraPos, timeToDeathPos));
         StartCoroutine(MoveCameraToRotation(Quaternion.Euler(currentCameraRot), Quaternion.Euler(deathCameraRotation), timeToDeathPos));
     }

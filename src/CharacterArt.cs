@@ -185,11 +185,11 @@ public class CharacterArt : MonoBehaviour
         {
             Material[] mats = torchMesh.materials;
 
-            // Every slot gets the same override material, so setting _Tint in the loop writes one
-            // shared asset repeatedly.
+            // Every slot gets its own copy of the override material, so the tint never reaches the
+            // shared asset or another torch.
             for (int i = 0; i < torchMesh.materials.Length; i++)
             {
-                mats[i] = _data.beamOverrideMat;
+                mats[i] = new Material(_data.beamOverrideMat);
                 mats[i].SetColor("_Tint", _data.torchColour);
             }
 

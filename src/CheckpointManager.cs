@@ -29,7 +29,7 @@ public class CheckpointManager : MonoBehaviour
     private void Start()
     {
         // This deactivates the prefab asset itself, so every instance made later starts inactive
-        // until Checkpoint.Init handles it.
+        // until AddCheckpoint activates it.
         checkpointPrefab.SetActive(false);
     }
 
@@ -41,6 +41,7 @@ public class CheckpointManager : MonoBehaviour
     public void AddCheckpoint(int _position)
     {
         GameObject newCheckpoint = Instantiate(checkpointPrefab);
+        newCheckpoint.SetActive(true);
 
         newCheckpoint.GetComponent<Checkpoint>().Init(_position);
 

@@ -49,8 +49,8 @@ public class CurrencyManager : MonoBehaviour
     // if the user is on a legacy version of the game, saves it for them
     private void HandleExistingUser()
     {
-        // got saves
-        if(GetCurrentCoins() > 0)
+        // got saves (a balance spent to zero is a save too)
+        if(PlayerPrefs.HasKey("BigIntCoins"))
         {
             return;
         }

@@ -326,7 +326,7 @@ public static class EdUtils {
 		return (oneRange + 1.0f) / 2.0f;
 	}
 	public static float Sum(this float[] fs) {
-		return fs.SumTo(fs.Length-1);
+		return fs.SumTo(fs.Length);
 	}
 	/// <summary>
 	/// Adds elements at indices strictly below index. An index of zero or less gives 0, and any
@@ -343,7 +343,7 @@ public static class EdUtils {
 
 	public delegate bool SeriesCondition(float f);
 	public static float Product(this float[] fs) {
-		return fs.ProductTo(fs.Length - 1);
+		return fs.ProductTo(fs.Length);
 	}
 	/// <summary>
 	/// Multiplies elements at indices strictly below index. Elements failing the condition count as
@@ -1130,7 +1130,7 @@ public static class EdUtils {
 
 	/// <summary>
 	/// Children are visited last to first. With onlyFirst, the search does not go below a matched
-	/// child. Without it, the recursive call goes back to the default of true.
+	/// child; the recursive calls keep the caller's onlyFirst.
 	/// </summary>
 	public static void RecursiveDo(Transform trans, Func<Transform, bool> condition, Action<Transform> action, bool onlyFirst=true) {
 		for (int i=trans.childCount-1; i>=0; i--) {
@@ -1138,10 +1138,10 @@ public static class EdUtils {
 			if (condition(t) && action != null) {
 				action(t);
 				if (!onlyFirst) {
-					RecursiveDo(t, condition, action);
+					RecursiveDo(t, condition, action, onlyFirst);
 				}
 			} else {
-				RecursiveDo(t, condition,  action);
+				RecursiveDo(t, condition,  action, onlyFirst);
 			}
 		}
 	}

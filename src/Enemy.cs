@@ -157,8 +157,7 @@ public class Enemy : MonoBehaviour
         // Initial set forces _LerpValue to 1 directly instead of starting the fade coroutine.
         ToggleStunnedState(false, true);
 
-        // Unsubscribed in Die and DeathByDeathBox; DeathForBoss destroys the object without
-        // unsubscribing.
+        // Unsubscribed in Die, DeathByDeathBox and DeathForBoss.
         Player.TorchTurnedOff += ExitTrigger;
     }
 
@@ -210,7 +209,8 @@ public class Enemy : MonoBehaviour
 
     /// <summary>
     /// Leave runs with the old state still current, enter runs before currentEnemyState changes, so
-    /// enter handlers still see the previous state.
+    /// enter handlers still see the previous state. Once dead, only Dying is taken, so an enter
+    /// handler that killed the enemy keeps its Dying.
     /// </summary>
     public void ChangeState(EnemyState _state)
     {
@@ -221,7 +221,8 @@ public class Enemy : MonoBehaviour
         OnStateEntered(_state);
 
         //Reset time stamp
-        currentEnemyState = _state;
+        if (!enemyIsDead || _state == EnemyState.Dying)
+            currentEnemyState = _state;
     }
 
     /// <summary>
@@ -322,8 +323,7 @@ public class Enemy : MonoBehaviour
                 AudioController.Play(chargeAudio);
 
                 // A critical hit kills the enemy inside this handler; returning skips the stunned
-                // visuals and burn effect, and ChangeState then sets the state back to Stunned
-                // after Die already set Dying.
+                // visuals and burn effect, and ChangeState keeps the Dying that Die set.
                 if (CheckForCritical()) return;
                 
 
@@ -755,6 +755,7 @@ public class Enemy : MonoBehaviour
     public void DeathForBoss()
     {
         PFXManager.PlayPFX(deathPFX, pfxPivot.position, PFXManager.Instance.transform);
+        Player.TorchTurnedOff -= ExitTrigger;
         UIManager.UI_HUD.activeIndicators.Remove(currentIndicator);
         Destroy(currentIndicator);
         EnemyManager.Instance.activeEnemies.Remove(this);

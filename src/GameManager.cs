@@ -1143,7 +1143,7 @@ public class GameManager : MonoBehaviour
 
         // currencyDivisions is indexed by totalDivisions - 1, so its first entry is the suffix for
         // thousands. Values with more groups than the array holds fall back to "c".
-        if (totalDivisions < currencyDivisions.Length)
+        if (totalDivisions <= currencyDivisions.Length)
         {
             divisionString = currencyDivisions[totalDivisions - 1];
         }

@@ -94,14 +94,13 @@ public class ObsKitSpawner : BaseKitSpawner // inherits from basekitspawner rath
         // as the boss spawns
         if (SaveData.GetCurrentMilestoneValue() - Player.Instance.GetNodePositon().z <= 50)
         {
-            // Walks one step up the difficulty enum and wraps back to 0 once it reaches 5, so a
-            // push from the top difficulty lands on the lowest one.
+            // Walks one step up the difficulty enum and stays at the top (4, Extreme) once there.
             int normalDifficulty = (int)DesignManager.Instance.globalKitDifficulty;
             normalDifficulty++;
 
             if (normalDifficulty >= 5)
             {
-                normalDifficulty = 0;
+                normalDifficulty = 4;
             }
 
             kitDifficulty = (ObsKitDifficulty)normalDifficulty;

@@ -42,7 +42,7 @@ public class StraightLine : MonoBehaviour
         // Nested children follow in hierarchy order.
         Transform[] t = pointContainer.GetComponentsInChildren<Transform>();
 
-        if (t.Length == 0)
+        if (t.Length <= 1)
         {
             return;
         }

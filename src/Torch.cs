@@ -21,7 +21,7 @@ public class Torch : MonoBehaviour
             // Materials returns copies, so the loop edits mats and assigns it back.
             for (int i = 0; i < torchBeam.materials.Length; i++)
             {
-                mats[i] = _data.beamOverrideMat;
+                mats[i] = new Material(_data.beamOverrideMat);
                 mats[i].SetColor("_Tint", _data.torchColour);
             }
 

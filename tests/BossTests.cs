@@ -19,6 +19,7 @@ public class BossTests
         WalkToGraveyard();
         Assert.True(GameObject.Find("BossMarkerNear").activeInHierarchy);
         Assert.Empty(EnemyManager.Instance.activeEnemies);
+        Assert.DoesNotContain(Player.TorchTurnedOff?.GetInvocationList() ?? new System.Delegate[0], d => d.Target is Enemy e && e == null);
         Assert.DoesNotContain(GameObject.Find("ObstacleKits").GetComponentsInChildren<OBSKit>(), k => k.gameObject.activeInHierarchy);
 
         Game.Do("wait 3");
@@ -44,8 +45,17 @@ public class BossTests
     public void DyingInTheFightEndsTheRun()
     {
         StartRun("press UI_MainMenu.StartGame");
+        GameObject ghost = GameObject.Find("ObstacleKits").GetComponentsInChildren<OBSKit>().First().enemyPrefabs[0];
         WalkToGraveyard();
 
+        // Caught while the camera still moves to the fight: it ends in the death pose.
+        EnemyManager.Instance.SpawnEnemy(ghost, Player.Instance.GetNodePositon(), null);
+        Game.Do("wait 3");
+        Assert.Equal(4f, CameraRig.Instance.followCam.transform.localPosition.y, 1);
+        Assert.Contains("panel: EOR", Game.Screen());
+
+        StartRun("press UI_MainMenu.StartGame");
+        WalkToGraveyard();
         Game.Do("wait 15");
         Assert.Equal(0, MinibossManager.wavesPassed);
         Assert.Contains("panel: EOR", Game.Screen());

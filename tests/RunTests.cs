@@ -286,6 +286,7 @@ public class RunTests
             SaveData.SetCurrentMilestoneValue(450);
         });
         Assert.InRange(Player.Instance.GetNodePositon().z, 200f, 205f);
+        Assert.Equal(450f, GameObject.Find("Checkpoint(Clone)").transform.position.z);
 
         Game.Do("key G", "wait 30");
         float z = Player.Instance.GetNodePositon().z;

@@ -83,6 +83,22 @@ public class UpgradeTests
         OpenUpgrades(0);
         Assert.Contains("text: [2]", Game.Screen());
         Assert.Equal(950, (int)Coins);
+
+        // An older version's balance moves over once: spent to zero, it is not paid again at the next start.
+        Game.StartReturning(() =>
+        {
+            PlayerPrefs.SetString("Coins", "50");
+            SaveData.SetUpgradesFTUEComplete();
+        });
+        Game.Do("press UI_Splash.ProceedToGame", "wait 1");
+        Assert.Equal(50, (int)Coins);
+        OpenUpgrades(0);
+        Game.Do("press UI_Upgrades.PurchaseUpgrade");
+        Assert.Equal(0, (int)Coins);
+        Engine.Reset();
+        Engine.LoadScene(GameScene.Build);
+        Game.Do("wait 0.5");
+        Assert.Equal(0, (int)Coins);
         Game.AssertNoExceptions();
     }
 
