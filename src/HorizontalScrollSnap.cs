@@ -253,6 +253,8 @@ public class HorizontalScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDragHa
     public void SetTargetItem(int _index)
     {
         targetIndexOverriden = true;
+        // A drag or coast may have moved the content since contentPos was last synced.
+        contentPos = content.anchoredPosition;
 
         float nextPos = scrollItems[_index].anchoredPosition.x + content.anchoredPosition.x - (viewport.sizeDelta.x * viewport.pivot.x);
         targetContentPos = new Vector2(contentPos.x - nextPos, contentPos.y);

@@ -70,8 +70,8 @@ public class LocManager : MonoBehaviour
 
 	void Start()
 	{
-		// With no saved choice, the game starts in Japanese.
-		SetLanguage((Languages)PlayerPrefs.GetInt(playerPrefsKey, (int)Languages.Japanese));
+		// With no saved choice, the game starts in defaultLanguage.
+		SetLanguage((Languages)PlayerPrefs.GetInt(playerPrefsKey, (int)defaultLanguage));
 	}
 
 	public static LanguageStrings[] GetLanguageStrings()
@@ -99,7 +99,7 @@ public class LocManager : MonoBehaviour
 
 			// Blank lines are skipped and take no row number, so csvLineNo counts only filled
 			// lines.
-			if(line != " " && string.IsNullOrEmpty(line.Trim()))
+			if(string.IsNullOrEmpty(line.Trim()))
 			{
 				continue;
 			}

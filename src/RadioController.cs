@@ -55,12 +55,12 @@ public class RadioController : MonoBehaviour
     }
 
     /// <summary>
-    /// Re-selecting the current index does nothing. Indices that pass the check are clamped to the
-    /// first or last menu.
+    /// Re-selecting the current index, or an index clamped to it, does nothing. Indices that pass
+    /// the check are clamped to the first or last menu.
     /// </summary>
     public void SetScreen(int _index)
     {
-        if (currentIndex == _index || _index > numMenus)
+        if (currentIndex == Mathf.Clamp(_index, 0, numMenus - 1) || _index > numMenus)
         {
             return;
         }

@@ -34,7 +34,7 @@ public class UI_FTUE : MonoBehaviour
         // GetComponentsInChildren returns the panel itself plus all descendants, including
         // inactive ones, in hierarchy order, so the fixed indices used below depend on the exact
         // child layout of this panel.
-        Transform[] panelArray = panelToEnable.panel.transform.GetComponentsInChildren<Transform>();
+        Transform[] panelArray = panelToEnable.panel.transform.GetComponentsInChildren<Transform>(true);
         for (int i = 0; i < panelArray.Length; i++)
         {
             UnityEngine.Debug.Log("新玩家=StartFTUE=" + panelArray[i].name + "=i=" + i);
@@ -48,7 +48,7 @@ public class UI_FTUE : MonoBehaviour
         }
         // Index 19 of the hierarchy list is taken as the container of the hint text; adding,
         // removing or reordering children in the panel shifts this and the indices below.
-        Transform[] panelnewArray = panelArray[19].transform.GetComponentsInChildren<Transform>();
+        Transform[] panelnewArray = panelArray[19].transform.GetComponentsInChildren<Transform>(true);
         for (int i = 0; i < panelnewArray.Length; i++)
         {
             UnityEngine.Debug.Log("提示内容==" + panelnewArray[i].name + "=i=" + i);
@@ -79,7 +79,8 @@ public class UI_FTUE : MonoBehaviour
 
         FTUEPanelData ftueToPlay = upgradesFTUE;
         ftueToPlay.panel.SetActive(true);
-        Transform[] panelArray = ftueToPlay.panel.transform.GetComponentsInChildren<Transform>();
+        // Inactive children are included, as in StartFTUE, so the indices below stay fixed.
+        Transform[] panelArray = ftueToPlay.panel.transform.GetComponentsInChildren<Transform>(true);
         for (int i = 0; i < panelArray.Length; i++)
         {
             UnityEngine.Debug.Log("新玩家=DisplayUpgradesFTUE=" + panelArray[i].name + "=i=" + i);

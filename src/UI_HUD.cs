@@ -137,11 +137,15 @@ public class UI_HUD : MonoBehaviour
     public void ClearPopups()
     {
         // childCount is read once; recycling must not reparent children away, or GetChild(i) would
-        // skip or run past entries.
+        // skip or run past entries. Ticker popups share this parent and go back to their own pool.
         int count = scorepopupParent.childCount;
         for (int i = 0; i < count; ++i)
         {
-            RecycleScorePopup(scorepopupParent.GetChild(i).gameObject);
+            GameObject popup = scorepopupParent.GetChild(i).gameObject;
+            if (popup.name.StartsWith(tickerPopup.name))
+                RecycleTickerPopup(popup);
+            else
+                RecycleScorePopup(popup);
         }
 
         count = criticalpopupParent.childCount;

@@ -225,17 +225,12 @@ public class UI_MainMenu : MonoBehaviour
                 PopupWindowUI.instance.PopupOrQueue(new PopupMessageBase.PopupInfo(LocIDs.Popup_Quit_Title, null, LocIDs.Popup_Quit, LocIDs.Confirm_Ok, PopupWindowContainer.PopupIDs.YesNo, null, action, null));
             }
         }
-        if (Input.GetKeyUp(KeyCode.Escape))
-        {
-              // Runs on every release of the back key, independent of the conditions checked on
-              // press.
-              new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity").CallStatic("QuiteGame");
-        }
     }
     /// <summary>
-    /// Static and never assigned here, so the prompt's confirm action is whatever this field holds.
+    /// The quit prompt's confirm: closes the game through the Android activity.
     /// </summary>
-    private static System.Action action;
+    private static System.Action action = () =>
+              new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity").CallStatic("QuiteGame");
 
     public void BuySubscripton()
     {

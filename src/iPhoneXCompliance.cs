@@ -28,7 +28,7 @@ public class iPhoneXCompliance : MonoBehaviour
 
     private static float screenWidth;
     private static float screenHeight;
-    private static bool localIsLandscape = false;
+    private bool localIsLandscape = false;
 
     private static float oneOverScreenWidth;
     private static float oneOverScreenHeight;
@@ -140,7 +140,7 @@ public class iPhoneXCompliance : MonoBehaviour
         float x = (_screenPos.x * oneOverScreenWidth);
         float y = (_screenPos.y * oneOverScreenHeight);
 
-        if (localIsLandscape)
+        if (isLandscape)
         {
             return (x > safeMarginTopBottom && x < (1 - safeMarginTopBottom) && y > safeMarginLeftRight && y < (1 - safeMarginLeftRight));
         }

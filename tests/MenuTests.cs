@@ -132,13 +132,17 @@ public class MenuTests
         Assert.Contains("text: " + LocManager.instance.Get(LocIDs.Confirm_Ok), screen);
         Assert.DoesNotContain("text: " + LocManager.instance.Get(LocIDs.Confirm_Yes), screen);
         Assert.DoesNotContain("panel: HalloweenDecoration", screen);
-        Assert.Contains(Log.Lines, l => l.Contains("QuiteGame"));
 
         // A second back while the prompt is up asks nothing more; closing it leaves the menu.
         Game.Do("key Escape", "wait 0.2", "press PopupWindowUI.PopupCancelled", "wait 0.2");
         screen = Game.Screen();
         Assert.DoesNotContain("panel: Popups", screen);
         Assert.Contains("panel: MainMenu", screen);
+        Assert.DoesNotContain(Log.Lines, l => l.Contains("QuiteGame"));
+
+        // Only the prompt's confirm closes the game.
+        Game.Do("key Escape", "wait 0.2", "press PopupWindowUI.PopupConfirmed");
+        Assert.Contains(Log.Lines, l => l.Contains("QuiteGame"));
         Game.AssertNoExceptions();
     }
 
