@@ -374,23 +374,15 @@ public class Achievement
 
     public virtual void Init(string[] _csvData)
     {
-        string content = _csvData[(int)BaseCSVColumns.ID];
+        id = _csvData[(int)BaseCSVColumns.ID];
 
-        id = content;
+        requiredAmount = _csvData[(int)BaseCSVColumns.RequiredAmount].ParseInt();
 
-        content = _csvData[(int)BaseCSVColumns.RequiredAmount];
+        rewardValue = _csvData[(int)BaseCSVColumns.RewardValue].ParseInt();
 
-        requiredAmount = content.ParseInt();
-
-        content = _csvData[(int)BaseCSVColumns.RewardValue];
-
-        rewardValue = content.ParseInt();
-
-
-        content = _csvData[(int)BaseCSVColumns.Accumulative];
 
         // Only "y" in any letter case counts as accumulative, and any other value reads as false.
-        isAccumulative = content.ToLower() == "y";
+        isAccumulative = _csvData[(int)BaseCSVColumns.Accumulative].ToLower() == "y";
 
         localisationID = _csvData[(int)BaseCSVColumns.LocType].ParseEnum<LocIDs>();
 

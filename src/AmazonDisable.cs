@@ -5,5 +5,4 @@ using UnityEngine;
 /// </summary>
 public class AmazonDisable : MonoBehaviour
 {
-    public AmazonDisable() { }
 }

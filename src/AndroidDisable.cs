@@ -5,7 +5,6 @@ using UnityEngine;
 /// </summary>
 public class AndroidDisable : MonoBehaviour
 {
-    public AndroidDisable() { }
     /// <summary>
     /// Runs before the object's other scripts start, so they never run while it is active.
     /// </summary>
