@@ -74,14 +74,12 @@ public class CrossPromoBundleLoader : MonoBehaviour {
 	/// This path has no platform segment, and it always uses cloudStorageURL whatever the loadType.
 	/// </summary>
 	public string VideoURL(string videoFilename) {
-		string url = cloudStorageURL + "/" + cloudBucket + "/" + UnityWebRequest.EscapeURL(pluginVersion) + "/" + videoFilename;
-		return url;
+		return cloudStorageURL + "/" + cloudBucket + "/" + UnityWebRequest.EscapeURL(pluginVersion) + "/" + videoFilename;
 	}
 	public string VideoFileLocation(string videoFilename) {
 		// A saved file keeps the same name as the download, and FileMode.Create overwrites any
 		// earlier copy.
-		string fileLocation = Application.persistentDataPath + "/" +  videoFilename;
-		return fileLocation;
+		return Application.persistentDataPath + "/" +  videoFilename;
 	}
 
 	/// <summary>
@@ -223,7 +221,7 @@ public class CrossPromoBundleLoader : MonoBehaviour {
 
 	void SetEnabledRemoteSettings() {
 		// We can disable the bundle via remote setting
-		crossPromoEnabled = (bool)RemoteSettings.GetBool("CrossPromoEnabled", true);
+		crossPromoEnabled = RemoteSettings.GetBool("CrossPromoEnabled", true);
 		// The panel shows only when the remote flag is on and ad removal hasn't been bought. The
 		// result is stored as 1 or 0 under "CrossPromoPanel".
 		crossPromoPanel = (bool)RemoteSettings.GetBool("CrossPromoPanel", false) && PlayerPrefs.GetInt("CrossPromoNoAdsPurchased", 0) == 0;
@@ -266,8 +264,7 @@ public class CrossPromoBundleLoader : MonoBehaviour {
 	[ContextMenu("Clear Bundle Cache")]
 	void ClearBundleCache() {
 		// The stored version is reset only if the cache was really cleared.
-		bool success = Caching.ClearCache();
-		if(success) {
+		if(Caching.ClearCache()) {
 			PlayerPrefs.SetInt(lastSuccessfulBundleVersionKey, -1);
 		}
 	}
@@ -293,7 +290,7 @@ public class CrossPromoBundleLoader : MonoBehaviour {
 					// An assigned prefab takes priority over the copy inside the bundle.
 					GameObject canvasPrefabFromBundle = (canvasPrefab != null) ? canvasPrefab : currentBundle.LoadAsset<GameObject>("CrossPromoCanvas");
 
-					canvasObj = Instantiate(canvasPrefabFromBundle) as GameObject;
+					canvasObj = Instantiate(canvasPrefabFromBundle);
 					canvasObj.AddComponent<CrossPromoiPhoneXAdjustment>();
                     DontDestroyOnLoad(canvasObj);
 				}
@@ -357,7 +354,7 @@ public class CrossPromoBundleLoader : MonoBehaviour {
         }
         catch(System.Exception e) {
             UnityEngine.Debug.LogException(e);
-            return false; ;
+            return false;
         }
     }
 
