@@ -96,23 +96,23 @@ public class CrossPromoPopUp : MonoBehaviour
 
         if (tenjinCodesCSV)
         {
-            string[] adjustCodeLines = tenjinCodesCSV.text.Trim().Split('\n');
-            string[] adjustHeaders = adjustCodeLines[0].Trim().Split(',');
+            string[] tenjinCodeLines = tenjinCodesCSV.text.Trim().Split('\n');
+            string[] tenjinHeaders = tenjinCodeLines[0].Trim().Split(',');
 
-            for (int i = 1; i < adjustCodeLines.Length; i++)
+            for (int i = 1; i < tenjinCodeLines.Length; i++)
             {
-                string[] AdjustCodeElements = adjustCodeLines[i].Trim().Split(',');
-                string codeIdentifier = AdjustCodeElements[0];
+                string[] tenjinCodeElements = tenjinCodeLines[i].Trim().Split(',');
+                string codeIdentifier = tenjinCodeElements[0];
 
-                for (int h = 1; h < AdjustCodeElements.Length; h++)
+                for (int h = 1; h < tenjinCodeElements.Length; h++)
                 {
-                    string bundleID = adjustHeaders[h];
+                    string bundleID = tenjinHeaders[h];
 
                     for (int a = 0; a < gameDataObj.adInfo.objects.Count; a++)
                     {
                         if (gameDataObj.adInfo.objects[a].androidBundleID == bundleID)
                         {
-                            gameDataObj.adInfo.objects[a].tenjinCodes.Add(codeIdentifier, AdjustCodeElements[h].Trim());
+                            gameDataObj.adInfo.objects[a].tenjinCodes.Add(codeIdentifier, tenjinCodeElements[h].Trim());
                         }
                     }
                 }
@@ -389,8 +389,6 @@ public class CrossPromoPopUp : MonoBehaviour
             Button b = tripleImages[i].GetComponent<Button>();
             b.onClick.RemoveAllListeners();
 
-            string androidBundleID = selectedAds[i].androidBundleID;
-            string appleID = selectedAds[i].appleID;
             PromoData selectedAd = selectedAds[i];
             b.onClick.AddListener(() => OpenTenjin(selectedAd.tenjinCodes[Application.identifier]));
 
