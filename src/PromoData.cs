@@ -30,7 +30,7 @@ public class PromoData
     public string promoPanelSprite;
     [ObjectName(typeof(Sprite))]
     public string smallIconSprite;
-    [ObjectName((typeof(AnimatedTextureData)))]
+    [ObjectName(typeof(AnimatedTextureData))]
     public string animatedIconTexture;
     public string videoClipName;
     public Dictionary<string, string> tenjinCodes;
@@ -130,17 +130,17 @@ public class ProbabilitySet<T>
     public void ValidateWeightings()
     {
         float unweightedWeight = 100;
-        float currentLimitless = 0;
+        float totalWeighting = 0;
         for (int i = 0; i < count; i++)
         {
             unweightedWeight -= weightings[i];
-            currentLimitless += weightings[i];
+            totalWeighting += weightings[i];
 
         }
         for (int i = 0; i < count; i++)
         {
             // With every weighting at zero the free weight is shared evenly.
-            float extraWeight = currentLimitless > 0 ? weightings[i] / currentLimitless : 1f / count;
+            float extraWeight = totalWeighting > 0 ? weightings[i] / totalWeighting : 1f / count;
             extraWeight = unweightedWeight * extraWeight;
             weightings[i] += extraWeight;
         }
@@ -177,7 +177,7 @@ public class ProbabilitySet<T>
         if (!ignoreForcedOption)
         {
             index = forcedOption;
-            if (forcedOption >= 0) return objects[forcedOption]; ;
+            if (forcedOption >= 0) return objects[forcedOption];
         }
 
         float rand = Random.Range(0f, 100f);
