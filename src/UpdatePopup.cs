@@ -13,8 +13,7 @@ public class UpdatePopup : MonoBehaviour {
         // queueing limits it to once.
         if (RemoteSettingsHandler.GetBool("Halloween", false) && !SaveData.GetUpdateSeen())
         {
-            PopupMessageBase.PopupInfo _p = new PopupMessageBase.PopupInfo(LocIDs.None, null, LocIDs.None, LocIDs.None, PopupWindowContainer.PopupIDs.Update, null, null, null);
-            PopupWindowUI.instance.PopupOrQueue(_p);
+            PopupWindowUI.instance.PopupOrQueue(new PopupMessageBase.PopupInfo(LocIDs.None, null, LocIDs.None, LocIDs.None, PopupWindowContainer.PopupIDs.Update, null, null, null));
             SaveData.SetUpdateSeen();
         }
     }
