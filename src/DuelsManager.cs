@@ -529,7 +529,7 @@ public class DuelsManager : MonoBehaviour {
 
 	private string RefreshPlayerAttributes() {
 		playerAttributes.Clear();
-		playerAttributes.Add("region", RegionDetect.GetRegion().ToString());
+		playerAttributes.Add("region", RegionDetect.GetRegion());
 		playerAttributes.Add("skill", GetPlayerSkill().ToString().ToLower());
 		if (isDebugPlayer)
 			playerAttributes.Add("debug", "1");
@@ -1224,7 +1224,7 @@ public class DuelsManager : MonoBehaviour {
 			Keiwando.BigInteger.BigInteger reward = GameManager.MultiplierBigIntByFloat(Player.Instance.upgradeSystem.CalculateRewardForOwl(), multiplier);
 			// The payout is the scaled reward, but never less than the minimum for that place. For
 			// example, a scaled reward of 50 with a minimum of 100 pays 100.
-			CurrencyManager.AddCurrency(reward >= (Keiwando.BigInteger.BigInteger)minimum ? reward : (Keiwando.BigInteger.BigInteger)minimum);
+			CurrencyManager.AddCurrency(reward >= minimum ? reward : minimum);
 		}
 		return prizeFound;
 	}
