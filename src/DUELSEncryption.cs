@@ -46,15 +46,13 @@ public class DUELSEncryption
             #region Public Key
 
             //Generate public key
-            var PKCS8PublicKey = SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(keyPair.Public);
-            byte[] serializedPublicBytes = PKCS8PublicKey.ToAsn1Object().GetDerEncoded();
+            var X509PublicKey = SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(keyPair.Public);
+            byte[] serializedPublicBytes = X509PublicKey.ToAsn1Object().GetDerEncoded();
             string publicToSave = Convert.ToBase64String(serializedPublicBytes);
 
             #endregion Public Key
 
-            KeyPair Keys = new KeyPair(publicToSave, privateToSave);
-
-            return Keys;
+            return new KeyPair(publicToSave, privateToSave);
         }
     }
 
