@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The run (jobs J2-J7, J12): start, walk, steer, torch, enemies, death, end of round, pause.
+/// The run: start, walk, steer, torch, enemies, death, end of round, pause.
 /// </summary>
 public class RunTests
 {
@@ -32,7 +32,7 @@ public class RunTests
     }
     #endregion
 
-    #region Jobs
+    #region Flows
     [Fact]
     public void StartingARunWalksForwardAndShowsDistance()
     {
