@@ -5,12 +5,12 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J8-J10: chests, power-ups and coins in a run, checkpoints and milestones, the unlocks and the
+/// Chests, power-ups and coins in a run, checkpoints and milestones, the unlocks and the
 /// free-item popups after the round.
 /// </summary>
 public class PickupTests
 {
-    #region Jobs
+    #region Flows
     [Fact]
     public void ChestBurnedInRunPaysCoinsWithPopupAndCounter()
     {
