@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The store (jobs M1.3-M1.10, M1.22, J19): browse and equip, rent and unlock by ads, purchases,
+/// The store: browse and equip, rent and unlock by ads, purchases,
 /// restore, the subscription and the first-purchase offer.
 /// </summary>
 public class StoreTests
@@ -35,7 +35,7 @@ public class StoreTests
     }
     #endregion
 
-    #region One test per job
+    #region Flows
     [Fact]
     public void BrowseAndEquipCharacterAndTorch()
     {
