@@ -7,8 +7,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Upgrades, offline coins, the jackpot, the ads (end of round, interstitial, owl) and the share reward
-/// (jobs J13-J16, M1.7). Prices with the scene's values: level 1 of damage 50, then 100, 125, ...; the owl
+/// Upgrades, offline coins, the jackpot, the ads (end of round, interstitial, owl) and the share reward.
+/// Prices with the scene's values: level 1 of damage 50, then 100, 125, ...; the owl
 /// reward is the four next prices together (50 + 62 + 75 + 100 = 287 at level 0), offline coins 287 x 12 / 720
 /// = 4 a minute.
 /// </summary>
@@ -54,7 +54,7 @@ public class UpgradeTests
         Game.Do("press PanelManager.EnableScreen Stats", "press UI_Upgrades.SetTabActive " + _tab);
     }
 
-    #region Jobs
+    #region Flows
     [Fact]
     public void BuyingAnUpgradePaysRaisesTheLevelAndIsSaved()
     {
