@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The miniboss fight in the graveyard (J11) and the minigame runs (J17, with their parts of J2 and J7).
+/// The miniboss fight in the graveyard and the minigame runs.
 /// The way to the graveyard is walked with the game's debug key G (god mode) on; it is switched off
 /// in the arena, where the waves are burned with the torch.
 /// </summary>
