@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The menu shell (issue 3): settings, reset, restore, language, the back key, rate-me, the update
+/// The menu shell: settings, reset, restore, language, the back key, rate-me, the update
 /// popup, the popup queue, the save data.
 /// </summary>
 public class MenuTests
