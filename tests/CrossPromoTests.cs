@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Cross promotion with the stand-in file host, and the remaining components with a job (issue 11).
+/// Cross promotion with the stand-in file host, and the leaderboard radio tabs, the back key and the leaderboards button.
 /// </summary>
 public class CrossPromoTests
 {
