@@ -1,7 +1,7 @@
 // Stand-in for Unity's engine (host side), written for this project: fills the serialized fields a scene left
 // unset, the way Unity's deserializer would leave them (strings "", empty arrays and lists, new [Serializable]
 // objects), and gives unset references to engine types a blank placeholder (a child object carrying the
-// component, or a blank asset), so the scene code only sets what the jobs need. Game types stay null.
+// component, or a blank asset), so the scene code only sets what the game needs. Game types stay null.
 using System;
 using System.Collections;
 using System.Collections.Generic;
