@@ -1167,7 +1167,7 @@ public class GameManager : MonoBehaviour
 
     #endregion
 
-    #region Step 5 - Check / Reset Subscription Data
+    #region Check / Reset Subscription Data
 
     private static bool CheckIfSubscriptionActive()
     {
