@@ -870,14 +870,14 @@ public class GameManager : MonoBehaviour
                                wavesPassed;
                     break;
                 case MinigameType.Horde:
-                    coinsToAdd = MultiplierBigIntByFloat((BigInteger)distanceThisRound, currentCurrencyMultiplier);
+                    coinsToAdd = MultiplierBigIntByFloat(distanceThisRound, currentCurrencyMultiplier);
                     coinsToAdd = MultiplierBigIntByFloat(coinsToAdd, difficultyModifier);
                     break;
             }
         }
         else
         {
-            coinsToAdd = MultiplierBigIntByFloat((BigInteger)distanceThisRound, currentCurrencyMultiplier);
+            coinsToAdd = MultiplierBigIntByFloat(distanceThisRound, currentCurrencyMultiplier);
             coinsToAdd = MultiplierBigIntByFloat(coinsToAdd, difficultyModifier);
         }
 
