@@ -138,9 +138,7 @@ public class GameManager : MonoBehaviour
         SCREEN_HEIGHT = Screen.height;
 
         // Low-end devices run at 80% resolution and 30 fps. All others target 60 fps.
-        bool device = LowEndDevice.IsLowEnd();
-
-        if (device)
+        if (LowEndDevice.IsLowEnd())
         {
             LowEndDevice.SetResolution(0.8f);
             Application.targetFrameRate = 30;
@@ -900,8 +898,7 @@ public class GameManager : MonoBehaviour
         // milestone of 0 or less leaves it at maxCoinsPerCheckpoint.
         for (int i = 0; i < current; i++)
         {
-            float multiplier = percentageIncreaseOnCoins;
-            currentOwlIncrease += multiplier * currentOwlIncrease;
+            currentOwlIncrease += percentageIncreaseOnCoins * currentOwlIncrease;
         }
 
         // The multiplier is the grown per-checkpoint coin value relative to the base. With the
@@ -943,9 +940,7 @@ public class GameManager : MonoBehaviour
         // 100 at 25%: levels 1, 2 and 3 cost 100, 125 and 156.
         for (int i = 1; i < _upgradeAmount; i++)
         {
-            BigInteger newPosGain = MultiplierBigIntByFloat(newCost, percentageIncreaseOnUpgrades);
-
-            newCost += newPosGain;
+            newCost += MultiplierBigIntByFloat(newCost, percentageIncreaseOnUpgrades);
         }
 
         return newCost;
@@ -1123,10 +1118,7 @@ public class GameManager : MonoBehaviour
 
         // Spreads maxTime hours of the reward across maxOfflineMinutes. With the defaults this is
         // reward*12/720, or reward/60 per minute.
-        BigInteger coinsPerMinute =
-            MultiplierBigIntByFloat(Player.Instance.upgradeSystem.CalculateRewardForOwl(), maxTime) / maxOfflineMinutes;
-
-        return coinsPerMinute;
+        return MultiplierBigIntByFloat(Player.Instance.upgradeSystem.CalculateRewardForOwl(), maxTime) / maxOfflineMinutes;
     }
 
     public string GetCurrencyForUI(BigInteger _coins)
