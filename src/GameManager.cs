@@ -1087,11 +1087,10 @@ public class GameManager : MonoBehaviour
         // and shows no popup.
         if (lastPlayedMinutes < 1) return;
 
-        BigInteger owlPerSecond = GetCoinsPerMinuteOffline();
+        BigInteger owlPerMinute = GetCoinsPerMinuteOffline();
 
-        // Truncates the minutes to whole minutes. Despite the variable's name, the rate used is
-        // per minute.
-        BigInteger owlEarned = (int)lastPlayedMinutes * owlPerSecond;
+        // Truncates the minutes to whole minutes.
+        BigInteger owlEarned = (int)lastPlayedMinutes * owlPerMinute;
 
         // A value that was never set (0) would zero the payout, so it is clamped to at least 1.
         // Subscribers get 1.25.
