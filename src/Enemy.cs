@@ -540,9 +540,7 @@ public class Enemy : MonoBehaviour
 
     protected virtual void Roaming(float _deltaTime)
     {
-        var _forward = transform.forward;
-
-        position += _forward * (_deltaTime * (currentSpeed*speedMultipler));
+        position += transform.forward * (_deltaTime * (currentSpeed*speedMultipler));
 
      
     }
@@ -655,7 +653,6 @@ public class Enemy : MonoBehaviour
         enemyIsDead = true;
 		
 		
-        BigInteger _currencyReward = 0;
         // Non-short-circuit OR; both operands are plain bools so the result matches ||.
         if (PowerupManager.Instance.currentActivePowerup == PowerUpType.CoinFrenzy |  _criticalHit)
         {
