@@ -60,19 +60,19 @@ public class Powerup : MonoBehaviour
                 break;
             case PowerUpType.SuperScore:
                 UIManager.UI_HUD.SpawnTextPopup(
-                    (Vector2)CameraRig.Instance.followCam.WorldToScreenPoint(transform.position), 
+                    CameraRig.Instance.followCam.WorldToScreenPoint(transform.position), 
                     "TRIPLE SCORE!", 
                     DesignManager.currentPopupTextColour);
                 break;
             case PowerUpType.SuperCharge:
                 UIManager.UI_HUD.SpawnTextPopup(
-                    (Vector2)CameraRig.Instance.followCam.WorldToScreenPoint(transform.position),
+                    CameraRig.Instance.followCam.WorldToScreenPoint(transform.position),
                     $"{LocManager.instance.Get(LocIDs.Powerup_Damage)}",
                     DesignManager.currentPopupTextColour);
                 break;
             case PowerUpType.CoinFrenzy:
                 UIManager.UI_HUD.SpawnTextPopup(
-                    (Vector2)CameraRig.Instance.followCam.WorldToScreenPoint(transform.position),
+                    CameraRig.Instance.followCam.WorldToScreenPoint(transform.position),
                     $"{LocManager.instance.Get(LocIDs.Powerup_Coins)}",
                     DesignManager.currentPopupTextColour);
                 break;
