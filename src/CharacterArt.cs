@@ -221,7 +221,7 @@ public class CharacterArt : MonoBehaviour
                 Destroy(torchPFX);
             }
 
-            torchPFX = Instantiate(_data.torchEndPFX, torchBeamAnimator.transform) as GameObject;
+            torchPFX = Instantiate(_data.torchEndPFX, torchBeamAnimator.transform);
             // Places the effect 5 units along the beam animator's local z.
             torchPFX.transform.localPosition = new Vector3(0f, 0f, 5f);
         }
@@ -289,15 +289,15 @@ public class CharacterArt : MonoBehaviour
         switch (_type)
         {
             case PowerUpType.CoinFrenzy:
-                PFX = Instantiate(DesignManager.Instance.characterCoinPFX) as GameObject;
+                PFX = Instantiate(DesignManager.Instance.characterCoinPFX);
                 break;
 
             case PowerUpType.SuperCharge:
-                PFX = Instantiate(DesignManager.Instance.characterPowerPFX) as GameObject;
+                PFX = Instantiate(DesignManager.Instance.characterPowerPFX);
                 break;
 
             case PowerUpType.SuperScore:
-                PFX = Instantiate(DesignManager.Instance.characterScorePFX) as GameObject;
+                PFX = Instantiate(DesignManager.Instance.characterScorePFX);
                 break;
         }
 
