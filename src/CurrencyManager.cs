@@ -70,10 +70,9 @@ public class CurrencyManager : MonoBehaviour
             else if (value < 0) 
             {
                 //overflowed
-                long maxValue = long.MaxValue;
                 // A negative long is read as an overflowed balance and is clamped to
                 // long.MaxValue.
-                SetCurrentCoins(maxValue);
+                SetCurrentCoins(long.MaxValue);
             }
         }
         else if (value > 0) // save corrupt, default to whatever the int held i guess
@@ -140,8 +139,6 @@ public class CurrencyManager : MonoBehaviour
         // Defaults to "0" when no key exists, so a new install parses to zero.
         string savedBigInt = PlayerPrefs.GetString("BigIntCoins", "0");
 
-        BigInteger fetchedBigInt = new BigInteger(savedBigInt);
-
-        return fetchedBigInt;
+        return new BigInteger(savedBigInt);
     }
 }
