@@ -324,8 +324,7 @@ public class ObsKitSpawner : BaseKitSpawner // inherits from basekitspawner rath
         kit.transform.SetParent(transform, false);
 
         //sets the position based on a empty game object on the enviroment
-        Vector3 pos = EnvKitSpawner.Instance.currentKit.transform.position;
-        kit.transform.position = pos;
+        kit.transform.position = EnvKitSpawner.Instance.currentKit.transform.position;
 
 
         kit.name = kitToSpawn.name;
