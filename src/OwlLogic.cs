@@ -76,9 +76,9 @@ public class OwlLogic : MonoBehaviour
     {
         // The analytics event is sent before the video is requested, so it is logged whether or
         // not the ad completes.
-        Dictionary<string, object> _watchBestScore = new Dictionary<string, object>();
-        _watchBestScore.Add("Reward_Type", "Free_Coins_Owl");
-        AnalyticsManager.PayloadCustomEvent("rewarded_ad", _watchBestScore);
+        Dictionary<string, object> _payload = new Dictionary<string, object>();
+        _payload.Add("Reward_Type", "Free_Coins_Owl");
+        AnalyticsManager.PayloadCustomEvent("rewarded_ad", _payload);
 
         AdManager.ShowVideoAd(AdComplete, AdFailed, UserCancelled);
     }
@@ -103,10 +103,10 @@ public class OwlLogic : MonoBehaviour
     /// </summary>
     public void CheckIfOwlAvailable()
     {
-        bool Owl = AdManager.IncentivizedAdAvaialable();
-        ToggleOwlState(Owl);
+        bool adAvailable = AdManager.IncentivizedAdAvaialable();
+        ToggleOwlState(adAvailable);
 
-        if (Owl == false)
+        if (adAvailable == false)
         {
             AdManager.RequestIncentivizedAd();
         }
