@@ -51,8 +51,7 @@ public class DebugConsole : MonoBehaviour
 
 			foreach (string s in split)
 			{
-				DebugLogEntry e = new DebugLogEntry(s, entry.logType);
-				m_entries.Add(e);
+				m_entries.Add(new DebugLogEntry(s, entry.logType));
 			}
 
 			return;
@@ -90,7 +89,7 @@ public class DebugConsole : MonoBehaviour
 	/// <summary>
 	/// Leaves a 10-unit margin on every side of the screen.
 	/// </summary>
-	private Rect m_rect = new Rect(10f, 10f, Screen.width - 20f, Screen.height - 20f);
+	private Rect m_rect = new Rect(PaddingX, PaddingY, Screen.width - 20f, Screen.height - 20f);
 	private float m_lineHeight;
 
 	private void Awake()
