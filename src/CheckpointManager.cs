@@ -98,11 +98,11 @@ public class CheckpointManager : MonoBehaviour
 
             // Bumps the saved difficulty index and jumps the kit difficulty straight to 2,
             // skipping the usual one-step rise.
-            DesignManager.Instance.SetKitDifficulty(2);
+            DesignManager.Instance.SetKitDifficulty((int)ObsKitDifficulty.Hard);
 
 
             //sets the difficulty to hard;
-            SaveData.SetCurrentKitDifficulty(2);
+            SaveData.SetCurrentKitDifficulty((int)ObsKitDifficulty.Hard);
         }
         else // set the current kit difficulty normally
         {
@@ -273,9 +273,9 @@ public class CheckpointManager : MonoBehaviour
         kitDifficulty++;
 
         //if we are at the end of the enum, make it the last difficulty
-        if (kitDifficulty >= 4)
+        if (kitDifficulty >= (int)ObsKitDifficulty.Extreme)
         {
-            kitDifficulty = 4;
+            kitDifficulty = (int)ObsKitDifficulty.Extreme;
         }
 
         DesignManager.Instance.SetKitDifficulty(kitDifficulty);
