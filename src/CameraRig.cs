@@ -109,14 +109,14 @@ public class CameraRig : MonoBehaviour
     IEnumerator MoveCameraToPosition(Vector3 _from, Vector3 _to, float _time)
     {
         float duration = _time;
-        float dist = duration;
+        float timeLeft = duration;
 
         // Runs one frame past the end, where t exceeds 1; Lerp clamps it, so the final pose lands
         // exactly on _to (2s at 0.5s frames gives 0.25, 0.5, 0.75, 1, then 1.25 clamped to 1).
-        while(dist >= 0)
+        while(timeLeft >= 0)
         {
-            dist -= Time.deltaTime;
-            followCam.transform.localPosition = Vector3.Lerp(_from, _to, ( duration - dist ) / duration);
+            timeLeft -= Time.deltaTime;
+            followCam.transform.localPosition = Vector3.Lerp(_from, _to, ( duration - timeLeft ) / duration);
             yield return null;
         }
     }
@@ -124,13 +124,13 @@ public class CameraRig : MonoBehaviour
     IEnumerator MoveCameraToPosition_Elastic(Vector3 _from, Vector3 _to, float _time)
     {
         float duration = _time;
-        float dist = duration;
+        float timeLeft = duration;
         float alpha;
 
-        while(dist >= 0)
+        while(timeLeft >= 0)
         {
-            dist -= Time.deltaTime;
-            alpha = EasingFunction.EaseOutBack(0, 1, (duration - dist) / duration);
+            timeLeft -= Time.deltaTime;
+            alpha = EasingFunction.EaseOutBack(0, 1, (duration - timeLeft) / duration);
             followCam.transform.localPosition = Vector3.Lerp(_from, _to, alpha);
             yield return null;
         }
@@ -139,12 +139,12 @@ public class CameraRig : MonoBehaviour
     IEnumerator MoveCameraToRotation(Quaternion _from, Quaternion _to, float _time)
     {
         float duration = _time;
-        float dist = duration;
+        float timeLeft = duration;
 
-        while(dist >= 0)
+        while(timeLeft >= 0)
         {
-            dist -= Time.deltaTime;
-            followCam.transform.localRotation = Quaternion.Lerp(_from, _to, ( duration - dist) /duration );
+            timeLeft -= Time.deltaTime;
+            followCam.transform.localRotation = Quaternion.Lerp(_from, _to, ( duration - timeLeft) /duration );
             yield return null;
         }
     }
