@@ -76,12 +76,12 @@ public class iPhoneXCompliance : MonoBehaviour
 
             if (_screenWidth > _screenHeight)
             {
-                ratio = (float)_screenWidth / (float)_screenHeight;
+                ratio = _screenWidth / _screenHeight;
                 isLandscape = true;
             }
             else
             {
-                ratio = (float)_screenHeight / (float)_screenWidth;
+                ratio = _screenHeight / _screenWidth;
                 isLandscape = false;
             }
 
