@@ -283,19 +283,19 @@ public class UI_Upgrades : MonoBehaviour
         switch (_type)
         {
             case AttributeType.Damage:
-                _maxAmount = (float)Player.Instance.damageUpgradeIncrement.maxUpgradeAmount;
+                _maxAmount = Player.Instance.damageUpgradeIncrement.maxUpgradeAmount;
                 _attributeMultiplier = _upgSystem.DamageMultiplier;
                 break;
             case AttributeType.BatteryLength:
-                _maxAmount = (float)Player.Instance.batteryLengthUpgradeIncrement.maxUpgradeAmount;
+                _maxAmount = Player.Instance.batteryLengthUpgradeIncrement.maxUpgradeAmount;
                 _attributeMultiplier = _upgSystem.BatteryLengthMultiplier;
                 break;
             case AttributeType.BatteryLife:
-                _maxAmount = (float)Player.Instance.batteryLifeUpgradeIncrement.maxUpgradeAmount;
+                _maxAmount = Player.Instance.batteryLifeUpgradeIncrement.maxUpgradeAmount;
                 _attributeMultiplier = _upgSystem.BatteryLifeMultiplier;
                 break;
             case AttributeType.CriticalHit:
-                _maxAmount = (float)Player.Instance.criticalUpgradeIncrement.maxUpgradeAmount;
+                _maxAmount = Player.Instance.criticalUpgradeIncrement.maxUpgradeAmount;
                 _attributeMultiplier = _upgSystem.CriticalMultiplier;
                 break;
         }
