@@ -193,13 +193,11 @@ public class UI_Upgrades : MonoBehaviour
                 // ends in ".0". Example: 0.253 gives 25, shown as "25.0".
                 float _percent = (Mathf.RoundToInt(Player.Instance.upgradeSystem.GetMultiplierForUI(AttributeType.Damage) * 100));
                 
-                string _desc = LocManager.instance.Get(LocIDs.Upgrade_Damage).Replace("#", _percent.ToString("F1"));
-                upgradeDescriptionText.text = _desc;
+                upgradeDescriptionText.text = LocManager.instance.Get(LocIDs.Upgrade_Damage).Replace("#", _percent.ToString("F1"));
                 Debug.Log("怪物死亡=upgradeDescriptionText="+upgradeDescriptionText.text);
-                int _amount = upgradeSystem.DamageCounter;
                 // Shows the next level, one above the counter (a counter of 4 shows "[5]"), or
                 // "[MAX]" once capped.
-                upgradeAmountText.text = (!IsMaxedOut(AttributeType.Damage)) ? "[" + (_amount + 1) + "]" : "[MAX]";
+                upgradeAmountText.text = (!IsMaxedOut(AttributeType.Damage)) ? "[" + (upgradeSystem.DamageCounter + 1) + "]" : "[MAX]";
 
                 Debug.Log("怪物死亡=upgradeAmountText="+upgradeAmountText.text);
                 break;
@@ -214,11 +212,9 @@ public class UI_Upgrades : MonoBehaviour
                 upgradeBGTintImage.color = upgLifeolor;
 
                 float _percent1 = (Mathf.RoundToInt(Player.Instance.upgradeSystem.GetMultiplierForUI(AttributeType.BatteryLife) * 100));
-                string _desc1 = LocManager.instance.Get(LocIDs.Upgrade_Battery).Replace("#", _percent1.ToString("F1"));
-                upgradeDescriptionText.text = _desc1;
+                upgradeDescriptionText.text = LocManager.instance.Get(LocIDs.Upgrade_Battery).Replace("#", _percent1.ToString("F1"));
                 Debug.Log("怪物死亡=upgradeDescriptionText="+upgradeDescriptionText.text);
-                int _amount5 = upgradeSystem.BatteryLifeCounter;
-                upgradeAmountText.text = (!IsMaxedOut(AttributeType.BatteryLife)) ? "[" + (_amount5 + 1) + "]" : "[MAX]";
+                upgradeAmountText.text = (!IsMaxedOut(AttributeType.BatteryLife)) ? "[" + (upgradeSystem.BatteryLifeCounter + 1) + "]" : "[MAX]";
 
                 Debug.Log("怪物死亡=upgradeAmountText="+upgradeAmountText.text);
                 break;
@@ -233,12 +229,9 @@ public class UI_Upgrades : MonoBehaviour
                 upgradeBGTintImage.color = upgLengthColor;
 
                 float _percent2 = (Mathf.RoundToInt(Player.Instance.upgradeSystem.GetMultiplierForUI(AttributeType.BatteryLength) * 100));
-                string _desc2 = LocManager.instance.Get(LocIDs.Upgrade_Length).Replace("#", _percent2.ToString("F1"));
-
-                upgradeDescriptionText.text = _desc2;
+                upgradeDescriptionText.text = LocManager.instance.Get(LocIDs.Upgrade_Length).Replace("#", _percent2.ToString("F1"));
                 Debug.Log("怪物死亡=upgradeDescriptionText="+upgradeDescriptionText.text);
-                int _amount2 = upgradeSystem.BatteryLengthCounter;
-                upgradeAmountText.text = (!IsMaxedOut(AttributeType.BatteryLength)) ? "[" + (_amount2 + 1) + "]" : "[MAX]";
+                upgradeAmountText.text = (!IsMaxedOut(AttributeType.BatteryLength)) ? "[" + (upgradeSystem.BatteryLengthCounter + 1) + "]" : "[MAX]";
 
                 Debug.Log("怪物死亡=upgradeAmountText="+upgradeAmountText.text);
                 break;
@@ -258,11 +251,9 @@ public class UI_Upgrades : MonoBehaviour
                 // decimal. Example: 0.125 gives "12.5".
                 float _percent3 = Player.Instance.upgradeSystem.GetMultiplierForUI(AttributeType.CriticalHit) * 100;
                 
-                string _desc3 = LocManager.instance.Get(LocIDs.Upgrade_Critical).Replace("#", _percent3.ToString("F1"));
-                upgradeDescriptionText.text = _desc3;
+                upgradeDescriptionText.text = LocManager.instance.Get(LocIDs.Upgrade_Critical).Replace("#", _percent3.ToString("F1"));
                 Debug.Log("怪物死亡=upgradeDescriptionText="+upgradeDescriptionText.text);
-                int _amount3 = upgradeSystem.CriticalCounter;
-                upgradeAmountText.text = (!IsMaxedOut(AttributeType.CriticalHit)) ? "[" + (_amount3 + 1) + "]" : "[MAX]";
+                upgradeAmountText.text = (!IsMaxedOut(AttributeType.CriticalHit)) ? "[" + (upgradeSystem.CriticalCounter + 1) + "]" : "[MAX]";
                 Debug.Log("怪物死亡=upgradeAmountText="+upgradeAmountText.text);
                 break;
         }
