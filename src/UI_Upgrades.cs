@@ -191,9 +191,9 @@ public class UI_Upgrades : MonoBehaviour
 
                 // The multiplier is rounded to a whole percent before formatting, so "F1" always
                 // ends in ".0". Example: 0.253 gives 25, shown as "25.0".
-                float _percent = (Mathf.RoundToInt(Player.Instance.upgradeSystem.GetMultiplierForUI(AttributeType.Damage) * 100));
+                float _damagePercent = (Mathf.RoundToInt(Player.Instance.upgradeSystem.GetMultiplierForUI(AttributeType.Damage) * 100));
                 
-                upgradeDescriptionText.text = LocManager.instance.Get(LocIDs.Upgrade_Damage).Replace("#", _percent.ToString("F1"));
+                upgradeDescriptionText.text = LocManager.instance.Get(LocIDs.Upgrade_Damage).Replace("#", _damagePercent.ToString("F1"));
                 Debug.Log("怪物死亡=upgradeDescriptionText="+upgradeDescriptionText.text);
                 // Shows the next level, one above the counter (a counter of 4 shows "[5]"), or
                 // "[MAX]" once capped.
@@ -211,8 +211,8 @@ public class UI_Upgrades : MonoBehaviour
                 upgradeTopTrimImage.color = upgLifeolor;
                 upgradeBGTintImage.color = upgLifeolor;
 
-                float _percent1 = (Mathf.RoundToInt(Player.Instance.upgradeSystem.GetMultiplierForUI(AttributeType.BatteryLife) * 100));
-                upgradeDescriptionText.text = LocManager.instance.Get(LocIDs.Upgrade_Battery).Replace("#", _percent1.ToString("F1"));
+                float _batteryLifePercent = (Mathf.RoundToInt(Player.Instance.upgradeSystem.GetMultiplierForUI(AttributeType.BatteryLife) * 100));
+                upgradeDescriptionText.text = LocManager.instance.Get(LocIDs.Upgrade_Battery).Replace("#", _batteryLifePercent.ToString("F1"));
                 Debug.Log("怪物死亡=upgradeDescriptionText="+upgradeDescriptionText.text);
                 upgradeAmountText.text = (!IsMaxedOut(AttributeType.BatteryLife)) ? "[" + (upgradeSystem.BatteryLifeCounter + 1) + "]" : "[MAX]";
 
@@ -228,8 +228,8 @@ public class UI_Upgrades : MonoBehaviour
                 upgradeTopTrimImage.color = upgLengthColor;
                 upgradeBGTintImage.color = upgLengthColor;
 
-                float _percent2 = (Mathf.RoundToInt(Player.Instance.upgradeSystem.GetMultiplierForUI(AttributeType.BatteryLength) * 100));
-                upgradeDescriptionText.text = LocManager.instance.Get(LocIDs.Upgrade_Length).Replace("#", _percent2.ToString("F1"));
+                float _batteryLengthPercent = (Mathf.RoundToInt(Player.Instance.upgradeSystem.GetMultiplierForUI(AttributeType.BatteryLength) * 100));
+                upgradeDescriptionText.text = LocManager.instance.Get(LocIDs.Upgrade_Length).Replace("#", _batteryLengthPercent.ToString("F1"));
                 Debug.Log("怪物死亡=upgradeDescriptionText="+upgradeDescriptionText.text);
                 upgradeAmountText.text = (!IsMaxedOut(AttributeType.BatteryLength)) ? "[" + (upgradeSystem.BatteryLengthCounter + 1) + "]" : "[MAX]";
 
@@ -249,9 +249,9 @@ public class UI_Upgrades : MonoBehaviour
 
                 // Unlike the other three, this percent is not rounded, so "F1" can show a real
                 // decimal. Example: 0.125 gives "12.5".
-                float _percent3 = Player.Instance.upgradeSystem.GetMultiplierForUI(AttributeType.CriticalHit) * 100;
+                float _criticalPercent = Player.Instance.upgradeSystem.GetMultiplierForUI(AttributeType.CriticalHit) * 100;
                 
-                upgradeDescriptionText.text = LocManager.instance.Get(LocIDs.Upgrade_Critical).Replace("#", _percent3.ToString("F1"));
+                upgradeDescriptionText.text = LocManager.instance.Get(LocIDs.Upgrade_Critical).Replace("#", _criticalPercent.ToString("F1"));
                 Debug.Log("怪物死亡=upgradeDescriptionText="+upgradeDescriptionText.text);
                 upgradeAmountText.text = (!IsMaxedOut(AttributeType.CriticalHit)) ? "[" + (upgradeSystem.CriticalCounter + 1) + "]" : "[MAX]";
                 Debug.Log("怪物死亡=upgradeAmountText="+upgradeAmountText.text);
