@@ -377,7 +377,7 @@ public class UI_Upgrades : MonoBehaviour
     /// Returns true if any of the four next costs is affordable, even when that attribute is
     /// already maxed; the icons and "Afford" flags still exclude maxed ones.
     /// </summary>
-    public bool CheckIfAnythingAffordable(CurrencyCheckType _type = CurrencyCheckType.Normal)
+    public bool CheckIfAnythingAffordable(CurrencyCheckType _checkType = CurrencyCheckType.Normal)
     {
         bool _anythingAffordable = false;
 
@@ -392,20 +392,20 @@ public class UI_Upgrades : MonoBehaviour
         for (int i = 0; i <= 3; i++)
         {
           
-            AttributeType _type2 = (AttributeType)i;
-            bool _affordable = CurrencyManager.CanAfford(Player.Instance.upgradeSystem.GetCurrentCost(_type2));
+            AttributeType _type = (AttributeType)i;
+            bool _affordable = CurrencyManager.CanAfford(Player.Instance.upgradeSystem.GetCurrentCost(_type));
 
             if (_affordable)
                 _anythingAffordable = true;
 
-            switch (_type2)
+            switch (_type)
             {
                 case AttributeType.Damage:
 
                     // "Afford" is only set on tab buttons whose object is active.
                     if (strengthButtonAnimator.gameObject.activeSelf)
                     {
-                        strengthButtonAnimator.SetBool("Afford", (!IsMaxedOut(_type2)) ? _affordable : false);
+                        strengthButtonAnimator.SetBool("Afford", (!IsMaxedOut(_type)) ? _affordable : false);
                     }
 
                     // On the first check every counter text is filled, even for upgrades the
@@ -413,7 +413,7 @@ public class UI_Upgrades : MonoBehaviour
                     // affordable, and otherwise keeps its last value behind a hidden icon.
                     if (firstCheck)
                     {
-                        strengthCounterText.text = GetAffordableAmount(_type2, _type).ToString();
+                        strengthCounterText.text = GetAffordableAmount(_type, _checkType).ToString();
                     }
 
                     if (_affordable)
@@ -423,7 +423,7 @@ public class UI_Upgrades : MonoBehaviour
                         // Above this fixed balance the counter shows "!" instead of looping
                         // through levels to count them.
                         if(!CurrencyManager.CanAfford(1000000000000))
-                            strengthCounterText.text = GetAffordableAmount(_type2, _type).ToString();
+                            strengthCounterText.text = GetAffordableAmount(_type, _checkType).ToString();
                         else
                             strengthCounterText.text = "!";
                     }
@@ -436,19 +436,19 @@ public class UI_Upgrades : MonoBehaviour
 
                     if (lengthButtonAnimator.gameObject.activeSelf)
                     {
-                        lengthButtonAnimator.SetBool("Afford", (!IsMaxedOut(_type2)) ? _affordable : false);
+                        lengthButtonAnimator.SetBool("Afford", (!IsMaxedOut(_type)) ? _affordable : false);
                     }
 
                     if (firstCheck)
                     {
-                        lengthCounterText.text = GetAffordableAmount(_type2, _type).ToString();
+                        lengthCounterText.text = GetAffordableAmount(_type, _checkType).ToString();
                     }
 
                     if (_affordable)
                     {
                               
                         if(!CurrencyManager.CanAfford(1000000000000))
-                            lengthCounterText.text = GetAffordableAmount(_type2, _type).ToString();
+                            lengthCounterText.text = GetAffordableAmount(_type, _checkType).ToString();
                          else
                              lengthCounterText.text = "!";
                     }
@@ -461,19 +461,19 @@ public class UI_Upgrades : MonoBehaviour
 
                     if (lifeButtonAnimator.gameObject.activeSelf)
                     {
-                        lifeButtonAnimator.SetBool("Afford", (!IsMaxedOut(_type2)) ? _affordable : false);
+                        lifeButtonAnimator.SetBool("Afford", (!IsMaxedOut(_type)) ? _affordable : false);
                     }
 
                     if (firstCheck)
                     {
-                        lifeCounterText.text = GetAffordableAmount(_type2, _type).ToString();
+                        lifeCounterText.text = GetAffordableAmount(_type, _checkType).ToString();
                     }
 
                     if (_affordable)
                     {
 
                         if(!CurrencyManager.CanAfford(1000000000000))
-                            lifeCounterText.text = GetAffordableAmount(_type2, _type).ToString();
+                            lifeCounterText.text = GetAffordableAmount(_type, _checkType).ToString();
                         else
                             lifeCounterText.text = "!";
                     }
@@ -486,19 +486,19 @@ public class UI_Upgrades : MonoBehaviour
 
                     if (criticalButtonAnimator.gameObject.activeSelf)
                     {
-                        criticalButtonAnimator.SetBool("Afford", (!IsMaxedOut(_type2)) ? _affordable : false);
+                        criticalButtonAnimator.SetBool("Afford", (!IsMaxedOut(_type)) ? _affordable : false);
                     }
 
                     if (firstCheck)
                     {
-                        criticalCounterText.text = GetAffordableAmount(_type2, _type).ToString();
+                        criticalCounterText.text = GetAffordableAmount(_type, _checkType).ToString();
                     }
 
                     if (_affordable)
                     {
 
                         if(!CurrencyManager.CanAfford(1000000000000))
-                            criticalCounterText.text = GetAffordableAmount(_type2, _type).ToString();
+                            criticalCounterText.text = GetAffordableAmount(_type, _checkType).ToString();
                         else
                             criticalCounterText.text = "!";
                     }
