@@ -220,27 +220,27 @@ public class UI_Distance : MonoBehaviour
 
     private void Start()
     {
-        Transform[] T_t = transform.GetComponentsInChildren<Transform>();
+        Transform[] children = transform.GetComponentsInChildren<Transform>();
 
-        for (int i = 0; i < T_t.Length; i++)
+        for (int i = 0; i < children.Length; i++)
         {
-            Debug.Log("游戏距离=" + T_t[i].name + "=i=" + i);
+            Debug.Log("游戏距离=" + children[i].name + "=i=" + i);
 
-            if (T_t[i].name == "Panel_Coins" || T_t[i].name == "GameCenterButton")
+            if (children[i].name == "Panel_Coins" || children[i].name == "GameCenterButton")
             {
-                T_t[i].gameObject.SetActive(true);
+                children[i].gameObject.SetActive(true);
             }
 
-            if (T_t[i].name == "Image_PlusCoins")
+            if (children[i].name == "Image_PlusCoins")
             {
-                T_t[i].gameObject.SetActive(false);
+                children[i].gameObject.SetActive(false);
             }
         }
 
         // Relies on child order: the sixth transform in the hierarchy must carry a Text.
-        T_t[5].GetComponent<Text>().text = "下个阶段！";
+        children[5].GetComponent<Text>().text = "下个阶段！";
 
-        Debug.Log("新里程碑" + T_t[5].GetComponent<Text>().text);
+        Debug.Log("新里程碑" + children[5].GetComponent<Text>().text);
 
     }
 }
