@@ -327,28 +327,28 @@ public class UI_EOR : MonoBehaviour
         jackpotButton.gameObject.SetActive(false);
         jackpotFill.gameObject.SetActive(false);
 
-        Transform[] T_t = transform.GetComponentsInChildren<Transform>();
+        Transform[] children = transform.GetComponentsInChildren<Transform>();
 
-        for (int i = 0; i < T_t.Length; i++)
+        for (int i = 0; i < children.Length; i++)
         {
-            Debug.Log("游戏结束界面=UI_EOR=" + T_t[i].name + "=i=" + i);
+            Debug.Log("游戏结束界面=UI_EOR=" + children[i].name + "=i=" + i);
             
-            if (T_t[i].name == "Panel_Coins" || T_t[i].name == "GameCenterButton")
+            if (children[i].name == "Panel_Coins" || children[i].name == "GameCenterButton")
             {
-                T_t[i].gameObject.SetActive(true);
+                children[i].gameObject.SetActive(true);
             }
             
-            if (T_t[i].name == "Image_PlusCoins")
+            if (children[i].name == "Image_PlusCoins")
             {
-                T_t[i].gameObject.SetActive(false);
+                children[i].gameObject.SetActive(false);
             }
         }
 
         // These hide children by position in the hierarchy, so changing the prefab order hides
         // other objects.
-        T_t[62].gameObject.SetActive(false);
+        children[62].gameObject.SetActive(false);
 
-        T_t[59].gameObject.SetActive(false);
+        children[59].gameObject.SetActive(false);
 
 
     }
