@@ -776,38 +776,38 @@ public class UI_Store : MonoBehaviour
     {
         // Children are matched by name, while indices 6 and 7 depend on the hierarchy order under
         // buyButtonIAP.
-        Transform[] aaa = buyButtonIAP.transform.GetComponentsInChildren<UnityEngine.Transform>();
+        Transform[] iapButtonChildren = buyButtonIAP.transform.GetComponentsInChildren<UnityEngine.Transform>();
 
-        for (int j = 0; j < aaa.Length; j++)
+        for (int j = 0; j < iapButtonChildren.Length; j++)
         {
 
-            Debug.Log("购买按钮=" + aaa[j].name + "=i=" + j);
-            if (aaa[j].name == "Panel_Coins" || aaa[j].name == "GameCenterButton")
+            Debug.Log("购买按钮=" + iapButtonChildren[j].name + "=i=" + j);
+            if (iapButtonChildren[j].name == "Panel_Coins" || iapButtonChildren[j].name == "GameCenterButton")
             {
-                aaa[j].gameObject.SetActive(true);
+                iapButtonChildren[j].gameObject.SetActive(true);
             }
-            if (aaa[j].name == "Txt BuyCost")
+            if (iapButtonChildren[j].name == "Txt BuyCost")
             {
-                aaa[j].gameObject.SetActive(false);
+                iapButtonChildren[j].gameObject.SetActive(false);
             }
         }
-        Debug.Log("购买按钮名字" + aaa[6].GetComponent<Text>().text);
-        aaa[7].GetComponent<Text>().text = "不可用";
+        Debug.Log("购买按钮名字" + iapButtonChildren[6].GetComponent<Text>().text);
+        iapButtonChildren[7].GetComponent<Text>().text = "不可用";
 
-        Debug.Log("购买按钮名字" + aaa[7].GetComponent<Text>().text);
+        Debug.Log("购买按钮名字" + iapButtonChildren[7].GetComponent<Text>().text);
 
-        Transform[] bbb = buyButtonIAP.transform.GetComponentsInChildren<UnityEngine.Transform>();
-        for (int k = 0; k < bbb.Length; k++)
+        Transform[] activeIapButtonChildren = buyButtonIAP.transform.GetComponentsInChildren<UnityEngine.Transform>();
+        for (int k = 0; k < activeIapButtonChildren.Length; k++)
         {
 
-            Debug.Log("购买商店==" + bbb[k].name + "=i=" + k);
-            if (bbb[k].name == "Panel_Coins" || bbb[k].name == "GameCenterButton")
+            Debug.Log("购买商店==" + activeIapButtonChildren[k].name + "=i=" + k);
+            if (activeIapButtonChildren[k].name == "Panel_Coins" || activeIapButtonChildren[k].name == "GameCenterButton")
             {
-                bbb[k].gameObject.SetActive(true);
+                activeIapButtonChildren[k].gameObject.SetActive(true);
             }
-            if (bbb[k].name == "Image_PlusCoins")
+            if (activeIapButtonChildren[k].name == "Image_PlusCoins")
             {
-                bbb[k].gameObject.SetActive(false);
+                activeIapButtonChildren[k].gameObject.SetActive(false);
             }
         }
 
