@@ -222,14 +222,14 @@ public class UI_MainMenu : MonoBehaviour
                 {
                     return;
                 }
-                PopupWindowUI.instance.PopupOrQueue(new PopupMessageBase.PopupInfo(LocIDs.Popup_Quit_Title, null, LocIDs.Popup_Quit, LocIDs.Confirm_Ok, PopupWindowContainer.PopupIDs.YesNo, null, action, null));
+                PopupWindowUI.instance.PopupOrQueue(new PopupMessageBase.PopupInfo(LocIDs.Popup_Quit_Title, null, LocIDs.Popup_Quit, LocIDs.Confirm_Ok, PopupWindowContainer.PopupIDs.YesNo, null, quitGame, null));
             }
         }
     }
     /// <summary>
     /// The quit prompt's confirm: closes the game through the Android activity.
     /// </summary>
-    private static System.Action action = () =>
+    private static System.Action quitGame = () =>
               new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity").CallStatic("QuiteGame");
 
     public void BuySubscripton()
