@@ -68,7 +68,6 @@ public class PopupWindowUI : PopupMessageBase
 
 	public override bool IsShowing()
 	{
-		bool showing = PanelManager.Instance.IsScreenEnabled (PanelID.Popups);
-		return showing;
+		return PanelManager.Instance.IsScreenEnabled (PanelID.Popups);
 	}
 }
