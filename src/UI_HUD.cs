@@ -238,8 +238,7 @@ public class UI_HUD : MonoBehaviour
 
     public void UpdateBatteryFillColour()
     {
-        PowerUpType powerupToCheck = PowerupManager.Instance.currentActivePowerup;
-        switch (powerupToCheck)
+        switch (PowerupManager.Instance.currentActivePowerup)
         {
             case PowerUpType.CoinFrenzy:
                 currentColour = DesignManager.Instance.coinColour;
@@ -251,10 +250,8 @@ public class UI_HUD : MonoBehaviour
                 currentColour = DesignManager.Instance.scoreColour;
                 break;
         }
-        Color updatedColour = currentColour;
         // Color channels range 0 to 1, so any value of 1 or more renders fully opaque.
-        updatedColour.a = 255;
-        currentColour = updatedColour;
+        currentColour.a = 255;
         fillAmount.color = currentColour;
 
     }
