@@ -62,8 +62,7 @@ public class CustomSlider : MonoBehaviour
 
 			// Example: tier 2.25 on a 1080 wide screen with remote multiplier 1 gives 2.85, so a 6
 			// pixel move rounds to 2 steps.
-			float actualvalue = diff/actualSensitivity;
-			int roundDifference = Mathf.RoundToInt(actualvalue);
+			int roundDifference = Mathf.RoundToInt(diff/actualSensitivity);
 			if (roundDifference != oldDiff)
 			{
 				UpdateMouseValue(roundDifference);
@@ -106,8 +105,6 @@ public class CustomSlider : MonoBehaviour
 	void CalulateLowEndSensitivity()
 	{
 		// Wider screens give a smaller multiplier, which raises pixels per step.
-		float newMultiplier = referenceScreen / Screen.width;
-
-		lowEndMultiplier = newMultiplier;
+		lowEndMultiplier = referenceScreen / Screen.width;
 	}
 }
