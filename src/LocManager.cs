@@ -76,12 +76,11 @@ public class LocManager : MonoBehaviour
 
 	public static LanguageStrings[] GetLanguageStrings()
 	{
-		string fileName = locFileName;
-		TextAsset asset = Resources.Load<TextAsset>(fileName);
+		TextAsset asset = Resources.Load<TextAsset>(locFileName);
 
 		if(asset == null)
 		{
-			throw new UnityException("Could not open CSV file Resources/" + fileName);
+			throw new UnityException("Could not open CSV file Resources/" + locFileName);
 		}
 
 		// Normalising line endings stops a '\r' from remaining in the last language column.
@@ -169,8 +168,7 @@ public class LocManager : MonoBehaviour
 			return false;
 		}
 
-		LanguageStrings langStrings = allText[_csvLineNo - 1];
-		_output = langStrings.Get(currentLanguage);
+		_output = allText[_csvLineNo - 1].Get(currentLanguage);
 
 
 		// Does this language need an extra support font?
@@ -205,8 +203,7 @@ public class LocManager : MonoBehaviour
 			return string.Empty;
 		}
 
-		LanguageStrings langStrings = allText[_csvLineNo - 1];
-		return langStrings.Get(currentLanguage);
+		return allText[_csvLineNo - 1].Get(currentLanguage);
 	}
 
 	public string Get(LocIDs _locID)
