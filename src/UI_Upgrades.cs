@@ -191,15 +191,13 @@ public class UI_Upgrades : MonoBehaviour
 
                 // The multiplier is rounded to a whole percent before formatting, so "F1" always
                 // ends in ".0". Example: 0.253 gives 25, shown as "25.0".
-                float _percent = (Mathf.RoundToInt(Player.Instance.upgradeSystem.GetMultiplierForUI(AttributeType.Damage) * 100));
+                float _damagePercent = (Mathf.RoundToInt(Player.Instance.upgradeSystem.GetMultiplierForUI(AttributeType.Damage) * 100));
                 
-                string _desc = LocManager.instance.Get(LocIDs.Upgrade_Damage).Replace("#", _percent.ToString("F1"));
-                upgradeDescriptionText.text = _desc;
+                upgradeDescriptionText.text = LocManager.instance.Get(LocIDs.Upgrade_Damage).Replace("#", _damagePercent.ToString("F1"));
                 Debug.Log("怪物死亡=upgradeDescriptionText="+upgradeDescriptionText.text);
-                int _amount = upgradeSystem.DamageCounter;
                 // Shows the next level, one above the counter (a counter of 4 shows "[5]"), or
                 // "[MAX]" once capped.
-                upgradeAmountText.text = (!IsMaxedOut(AttributeType.Damage)) ? "[" + (_amount + 1) + "]" : "[MAX]";
+                upgradeAmountText.text = (!IsMaxedOut(AttributeType.Damage)) ? "[" + (upgradeSystem.DamageCounter + 1) + "]" : "[MAX]";
 
                 Debug.Log("怪物死亡=upgradeAmountText="+upgradeAmountText.text);
                 break;
@@ -213,12 +211,10 @@ public class UI_Upgrades : MonoBehaviour
                 upgradeTopTrimImage.color = upgLifeolor;
                 upgradeBGTintImage.color = upgLifeolor;
 
-                float _percent1 = (Mathf.RoundToInt(Player.Instance.upgradeSystem.GetMultiplierForUI(AttributeType.BatteryLife) * 100));
-                string _desc1 = LocManager.instance.Get(LocIDs.Upgrade_Battery).Replace("#", _percent1.ToString("F1"));
-                upgradeDescriptionText.text = _desc1;
+                float _batteryLifePercent = (Mathf.RoundToInt(Player.Instance.upgradeSystem.GetMultiplierForUI(AttributeType.BatteryLife) * 100));
+                upgradeDescriptionText.text = LocManager.instance.Get(LocIDs.Upgrade_Battery).Replace("#", _batteryLifePercent.ToString("F1"));
                 Debug.Log("怪物死亡=upgradeDescriptionText="+upgradeDescriptionText.text);
-                int _amount5 = upgradeSystem.BatteryLifeCounter;
-                upgradeAmountText.text = (!IsMaxedOut(AttributeType.BatteryLife)) ? "[" + (_amount5 + 1) + "]" : "[MAX]";
+                upgradeAmountText.text = (!IsMaxedOut(AttributeType.BatteryLife)) ? "[" + (upgradeSystem.BatteryLifeCounter + 1) + "]" : "[MAX]";
 
                 Debug.Log("怪物死亡=upgradeAmountText="+upgradeAmountText.text);
                 break;
@@ -232,13 +228,10 @@ public class UI_Upgrades : MonoBehaviour
                 upgradeTopTrimImage.color = upgLengthColor;
                 upgradeBGTintImage.color = upgLengthColor;
 
-                float _percent2 = (Mathf.RoundToInt(Player.Instance.upgradeSystem.GetMultiplierForUI(AttributeType.BatteryLength) * 100));
-                string _desc2 = LocManager.instance.Get(LocIDs.Upgrade_Length).Replace("#", _percent2.ToString("F1"));
-
-                upgradeDescriptionText.text = _desc2;
+                float _batteryLengthPercent = (Mathf.RoundToInt(Player.Instance.upgradeSystem.GetMultiplierForUI(AttributeType.BatteryLength) * 100));
+                upgradeDescriptionText.text = LocManager.instance.Get(LocIDs.Upgrade_Length).Replace("#", _batteryLengthPercent.ToString("F1"));
                 Debug.Log("怪物死亡=upgradeDescriptionText="+upgradeDescriptionText.text);
-                int _amount2 = upgradeSystem.BatteryLengthCounter;
-                upgradeAmountText.text = (!IsMaxedOut(AttributeType.BatteryLength)) ? "[" + (_amount2 + 1) + "]" : "[MAX]";
+                upgradeAmountText.text = (!IsMaxedOut(AttributeType.BatteryLength)) ? "[" + (upgradeSystem.BatteryLengthCounter + 1) + "]" : "[MAX]";
 
                 Debug.Log("怪物死亡=upgradeAmountText="+upgradeAmountText.text);
                 break;
@@ -256,13 +249,11 @@ public class UI_Upgrades : MonoBehaviour
 
                 // Unlike the other three, this percent is not rounded, so "F1" can show a real
                 // decimal. Example: 0.125 gives "12.5".
-                float _percent3 = Player.Instance.upgradeSystem.GetMultiplierForUI(AttributeType.CriticalHit) * 100;
+                float _criticalPercent = Player.Instance.upgradeSystem.GetMultiplierForUI(AttributeType.CriticalHit) * 100;
                 
-                string _desc3 = LocManager.instance.Get(LocIDs.Upgrade_Critical).Replace("#", _percent3.ToString("F1"));
-                upgradeDescriptionText.text = _desc3;
+                upgradeDescriptionText.text = LocManager.instance.Get(LocIDs.Upgrade_Critical).Replace("#", _criticalPercent.ToString("F1"));
                 Debug.Log("怪物死亡=upgradeDescriptionText="+upgradeDescriptionText.text);
-                int _amount3 = upgradeSystem.CriticalCounter;
-                upgradeAmountText.text = (!IsMaxedOut(AttributeType.CriticalHit)) ? "[" + (_amount3 + 1) + "]" : "[MAX]";
+                upgradeAmountText.text = (!IsMaxedOut(AttributeType.CriticalHit)) ? "[" + (upgradeSystem.CriticalCounter + 1) + "]" : "[MAX]";
                 Debug.Log("怪物死亡=upgradeAmountText="+upgradeAmountText.text);
                 break;
         }
@@ -283,19 +274,19 @@ public class UI_Upgrades : MonoBehaviour
         switch (_type)
         {
             case AttributeType.Damage:
-                _maxAmount = (float)Player.Instance.damageUpgradeIncrement.maxUpgradeAmount;
+                _maxAmount = Player.Instance.damageUpgradeIncrement.maxUpgradeAmount;
                 _attributeMultiplier = _upgSystem.DamageMultiplier;
                 break;
             case AttributeType.BatteryLength:
-                _maxAmount = (float)Player.Instance.batteryLengthUpgradeIncrement.maxUpgradeAmount;
+                _maxAmount = Player.Instance.batteryLengthUpgradeIncrement.maxUpgradeAmount;
                 _attributeMultiplier = _upgSystem.BatteryLengthMultiplier;
                 break;
             case AttributeType.BatteryLife:
-                _maxAmount = (float)Player.Instance.batteryLifeUpgradeIncrement.maxUpgradeAmount;
+                _maxAmount = Player.Instance.batteryLifeUpgradeIncrement.maxUpgradeAmount;
                 _attributeMultiplier = _upgSystem.BatteryLifeMultiplier;
                 break;
             case AttributeType.CriticalHit:
-                _maxAmount = (float)Player.Instance.criticalUpgradeIncrement.maxUpgradeAmount;
+                _maxAmount = Player.Instance.criticalUpgradeIncrement.maxUpgradeAmount;
                 _attributeMultiplier = _upgSystem.CriticalMultiplier;
                 break;
         }
@@ -386,7 +377,7 @@ public class UI_Upgrades : MonoBehaviour
     /// Returns true if any of the four next costs is affordable, even when that attribute is
     /// already maxed; the icons and "Afford" flags still exclude maxed ones.
     /// </summary>
-    public bool CheckIfAnythingAffordable(CurrencyCheckType _type = CurrencyCheckType.Normal)
+    public bool CheckIfAnythingAffordable(CurrencyCheckType _checkType = CurrencyCheckType.Normal)
     {
         bool _anythingAffordable = false;
 
@@ -401,20 +392,20 @@ public class UI_Upgrades : MonoBehaviour
         for (int i = 0; i <= 3; i++)
         {
           
-            AttributeType _type2 = (AttributeType)i;
-            bool _affordable = CurrencyManager.CanAfford(Player.Instance.upgradeSystem.GetCurrentCost(_type2));
+            AttributeType _type = (AttributeType)i;
+            bool _affordable = CurrencyManager.CanAfford(Player.Instance.upgradeSystem.GetCurrentCost(_type));
 
             if (_affordable)
                 _anythingAffordable = true;
 
-            switch (_type2)
+            switch (_type)
             {
                 case AttributeType.Damage:
 
                     // "Afford" is only set on tab buttons whose object is active.
                     if (strengthButtonAnimator.gameObject.activeSelf)
                     {
-                        strengthButtonAnimator.SetBool("Afford", (!IsMaxedOut(_type2)) ? _affordable : false);
+                        strengthButtonAnimator.SetBool("Afford", (!IsMaxedOut(_type)) ? _affordable : false);
                     }
 
                     // On the first check every counter text is filled, even for upgrades the
@@ -422,7 +413,7 @@ public class UI_Upgrades : MonoBehaviour
                     // affordable, and otherwise keeps its last value behind a hidden icon.
                     if (firstCheck)
                     {
-                        strengthCounterText.text = GetAffordableAmount(_type2, _type).ToString();
+                        strengthCounterText.text = GetAffordableAmount(_type, _checkType).ToString();
                     }
 
                     if (_affordable)
@@ -432,7 +423,7 @@ public class UI_Upgrades : MonoBehaviour
                         // Above this fixed balance the counter shows "!" instead of looping
                         // through levels to count them.
                         if(!CurrencyManager.CanAfford(1000000000000))
-                            strengthCounterText.text = GetAffordableAmount(_type2, _type).ToString();
+                            strengthCounterText.text = GetAffordableAmount(_type, _checkType).ToString();
                         else
                             strengthCounterText.text = "!";
                     }
@@ -445,19 +436,19 @@ public class UI_Upgrades : MonoBehaviour
 
                     if (lengthButtonAnimator.gameObject.activeSelf)
                     {
-                        lengthButtonAnimator.SetBool("Afford", (!IsMaxedOut(_type2)) ? _affordable : false);
+                        lengthButtonAnimator.SetBool("Afford", (!IsMaxedOut(_type)) ? _affordable : false);
                     }
 
                     if (firstCheck)
                     {
-                        lengthCounterText.text = GetAffordableAmount(_type2, _type).ToString();
+                        lengthCounterText.text = GetAffordableAmount(_type, _checkType).ToString();
                     }
 
                     if (_affordable)
                     {
                               
                         if(!CurrencyManager.CanAfford(1000000000000))
-                            lengthCounterText.text = GetAffordableAmount(_type2, _type).ToString();
+                            lengthCounterText.text = GetAffordableAmount(_type, _checkType).ToString();
                          else
                              lengthCounterText.text = "!";
                     }
@@ -470,19 +461,19 @@ public class UI_Upgrades : MonoBehaviour
 
                     if (lifeButtonAnimator.gameObject.activeSelf)
                     {
-                        lifeButtonAnimator.SetBool("Afford", (!IsMaxedOut(_type2)) ? _affordable : false);
+                        lifeButtonAnimator.SetBool("Afford", (!IsMaxedOut(_type)) ? _affordable : false);
                     }
 
                     if (firstCheck)
                     {
-                        lifeCounterText.text = GetAffordableAmount(_type2, _type).ToString();
+                        lifeCounterText.text = GetAffordableAmount(_type, _checkType).ToString();
                     }
 
                     if (_affordable)
                     {
 
                         if(!CurrencyManager.CanAfford(1000000000000))
-                            lifeCounterText.text = GetAffordableAmount(_type2, _type).ToString();
+                            lifeCounterText.text = GetAffordableAmount(_type, _checkType).ToString();
                         else
                             lifeCounterText.text = "!";
                     }
@@ -495,19 +486,19 @@ public class UI_Upgrades : MonoBehaviour
 
                     if (criticalButtonAnimator.gameObject.activeSelf)
                     {
-                        criticalButtonAnimator.SetBool("Afford", (!IsMaxedOut(_type2)) ? _affordable : false);
+                        criticalButtonAnimator.SetBool("Afford", (!IsMaxedOut(_type)) ? _affordable : false);
                     }
 
                     if (firstCheck)
                     {
-                        criticalCounterText.text = GetAffordableAmount(_type2, _type).ToString();
+                        criticalCounterText.text = GetAffordableAmount(_type, _checkType).ToString();
                     }
 
                     if (_affordable)
                     {
 
                         if(!CurrencyManager.CanAfford(1000000000000))
-                            criticalCounterText.text = GetAffordableAmount(_type2, _type).ToString();
+                            criticalCounterText.text = GetAffordableAmount(_type, _checkType).ToString();
                         else
                             criticalCounterText.text = "!";
                     }
