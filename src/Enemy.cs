@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Keiwando.BigInteger;
 using MoreMountains.NiceVibrations;
 using UnityEngine;
 
